@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds shader references set in the inspector.
+/// </summary>
+public class ShadersList : MonoBehaviour 
+{
+	public Shader[] list;
+	
+}

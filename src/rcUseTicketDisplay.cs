@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class rcUseTicketDisplay : MonoBehaviour
+{
+	void Start()
+    {
+	    
+	}
+	
+	void Update()
+    {
+	    
+	}
+}
