@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+namespace rcUtils
+{
+	public static class CameraUtils
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public partial class rcAnim
+{
+	private struct AnimInfo
+	{
+	}
+}

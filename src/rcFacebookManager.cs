@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class rcFacebookManager : MonoBehaviour
+{
+	public class Gift
+	{
+	}
+}

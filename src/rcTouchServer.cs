@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class rcTouchServer : MonoBehaviour
+{
+	public struct Touch
+	{
+	}
+}

@@ -1,0 +1,6 @@
+// Stand-in (see README).
+using System;
+
+public class GoogleSkuInfo
+{
+}

@@ -1,0 +1,12 @@
+// Stands in for the Unity engine (UnityEngine): only the members that src/ calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class HideInInspector : Attribute { }
+	public sealed class ExecuteInEditMode : Attribute { }
+	public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type requiredComponent) { } }
+}

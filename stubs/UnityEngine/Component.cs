@@ -1,0 +1,10 @@
+// Stands in for the Unity engine (UnityEngine): only the members that src/ calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Component : Object { }
+	public class Behaviour : Component { }
+}

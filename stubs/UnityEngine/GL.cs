@@ -1,0 +1,11 @@
+// Stands in for the Unity engine (UnityEngine): only the members that src/ calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GL { }
+	public sealed class Graphics { }
+	public sealed class Gizmos { }
+}

@@ -1,0 +1,13 @@
+// Stands in for the Unity engine (UnityEngine): only the members that src/ calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Renderer : Component { }
+	public class MeshRenderer : Renderer { }
+	public class SkinnedMeshRenderer : Renderer { }
+	public sealed class TrailRenderer : Renderer { }
+	public sealed class MeshFilter : Component { }
+}
