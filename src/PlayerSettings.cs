@@ -342,9 +342,9 @@ public class PlayerSettings {
 	/// </summary>
 	[System.Serializable]
 	public class ChallengeInfo {
-		public rcChallengeManager.ChallengeType challengeType = rcChallengeManager.ChallengeType.SnowflakesCollected;
+		public rcChallengeManager.ChallengeType challengeType = rcChallengeManager.ChallengeType.COLLECT_X_SNOWFLAKES_TOTAL;
 		public int startValue = 0;
-		public rcChallengeManager.ChallengeLength challengeLength = rcChallengeManager.ChallengeLength.Short;
+		public rcChallengeManager.ChallengeLength challengeLength = rcChallengeManager.ChallengeLength.SHORT;
 		public bool challengeCompleted = false;
 		
 		public ChallengeInfo(rcChallengeManager.ChallengeType ct, int sv, rcChallengeManager.ChallengeLength length, bool completed = false)
@@ -840,7 +840,7 @@ public class PlayerSettings {
 	public string LocalisedLevelName;
 	public List<string> LevelsReachedThisGame;
 
-	public rcFrontEndBase.SCREEN FrontEndLoadInto = rcFrontEndBase.SCREEN.MAIN;
+	public rcFrontEndBase.SCREEN FrontEndLoadInto = rcFrontEndBase.SCREEN.HOME;
 		
 	public void Startup()
 	{

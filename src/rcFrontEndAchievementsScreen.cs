@@ -96,7 +96,7 @@ public class rcFrontEndAchievementsScreen : rcFrontEndScreen
 
                     challengeInfo.AchievementIcon.gameObject.SetActive(true);
 
-                    if (challenge.iconType != rcChallengeManager.IconType.none)
+                    if (challenge.iconType != rcChallengeManager.IconType.NONE)
                     {
                         challengeInfo.SetIcon(challenge.iconType, challenge.largeIcon);
                     }
@@ -144,7 +144,7 @@ public class rcFrontEndAchievementsScreen : rcFrontEndScreen
 
                 challengeInfo.AchievementIcon.gameObject.SetActive(true);
 
-                if (achievement.iconType != rcChallengeManager.IconType.none)
+                if (achievement.iconType != rcChallengeManager.IconType.NONE)
                 {
                     challengeInfo.SetIcon(achievement.iconType, achievement.largeIcon);
                 }

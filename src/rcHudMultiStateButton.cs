@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 public class rcHudMultiStateButton : rcHudTexture
 {
+	public static class ButtonState { public const int kNormal = 0, kSelected = 1; }
 	private int currentButtonState;
 	public int State
 	{

@@ -209,7 +209,7 @@ public class rcHudScrollingSelection : rcHudElement {
             float pixelOffset = 0;
             // Above 768 pixels in this mode the bottom is raised by half the excess and the top
             // set to that offset plus 768, e.g. 1080 gives a band from 156 to 924.
-            if(rcHudScale.useHUDSize == rcHudScale.UseHUDSize.Never && Screen.height > 768 && rcHudScale.applyFadeChav)
+            if(rcHudScale.useHUDSize == rcHudScale.HUDSize.Normal && Screen.height > 768 && rcHudScale.applyFadeChav)
             {
                 pixelOffset = (fe4ScreenHeight - 768)/2;
                 fe4ScreenHeight = pixelOffset + 768;

@@ -73,9 +73,9 @@ public class rcHudText : rcHudElement
             // on a 768-pixel-high screen.
             float scrH = Screen.height;
 
-            // Only on LowRes screens taller than 768. Otherwise the shader's own fade values are
+            // Only at Normal HUD size on screens taller than 768. Otherwise the shader's own fade values are
             // left in place.
-            if ((rcHudScale.useHUDSize == rcHudScale.HUDSize.LowRes) &&	// for chavtv HUD size
+            if ((rcHudScale.useHUDSize == rcHudScale.HUDSize.Normal) &&	// for chavtv HUD size
                 (scrH > 768f) && rcHudScale.applyFadeChav)
             {
                 

@@ -486,7 +486,7 @@ public class rcHudTexture : rcHudElement
 
                         // The same re-centring as in rcHudText, but starting from the shader's
                         // default fade values instead of fixed ones.
-                        if ((rcHudScale.useHUDSize == rcHudScale.HUDSize.LowRes) &&	// for chavtv HUD size
+                        if ((rcHudScale.useHUDSize == rcHudScale.HUDSize.Normal) &&	// for chavtv HUD size
                             (scrH > 768f) && rcHudScale.applyFadeChav)
                         {
 

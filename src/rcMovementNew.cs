@@ -173,7 +173,7 @@ public class rcMovementNew : rcMovementSystem
 							this.HorizontalShift(1);
 							flag = true;
 						}
-						else if (flag4 && this.currentVPosition < rcMovementSystem.verticalPosition.up)
+						else if (flag4 && this.currentVPosition < rcMovementSystem.verticalPosition.jump)
 						{
 							flag = true;
 							// A new jump is only allowed once the previous one has covered its

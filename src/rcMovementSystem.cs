@@ -267,8 +267,8 @@ public class rcMovementSystem {
  		
 		Vector3 centreOffsetWorld = baseObject.TransformDirection(centreOffsetLocal);
 
-		// Dragging is only allowed in snowboard mode. Both enums are compared as ints.
-		if ((int)snowmanController.MovementMode != (int)rcSnowmanController.snowboardMode.snowboard) {
+		// Dragging is only allowed in flying mode.
+		if ((int)snowmanController.MovementMode != (int)rcSnowmanController.SnowmanMovementMode.flying) {
 			canDrag = false;
 		}
 

@@ -150,7 +150,7 @@ public class rcNotificationDisplay : MonoBehaviour
 
 			// to determine what type of notifcation is required decide
 			// what container to turn on and what icons to enable or disable
-			if(nextNotification.Icon == rcNotificationDisplay.NotificationIcons.None)
+			if(nextNotification.Icon == rcChallengeManager.IconType.NONE)
 			{
 				StandardNotificationContainer.SetActive(true);
 				IconNotificationContainer.SetActive(false);

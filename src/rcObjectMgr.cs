@@ -287,6 +287,11 @@ public class rcObjectMgr
 		return UnityEngine.Object.FindObjectOfType( typeof( T ) ) as T;
 	}
 
+	public static UnityEngine.Object FindObjectOfType( Type type )
+	{
+		return UnityEngine.Object.FindObjectOfType( type );
+	}
+
 	// safe find - avoids warning about deprecated calls
 	public static T[] FindObjectsOfType<T>() where T : UnityEngine.Object
 	{

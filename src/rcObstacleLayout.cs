@@ -23,7 +23,7 @@ public class rcObstacleLayout : MonoBehaviour
         get { return layoutScene; }
     }
 
-    public rcSectionInfo.SectionTypes layoutType = rcSectionInfo.SectionTypes.normal;
+    public rcSectionInfo.SectionTypes layoutType = rcSectionInfo.SectionTypes.straight;
     private rcSectionInfo.SectionScene layoutScene;
     public List<rcGroundObstacle> cachedGroundObstacles;
     public List<rcItemPattern> cachedItemPatterns;

@@ -153,7 +153,7 @@ public class rcRunningTutorial : rcTutorial
 
 		// Waits until the snowman is actually running and no transition is in progress, then gives
 		// the player 5 seconds before the first prompt.
-		while (snowmanController.MovementMode != rcSnowmanController.MODE.RUNNING || mainController.DoingTransition)
+		while (snowmanController.MovementMode != rcSnowmanController.SnowmanMovementMode.flying || mainController.DoingTransition)
             yield return null;
 
         yield return new WaitForSeconds(5);

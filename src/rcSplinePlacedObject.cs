@@ -34,7 +34,7 @@ public class rcSplinePlacedObject : MonoBehaviour
 			// both modes.
 			StartVirtual();
 		}
-		rcSplineBaked.DataPoint dp = spline.GetDataPointAtTime( normalisedSplineTime );
+		rcSplineBaked.DataPoint dp = spline.GetDataPointAtTime( normalisedSplineTime, rcSplineBaked.AddressMode.Clamp );
 		onSplineRotation = dp.Rotation;
 		onSplineTangent  = dp.Tangent;
 	}
@@ -48,7 +48,7 @@ public class rcSplinePlacedObject : MonoBehaviour
             }
             float normalisedSplineTime = spline.FindClosestTimeToPoint(transform.position);
             splineTime = normalisedSplineTime * spline.length;
-			rcSplineBaked.DataPoint dp = spline.GetDataPointAtTime( normalisedSplineTime );
+			rcSplineBaked.DataPoint dp = spline.GetDataPointAtTime( normalisedSplineTime, rcSplineBaked.AddressMode.Clamp );
 			// Editor only: pulls the object onto the nearest spline point every frame, so it
 			// cannot be left off the path.
 			transform.position = dp.Pos;

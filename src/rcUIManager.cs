@@ -150,7 +150,7 @@ public class rcUIManager : MonoBehaviour
 				Color color = nUISprite.m_Color;
 				color.a = d.RenderAlpha;
 				currMaterial.color = color;
-				if (nUISprite.m_ShaderType == rcUISprite.eShaderType.FilmicFlat)
+				if (nUISprite.m_ShaderType == rcUISprite.eShaderType.SHADER_SATURATION)
 					currMaterial.SetFloat("_Saturation", nUISprite.m_Saturation);
 				currMaterial.SetPass(0);
 				Graphics.DrawMeshNow(nUISprite.Mesh,objMatrix1);

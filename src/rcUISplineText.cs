@@ -116,7 +116,7 @@ public class rcUISplineText : MonoBehaviour
 			
 			// CreateMesh may hand back a different mesh through ref, so the result is assigned
 			// back to the filter.
-			m_Font.CreateMesh( m_CurrentText, m_AnchorPoint, m_CurrentKerning, ref kMesh, out m_Verts, out m_UVs, out m_Channels );
+			m_Font.CreateMesh( m_CurrentText, m_AnchorPoint, m_CurrentKerning, ref kMesh, ref m_Verts, ref m_UVs, ref m_Channels );
 	
 			m_MeshFilter.sharedMesh = kMesh;
 		}		

@@ -68,7 +68,7 @@ public class rcUIText2D : rcUIObject2D
 			Mesh mesh = Mesh;
 			
 			// MeshIsValid mirrors the success reported by CreateMesh.
-			MeshIsValid = m_Font.CreateMesh( m_CurrentText, m_AnchorPoint, m_CurrentKerning, ref mesh, out m_Verts, out m_UVs, out m_Channels );
+			MeshIsValid = m_Font.CreateMesh( m_CurrentText, m_AnchorPoint, m_CurrentKerning, ref mesh, ref m_Verts, ref m_UVs, ref m_Channels );
 
 			// Calculate key values for text 
 			m_Size 		= m_Font.CalculateSize (m_CurrentText, m_CurrentKerning);

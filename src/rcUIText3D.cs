@@ -114,7 +114,7 @@ public class rcUIText3D : MonoBehaviour
 			Mesh kMesh = m_MeshFilter.sharedMesh;
 			
 			// The mesh passed by ref may be replaced, so the filter is given the returned one.
-			m_Font.CreateMesh( m_CurrentText, m_AnchorPoint, m_CurrentKerning, ref kMesh, out m_Verts, out m_UVs, out m_Channels );
+			m_Font.CreateMesh( m_CurrentText, m_AnchorPoint, m_CurrentKerning, ref kMesh, ref m_Verts, ref m_UVs, ref m_Channels );
 
 			m_MeshFilter.sharedMesh = kMesh;
 		}		

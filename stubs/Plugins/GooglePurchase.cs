@@ -1,6 +1,5 @@
-// Stand-in (see README).
-using System;
-
+// Stand-in for Prime31's Google in-app billing plugin (GooglePurchase): an owned product.
 public class GooglePurchase
 {
+	public string productId;
 }

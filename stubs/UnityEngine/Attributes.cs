@@ -8,5 +8,11 @@ namespace UnityEngine
 	public sealed class HideInInspector : Attribute { }
 	public sealed class ExecuteInEditMode : Attribute { }
 	public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type requiredComponent) { } }
+	// AddComponent adds the required components first, as Unity does
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+	}
 }

@@ -5,8 +5,24 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class GUI { }
-	public sealed class GUIStyle { }
+	// Immediate-mode GUI: nothing is drawn, and no GUI event reaches a control here.
+	public class GUI
+	{
+		public static Color color = Color.white;
+		public static void DrawTexture(Rect position, Texture image) { }
+		public static void Box(Rect position, string text, GUIStyle style) { }
+		public static bool Button(Rect position, Texture image) { return false; }
+	}
+	public sealed class GUIStyle
+	{
+		public TextAnchor alignment = TextAnchor.UpperLeft;
+		public GUIStyleState normal = new GUIStyleState();
+	}
+	public sealed class GUIStyleState
+	{
+		public Color textColor = Color.black;
+		public Texture2D background;
+	}
 	public sealed class Event { }
 	public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7, Layout = 8 }
 }

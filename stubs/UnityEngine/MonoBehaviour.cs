@@ -5,5 +5,19 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class MonoBehaviour : Behaviour { }
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool awoken, started;
+		internal Action update, lateUpdate, fixedUpdate;
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var e = Engine.Send(this, methodName, value) as IEnumerator;
+			return e == null ? null : StartCoroutine(e);
+		}
+		public void StopAllCoroutines() { Engine.Stop(this); }
+		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
+	}
 }

@@ -5,11 +5,133 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class Physics { }
-	public class Collider : Component { }
-	public sealed class BoxCollider : Collider { }
-	public sealed class SphereCollider : Collider { }
-	public sealed class Rigidbody : Component { }
-	public class Collision { }
-	public struct RaycastHit { }
+	// No bodies move. Rays and triggers test the colliders' world bounds.
+	public static class Physics
+	{
+		public const int DefaultRaycastLayers = ~(1 << 2);
+		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit, distance, DefaultRaycastLayers); }
+		// The nearest enabled collider (triggers included, as in Unity 4) whose bounds the ray enters.
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
+		{
+			hit = new RaycastHit();
+			bool found = false;
+			foreach (Collider c in Live())
+			{
+				float d;
+				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				Bounds b = c.bounds;
+				if (!b.IntersectRay(ray, out d) || d > distance || (found && d >= hit.distance)) continue;
+				Vector3 p = ray.GetPoint(d), q = p - b.center, e = b.extents;
+				int axis = 0;
+				float best = -1f;
+				for (int i = 0; i < 3; i++) { float r = e[i] > 0f ? Math.Abs(q[i]) / e[i] : 0f; if (r > best) { best = r; axis = i; } }
+				Vector3 n = Vector3.zero;
+				n[axis] = q[axis] >= 0f ? 1f : -1f;
+				hit = new RaycastHit { collider = c, distance = d, point = p, normal = n };
+				found = true;
+			}
+			return found;
+		}
+
+		static List<Collider> Live()
+		{
+			List<Collider> l = new List<Collider>();
+			foreach (Object o in Object.FindObjectsOfType(typeof(Collider))) if (((Collider)o).enabled) l.Add((Collider)o);
+			return l;
+		}
+		// Once a frame, after Update and before LateUpdate: sends OnTriggerEnter/OnTriggerExit to both
+		// objects when the bounds of two enabled, active colliders (one a trigger) start or stop
+		// overlapping; then advances animations, particles and audio sources.
+		internal static void Step()
+		{
+			List<Collider> live = Live();
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < live.Count; i++)
+				for (int j = i + 1; j < live.Count; j++)
+				{
+					Collider a = live[i], b = live[j];
+					if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.bounds.Intersects(b.bounds))
+						now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
+				}
+			foreach ((Collider a, Collider b) in now)
+				if (!s_Touching.Contains((a, b))) Send("OnTriggerEnter", a, b);
+			foreach ((Collider a, Collider b) in s_Touching)
+				if (!now.Contains((a, b)) && a != null && b != null && a.enabled && b.enabled && a.gameObject.activeInHierarchy && b.gameObject.activeInHierarchy)
+					Send("OnTriggerExit", a, b);
+			s_Touching = now;
+
+			float dt = Time.deltaTime, real = Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 30f;
+			foreach (Object o in Object.FindObjectsOfType(typeof(Animation))) ((Animation)o).Step(dt);
+			foreach (Object o in Object.FindObjectsOfType(typeof(ParticleSystem))) ((ParticleSystem)o).Step(dt);
+			foreach (Object o in Object.FindObjectsOfType(typeof(AudioSource))) ((AudioSource)o).Step(real);
+		}
+		// The media statics back to their start (for Host.Reset).
+		internal static void ResetMedia()
+		{
+			s_Touching.Clear();
+			Shader.Reset();
+			QualitySettings.s_Level = 2;
+			SystemInfo.model = SystemInfo.DefaultModel;
+			RenderSettings.skybox = null;
+			LightmapSettings.lightmaps = new LightmapData[0];
+			AudioListener.pause = false; AudioListener.volume = 1f;
+			GUI.color = Color.white; Gizmos.color = Color.white; Gizmos.matrix = Matrix4x4.identity;
+		}
+		static void Send(string message, Collider a, Collider b)
+		{
+			a.gameObject.SendMessageInternal(message, b);
+			if (a != null && b != null) b.gameObject.SendMessageInternal(message, a);
+		}
+	}
+	public class Collider : Component
+	{
+		public bool enabled = true, isTrigger;
+		internal virtual Bounds LocalBounds() { return new Bounds(Vector3.zero, Vector3.zero); }
+		public virtual Bounds bounds { get { return WorldBox(LocalBounds(), transform.localToWorldMatrix); } }
+		// The world box around a local box under matrix m.
+		internal static Bounds WorldBox(Bounds l, Matrix4x4 m)
+		{
+			Bounds w = new Bounds(m.MultiplyPoint(l.center), Vector3.zero);
+			for (int i = 0; i < 8; i++)
+				w.Encapsulate(m.MultiplyPoint(l.center + Vector3.Scale(l.extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
+			return w;
+		}
+	}
+	public sealed class BoxCollider : Collider
+	{
+		public Vector3 center, size = Vector3.one;
+		internal override Bounds LocalBounds() { return new Bounds(center, size); }
+	}
+	public sealed class SphereCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale;
+				float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+				return new Bounds(transform.TransformPoint(center), Vector3.one * (r * 2f));
+			}
+		}
+	}
+	public sealed class Rigidbody : Component
+	{
+		public bool useGravity = true, isKinematic;
+	}
+	public class Collision
+	{
+		public Collider collider;
+		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
+	}
+	public struct RaycastHit
+	{
+		public Collider collider;
+		public Vector3 point, normal;
+		public float distance;
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+	}
 }

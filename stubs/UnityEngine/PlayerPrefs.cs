@@ -5,5 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// src/ calls no member of it
 	public sealed class PlayerPrefs { }
 }

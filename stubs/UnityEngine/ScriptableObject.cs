@@ -5,5 +5,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class ScriptableObject : Object { }
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			var o = (ScriptableObject)Engine.New(type);
+			Engine.Send(o, "Awake", null);
+			Engine.Send(o, "OnEnable", null);
+			return o;
+		}
+	}
 }

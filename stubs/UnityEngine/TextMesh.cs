@@ -5,9 +5,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public sealed class TextMesh : Component { }
-	public sealed class Font : Object { }
+	public sealed class TextMesh : Component
+	{
+		public string text = "";
+		public Font font;
+		public TextAnchor anchor = TextAnchor.UpperLeft;
+		public TextAlignment alignment = TextAlignment.Left;
+		public float characterSize = 1f, lineSpacing = 1f, offsetZ, tabSize = 4f;
+		public int fontSize;
+		public Color color = Color.white;
+	}
+	public sealed class Font : Object { public Material material; }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextAlignment { Left, Center, Right }
-	public sealed class GUIText : Behaviour { }
+	public sealed class GUIText : Behaviour { public string text = ""; }
 }
