@@ -21,7 +21,6 @@ namespace UnityEngine
 		public void SetInteger(string n, int v) { m_Params[n] = v; }
 		public int GetInteger(string n) { return Get<int>(n); }
 		public void SetTrigger(string n) { m_Params[n] = true; }
-		public void ResetTrigger(string n) { m_Params[n] = false; }
 		public void ForceStateNormalizedTime(float t) { forcedNormalizedTime = t; }
 	}
 	// Clips are added with AddClip; enabled states advance by deltaTime * speed each frame.

@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f, dopplerLevel = 1f, time;
-		public bool loop, mute, playOnAwake = true, ignoreListenerVolume;
+		public bool loop, playOnAwake = true, ignoreListenerVolume;
 		bool m_Playing, m_Paused, m_Seen;
 
 		public bool isPlaying { get { return m_Playing && !m_Paused; } }
@@ -43,6 +43,5 @@ namespace UnityEngine
 	public sealed class AudioListener : Behaviour
 	{
 		public static bool pause;
-		public static float volume = 1f;
 	}
 }

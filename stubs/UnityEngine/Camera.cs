@@ -67,7 +67,7 @@ namespace UnityEngine
 			set { m_View = value; m_CustomView = true; }
 		}
 		public void ResetWorldToCameraMatrix() { m_CustomView = false; }
-		public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
+		Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
@@ -92,13 +92,13 @@ namespace UnityEngine
 			float t = pb.z == pa.z ? 0f : (-v.z - pa.z) / (pb.z - pa.z);
 			return cameraToWorldMatrix.MultiplyPoint(pa + (pb - pa) * t);
 		}
-		public Vector3 ScreenToViewportPoint(Vector3 p)
+		Vector3 ScreenToViewportPoint(Vector3 p)
 		{
 			Rect r = pixelRect;
 			return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z);
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
-		public Ray ViewportPointToRay(Vector3 v)
+		Ray ViewportPointToRay(Vector3 v)
 		{
 			Vector3 a = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane)), b = ViewportToWorldPoint(new Vector3(v.x, v.y, farClipPlane));
 			return new Ray(a, b - a);

@@ -210,7 +210,7 @@ namespace UnityEngine
 			if ((object)o == null || o.destroyed) return;
 			if (o is GameObject) Kill((GameObject)o);
 			else if (o is Transform) Debug.LogError("Can't destroy Transform component of '" + o.name + "'.");
-			else if (o is Component) Kill((Component)o);
+			else if (o is Component && (object)((Component)o).go != null) Kill((Component)o);
 			else o.destroyed = true;
 		}
 		static void Kill(Component c)

@@ -59,6 +59,7 @@ namespace UnityEngine
 			Time.Reset();
 			Screen.Reset();
 			Application.Reset();
+			Physics.ResetMedia();
 		}
 	}
 }

@@ -18,7 +18,7 @@ namespace UnityEngine
 		List<Particle> m_Particles = new List<Particle>();
 		bool m_Playing, m_Paused, m_Seen;
 		float m_EmitDebt;
-		public float duration = 5f, time, emissionRate = 10f, startLifetime = 5f, startSpeed = 5f, startSize = 1f, playbackSpeed = 1f;
+		public float duration = 5f, time, emissionRate = 10f, startLifetime = 5f, startSpeed = 5f, startSize = 1f;
 		public bool loop = true, playOnAwake = true, enableEmission = true;
 		public int maxParticles = 1000;
 		public Color startColor = Color.white;
@@ -26,7 +26,6 @@ namespace UnityEngine
 		internal override void AfterClone() { m_Particles = new List<Particle>(m_Particles); }
 		public bool isPlaying { get { return m_Playing && !m_Paused; } }
 		public bool isPaused { get { return m_Paused; } }
-		public bool isStopped { get { return !m_Playing && !m_Paused; } }
 		public int particleCount { get { return m_Particles.Count; } }
 		ParticleSystem[] Family(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 
@@ -96,14 +95,14 @@ namespace UnityEngine
 		internal void Step(float dt)
 		{
 			if (!m_Seen) { m_Seen = true; if (playOnAwake) { m_Playing = true; time = 0f; } }
-			if (!m_Paused) Advance(dt * playbackSpeed);
+			if (!m_Paused) Advance(dt);
 		}
 	}
 	// The legacy emitter keeps its settings and the particles asked for.
 	public class ParticleEmitter : Component
 	{
 		public bool enabled = true, emit = true;
-		public float minEnergy = 3f, maxEnergy = 3f;
+		public float maxEnergy = 3f;
 		public int particleCount { get; private set; }
 		public void Emit(int count) { particleCount += count; }
 		public void ClearParticles() { particleCount = 0; }

@@ -8,7 +8,7 @@ namespace UnityEngine
 	// No bodies move. Rays and triggers test the colliders' world bounds.
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
+		const int DefaultRaycastLayers = ~(1 << 2);
 		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit, distance, DefaultRaycastLayers); }
@@ -76,7 +76,7 @@ namespace UnityEngine
 			SystemInfo.model = SystemInfo.DefaultModel;
 			RenderSettings.skybox = null;
 			LightmapSettings.lightmaps = new LightmapData[0];
-			AudioListener.pause = false; AudioListener.volume = 1f;
+			AudioListener.pause = false;
 			GUI.color = Color.white; Gizmos.color = Color.white; Gizmos.matrix = Matrix4x4.identity;
 		}
 		static void Send(string message, Collider a, Collider b)

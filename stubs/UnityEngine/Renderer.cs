@@ -31,7 +31,7 @@ namespace UnityEngine
 				if (m_Shared[i] != null) m_Shared[i] = new Material(m_Shared[i]) { name = m_Shared[i].name + " (Instance)" };
 			m_Instanced = true;
 		}
-		internal override void AfterClone() { m_Shared = (Material[])m_Shared.Clone(); }
+		internal override void AfterClone() { m_Shared = (Material[])m_Shared.Clone(); m_Instanced = false; }
 
 		Bounds LocalBounds()
 		{

@@ -28,7 +28,6 @@ namespace UnityEngine
 		public static int systemMemorySize { get { return 1024; } }
 		public static int processorCount { get { return Environment.ProcessorCount; } }
 		public static bool supportsImageEffects { get { return true; } }
-		public static bool supportsRenderTextures { get { return true; } }
 	}
 	// Memory numbers from the .NET garbage collector, and sizes reckoned from the asset's data.
 	public sealed class Profiler
