@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		readonly List<Keyframe> m_Keys = new List<Keyframe>();
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public AnimationCurve() { }
 		public Keyframe[] keys
 		{
 			get { return m_Keys.ToArray(); }
@@ -16,15 +15,6 @@ namespace UnityEngine
 		}
 		public int length { get { return m_Keys.Count; } }
 		public Keyframe this[int index] { get { return m_Keys[index]; } }
-		public int AddKey(Keyframe key)
-		{
-			for (int i = 0; i < m_Keys.Count; i++) if (m_Keys[i].time == key.time) return -1;
-			int at = 0;
-			while (at < m_Keys.Count && m_Keys[at].time < key.time) at++;
-			m_Keys.Insert(at, key);
-			return at;
-		}
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 		// Clamped outside the keys; cubic Hermite between keys from their tangents (an infinite tangent steps).
 		public float Evaluate(float time)
 		{

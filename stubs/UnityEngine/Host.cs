@@ -60,6 +60,7 @@ namespace UnityEngine
 			Screen.Reset();
 			Application.Reset();
 			Physics.ResetMedia();
+			Random.seed = 0;
 		}
 	}
 }

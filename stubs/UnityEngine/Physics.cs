@@ -81,8 +81,16 @@ namespace UnityEngine
 		}
 		static void Send(string message, Collider a, Collider b)
 		{
-			a.gameObject.SendMessageInternal(message, b);
-			if (a != null && b != null) b.gameObject.SendMessageInternal(message, a);
+			Deliver(message, a, b);
+			if (a != null && b != null) Deliver(message, b, a);
+		}
+		// to the collider's object, and to the object of the Rigidbody it belongs to (a parent's, for a compound collider)
+		static void Deliver(string message, Collider c, Collider other)
+		{
+			c.gameObject.SendMessageInternal(message, other);
+			if (c == null || other == null || c.gameObject.GetComponent<Rigidbody>() != null) return;
+			for (Transform t = c.transform.parent; t != null; t = t.parent)
+				if (t.gameObject.GetComponent<Rigidbody>() != null) { t.gameObject.SendMessageInternal(message, other); return; }
 		}
 	}
 	public class Collider : Component

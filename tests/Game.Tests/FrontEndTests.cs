@@ -1,0 +1,706 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class FrontEndTests
+{
+	[Fact]
+	public void B1_HomeFirstActivationStartsTheSessionAndPlayOpensTheMap()
+	{
+		PlayerSettings settings = Profile();
+		settings.HasSeenShopIntro = true;
+		settings.HasSeenMapIntro = true;
+		KISSmetricsAPI.Events.Clear();
+		rcFrontEnd fe = MainGame();
+		var home = (rcFrontEndHomeScreen)fe.homeScreen;
+		Host.Frame();
+		fe.ChangeScreen(settings.FrontEndLoadInto); // rcLevelControllerFrontEnd.ManualStart
+		Host.RunFrames(12);
+
+		Assert.Equal("KISSMETRICS_API_KEY", KISSmetricsAPI.ApiKey);
+		Assert.Equal("Session Started", Assert.Single(KISSmetricsAPI.Events).name);
+		Assert.True(settings.RegisteredNewSession && settings.CanUseKissMetrics);
+		Assert.True(home.shopButton.gameObject.activeSelf && home.mainMenuButton.gameObject.activeSelf);
+
+		settings.FinishedLoading = true; // what RunningGameMainController reports once the level has loaded
+		Host.RunFrames(6);
+		Tap(home.playButton);
+		Host.RunFrames(40);
+
+		Assert.True(fe.mapScreen.gameObject.activeSelf);
+		Assert.False(home.gameObject.activeSelf);
+		Assert.False(rcFrontEndMapScreen.GetInstance().ResultMap);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void B2_UseATicketToStartAtAReachedPlace()
+	{
+		PlayerSettings settings = Profile();
+		settings.HasSeenMapIntro = settings.ShownMapTicketExplanation = settings.FinishedLoading = true;
+		settings.reachedLevels.Add("HomeCounties");
+		settings.TicketCount = 1;
+		rcFrontEnd fe = MainGame();
+		rcFrontEndMapScreen map = fe.mapScreen;
+		Host.RunFrames(12);
+		fe.ChangeScreen(rcFrontEndBase.SCREEN.MAP); // as the home screen's play button does (B1)
+		Assert.Equal("HomeCounties", settings.FurthestLocationReached);
+
+		Tap(Icon(map.homeCountiesLocation));
+		Assert.True(map.ticketUsePrompt.activeSelf);
+		Host.RunFrames(5);
+		Tap(map.ticketUseYesButton);
+		Assert.Equal(0, settings.TicketCount);
+		Assert.Equal(1, settings.TotalTicketsUsed);
+		Host.RunFrames(40);
+
+		Assert.True(fe.StartGameSelected);
+		Assert.Equal("HomeCounties", settings.selectedStartLocation);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void B3_MainMenuBackReturnsHomeThroughTheAdScene()
+	{
+		PlayerSettings settings = Profile();
+		settings.FrontEndLoadInto = rcFrontEndBase.SCREEN.MAP;
+		rcFrontEnd fe = Menu(f => { });
+		Host.RunFrames(12);
+		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);
+
+		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).backButton);
+
+		Assert.Equal(rcFrontEndBase.SCREEN.HOME, settings.FrontEndLoadInto);
+		Assert.True(rcObjectMgr.gameDaemon.LevelLoadInProgress);
+		AssertLoads("ChartBoost_Baked");
+	}
+
+	[Fact]
+	public void B4_OptionsToggleSoundMusicAndMetrics()
+	{
+		PlayerSettings settings = Profile();
+		settings.CanUseKissMetrics = true;
+		KISSmetricsAPI.Events.Clear();
+		rcKISSMetrics.Init("key");
+		rcKISSMetrics.TurnKissmetricsOn(true);
+		rcFrontEndOptionsScreen options = null;
+		rcFrontEnd fe = Menu(f => options = Options(f));
+		Host.RunFrames(12);
+		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).optionsButton);
+		Assert.True(options.gameObject.activeSelf);
+		Assert.Equal("Record metrics: ON", Label(options.recordMetricsText));
+
+		Tap(options.recordMetricsButton);
+		Tap(options.soundEffectsButton);
+		Tap(options.musicButton);
+
+		Assert.False(settings.MetricsEnabled);
+		Assert.False(settings.SoundEffectsEnabled);
+		Assert.False(settings.MusicEnabled);
+		Assert.Equal("Record metrics: OFF", Label(options.recordMetricsText));
+		Assert.Equal("Sound effects: OFF", Label(options.soundEffectsText));
+		Assert.Equal("Music: OFF", Label(options.musicText));
+		rcKISSMetrics.SendEvent("after");
+		Assert.Empty(KISSmetricsAPI.Events);
+
+		Tap(options.backButton);
+		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);
+		Assert.False(options.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void B5_StatsListThePlayersRecords()
+	{
+		PlayerSettings settings = Profile();
+		settings.TotalGamesPlayed = 7;
+		settings.TotalFlightTime = 3725f;
+		settings.TotalDistance = 12.34f;
+		rcFrontEndStats stats = null;
+		rcFrontEnd fe = Menu(f => stats = Stats(f));
+		Host.RunFrames(12);
+
+		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).statsButton);
+
+		Assert.True(stats.gameObject.activeSelf);
+		Assert.Equal("7", StatValue(stats, "Games played"));
+		Assert.Equal("01:02:05", StatValue(stats, "Flight time"));
+		Assert.Equal("12.3miles", StatValue(stats, "Total distance"));
+		Assert.Equal("1/2", StatValue(stats, "Achievements"));
+		Assert.Equal(27, stats.transform.FindChild("Scroller").childCount);
+		Tap(stats.backButton);
+		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void B6_CreditsAreBuiltOnceFromTheOptionsScreen()
+	{
+		Profile();
+		rcFrontEndOptionsScreen options = null;
+		rcCreditsScreen credits = null;
+		rcFrontEnd fe = Menu(f => { options = Options(f); credits = Credits(f); });
+		Host.RunFrames(12);
+		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).optionsButton);
+
+		Tap(options.creditsButton);
+		Host.RunFrames(8);
+
+		Assert.True(credits.gameObject.activeSelf);
+		var lines = credits.GetComponentsInChildren<rcFrontEndStatsLine>();
+		Assert.Equal(new[] { "Development", "Design, code and art", "Additional development", "Publishing", "Audio", "Music and sound effects",
+			"Thanks for playing!" }, Array.ConvertAll(lines, l => l.statText.text));
+		var logos = credits.GetComponentsInChildren<rcFrontEndCreditsLogo>();
+		Assert.Equal(new[] { credits.privolorLogo, credits.tellalioLogo, credits.penguinLogo, credits.c4Logo }, Array.ConvertAll(logos, l => l.hudTexture.m_Texture));
+		Tap(credits.backButton);
+		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void B7_AchievementsShowWhatIsDoneAndOpenGooglePlay()
+	{
+		PlayerSettings settings = Profile();
+		settings.TotalDistance = 10f;
+		PlayGameServices.signInTestUser("Ann");
+		rcObjectMgr.gameServicesManager.GameServicesManager.Init(); // as the home screen does (B1)
+		rcObjectMgr.gameServicesManager.GameServicesManager.Login();
+		rcFrontEndAchievementsScreen screen = null;
+		rcFrontEnd fe = Menu(f => screen = Achievements(f));
+		Host.RunFrames(12);
+
+		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).achievementsButton);
+
+		var rows = screen.GetComponentsInChildren<rcFrontEndAchievementsItem>(true);
+		Assert.Equal(2, rows.Length);
+		Assert.Equal("Total distance", Label(rows[0].nameText));
+		Assert.True(rows[0].boughtDisplay.gameObject.activeSelf);
+		Assert.Same(rows[0].Icon, rows[0].AchievementIcon.transform.parent);
+		Assert.False(rows[1].boughtDisplay.gameObject.activeSelf);
+		Assert.Same(rows[1].PadlockIcon.transform, rows[1].AchievementIcon.transform.parent);
+		Tap(screen.gameServicesButton);
+		Assert.Contains("PlayGameServices.showAchievements", Scene.Log);
+		Tap(screen.backButton);
+		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void B8_ChallengesShowTheirProgressAfterTheFirstTimePrompt()
+	{
+		PlayerSettings settings = Profile();
+		settings.TotalLevelReached = 2;
+		settings.TotalTicketsUsed = 1;
+		rcFrontEndChallengesScreen screen = null;
+		rcFrontEnd fe = Menu(f => screen = Challenges(f, false));
+		Host.RunFrames(12);
+
+		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).challengesButton);
+		Assert.True(screen.messagePrompt.activeSelf);
+		Tap(screen.messageOkButton);
+		Host.Frame();
+
+		Assert.True(settings.HasSeenChallengePrompt);
+		Assert.False(screen.messagePrompt.activeSelf);
+		Assert.Equal(new[] { 1f, 0.25f, 0f }, Array.ConvertAll(screen.challengeDisplays, d => d.progressBar.m_UV2.x));
+		Assert.Equal("2 snowflakes", Label(screen.challengeDisplays[0].title));
+		Assert.True(screen.challengeDisplays[0].tickIcon.gameObject.activeSelf);
+		Assert.False(screen.challengeDisplays[0].skipButton.activeSelf);
+		Assert.True(screen.challengeDisplays[1].skipButton.activeSelf);
+		Tap(screen.backButton);
+		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void B9_ResultsFlowFromTheMapThroughChallengesToTheShop()
+	{
+		PlayerSettings settings = Profile();
+		settings.FinishedLoading = true;
+		settings.selectedStartLocation = "Hastings";
+		settings.LevelsReachedThisRun = 1; // what the run's end leaves (D2)
+		settings.LevelsReachedThisGame = new List<string> { "HomeCounties" };
+		settings.LocalisedLevelName = "LOC_HomeCounties";
+		settings.DistanceTravelledLastPlaysession = 12.345f;
+		settings.BestDistance = 5f;
+		settings.HasSeenChallengePrompt = true;
+		settings.TotalLevelReached = 2;
+		rcFrontEnd fe = FrontEnd(rcFrontEnd.FrontEndUse.resultsScreen, f => { Map(f); Challenges(f, true); Results(f); });
+		HudController(fe);
+		var challenges = (rcFrontEndChallengesScreen)fe.challengesScreen;
+		var results = (rcFrontEndResultsScreen)fe.resultsScreen;
+		Host.RunFrames(45);
+
+		Assert.True(fe.mapScreen.ResultMap && fe.mapScreen.nextButton.gameObject.activeSelf);
+		Assert.Equal(fe.mapScreen.homeCountiesLocation.GetComponent<rcFrontEndMapLocation>().CentrePosition.transform.position, fe.mapScreen.snowmanIcon.transform.position);
+		Tap(fe.mapScreen.nextButton);
+		Assert.True(challenges.gameObject.activeSelf);
+		rcChallengeManager.ChallengeType first = rcChallengeManager.GetInstance().CurrentChallenges[0].ChallengeType;
+		for (int i = 0; i < 400 && !results.gameObject.activeSelf; i++) Host.Frame();
+
+		Assert.True(results.gameObject.activeSelf);
+		Assert.NotEqual(first, rcChallengeManager.GetInstance().CurrentChallenges[0].ChallengeType);
+		Assert.Equal("12.3 miles", results.distanceTravelledNum.text);
+		Assert.Equal(12.345f, settings.BestDistance);
+		Assert.True(results.newHighScoreText.gameObject.activeSelf);
+		Assert.True(results.shopPrompt.activeSelf);
+		Assert.False(results.playAgainButton.gameObject.activeSelf);
+		Assert.True(settings.HasBeenToTheShop);
+		Tap(results.shopPromptButton);
+		Assert.True(settings.FirstPlaythroughCompleted);
+		AssertLoads("FrontEndShop_Baked");
+		NoExceptions();
+	}
+
+	// nothing in the program opens these screens (JOBS.md B10): they are driven here as their own code allows
+	[Fact]
+	public void B10_LegacyUseTicketScreenSpendsATicketOnAReachedLevel()
+	{
+		PlayerSettings settings = Profile();
+		settings.FinishedLoading = true;
+		settings.TicketCount = 1;
+		settings.reachedLevels.Add("HomeCounties");
+		rcFrontEndOnStart onStart = OnStart();
+		Host.RunFrames(2);
+		onStart.ChangeScreen(rcFrontEndBase.SCREEN.PRE_PLAY);
+
+		Tap(((rcFrontEndPrePlayScreen)onStart.prePlayScreen).useTicketButton);
+		rcFrontEndUseTicketScreen useTicket = onStart.useTicketScreen;
+		Assert.True(useTicket.gameObject.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(Column(useTicket, "HomeCounties").gameObject.activeSelf);
+		Assert.False(Column(useTicket, "Wessex").gameObject.activeSelf);
+		Tap(Column(useTicket, "HomeCounties"));
+
+		Assert.Equal(0, settings.TicketCount);
+		Assert.Equal("HomeCounties", onStart.DestinationSelected());
+		Assert.Equal("", onStart.DestinationSelected());
+		Assert.Equal("Snowflakes: 0\n Tickets: 0", useTicket.snowflakesDisplay.text);
+		Tap(useTicket.backButton);
+		Assert.True(onStart.prePlayScreen.gameObject.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+		NoExceptions();
+	}
+
+	#region Scene kit
+	// a tap as the touch tracker gives it: rcHudButton.Press (JOBS.md 0 "Taps"), or the hit test the tracker calls for a
+	// multi-state button; the screen's Update sees the release in the third frame
+	static void Tap(rcHudTexture button)
+	{
+		if (button is rcHudMultiStateButton)
+			rcHudMultiStateButton.HitTest(button.screenExtent.center, 0, TouchPhase.Began);
+		else
+			((rcHudButton)button).Press();
+		Host.RunFrames(3);
+	}
+
+	static string Label(Component text)
+	{
+		return text.GetComponent<TextMesh>().text;
+	}
+
+	static void NoExceptions()
+	{
+		Assert.DoesNotContain(Scene.Log, l => l.Contains("Exception"));
+	}
+
+	static GameObject Child(Component parent, string name)
+	{
+		return Scene.Child(parent.gameObject, name);
+	}
+
+	static TextMesh Mesh(Component parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.AddComponent<MeshRenderer>();
+		return go.AddComponent<TextMesh>();
+	}
+
+	static GameObject Prompt(Component parent, string name)
+	{
+		GameObject go = Child(parent, name);
+		go.SetActive(false);
+		return go;
+	}
+
+	static rcHudButton Icon(GameObject location)
+	{
+		return location.GetComponentInChildren<rcHudButton>();
+	}
+
+	// the front-end level (EndlessRunnerMain_Baked): the HUD with its snowflake display, home and map screens, and the
+	// main controller, held disabled (its Start runs the race, job D1)
+	static rcFrontEnd MainGame()
+	{
+		rcFrontEnd fe = FrontEnd(rcFrontEnd.FrontEndUse.mainGame, f => { Home(f); Map(f); });
+		HudController(fe);
+		Scene.Add<Camera>("Main Camera", null, new GameObject("Layer_Gameplay")); // rcShadowController's
+		Scene.Add<RunningGameMainController>("MainController", m =>
+		{
+			m.enabled = false;
+			m.levelList = new List<RunningGameMainController.LevelInfo>();
+			foreach (string level in Levels)
+				m.levelList.Add(new RunningGameMainController.LevelInfo { levelName = level, localisedLevelName = "LOC_" + level });
+		});
+		return fe;
+	}
+
+	static rcHUDController HudController(rcFrontEnd fe)
+	{
+		return Scene.Add<rcHUDController>("HUD Manager", h =>
+		{
+			var d = h.snowflakeDisplay = Child(h, "SnowflakeDisplay").AddComponent<rcSnowflakeDisplay>();
+			d.snowflakeText = Mesh(d, "Count");
+			d.increaseText = Mesh(d, "Increase");
+			d.ticketsText = Mesh(d, "Tickets");
+			d.ticketsIcon = Child(d, "TicketIcon");
+			d.TicketDisplay = Child(d, "TicketDisplay");
+			d.increaseDisplay = Child(d, "IncreaseDisplay");
+		}, fe.transform.parent.gameObject);
+	}
+
+	static rcFrontEndHomeScreen Home(rcFrontEnd fe)
+	{
+		var s = Make<rcFrontEndHomeScreen>(fe, "Home");
+		s.frontEndController = fe;
+		s.playButton = Btn(s, "Play");
+		s.mainMenuButton = Btn(s, "MainMenu");
+		s.shopButton = Btn(s, "Shop");
+		return (rcFrontEndHomeScreen)(fe.homeScreen = s);
+	}
+
+	static rcFrontEndMapScreen Map(rcFrontEnd fe)
+	{
+		var s = fe.mapScreen = Make<rcFrontEndMapScreen>(fe, "Map", true);
+		s.frontEndController = fe;
+		s.scrollingObj = s.GetComponent<rcHudScrollingSelection>();
+		Transform places = s.scrollingObj.scroller.transform;
+		s.hastingsLocation = Place(places, "Hastings");
+		s.homeCountiesLocation = Place(places, "HomeCounties");
+		s.londonCentreLocation = Place(places, "LondonCentre");
+		s.wessexLocation = Place(places, "Wessex");
+		s.midlandsLocation = Place(places, "Midlands");
+		s.blackpoolCentreLocation = Place(places, "BlackpoolCentre");
+		s.yorkshireLocation = Place(places, "Yorkshire");
+		s.northumberlandLocation = Place(places, "Northumberland");
+		s.newcastleCentreLocation = Place(places, "NewcastleCentre");
+		s.boardersLocation = Place(places, "ScottishBorders");
+		s.edinburghCentreLocation = Place(places, "EdinburghCentre");
+		s.northSeaLocation = Place(places, "NorthSea");
+		s.arcticCircleLocation = Place(places, "ArcticCircle");
+		s.northPoleLocation = Place(places, "NorthPole");
+		s.title = Child(s, "Title");
+		s.backButton = Btn(s, "Back");
+		s.nextButton = Btn(s, "Next");
+		s.pulseVFX = Child(s, "PulseVFX");
+		s.snowmanIcon = Child(s, "SnowmanIcon");
+		s.TicketIcon = Child(s, "TicketIcon");
+		s.mapTitle = Mesh(s, "MapTitle").gameObject.AddComponent<rcString>();
+		s.ticketExplanationPrompt = Prompt(s, "ExplainPrompt");
+		s.ticketExplanationContinueButton = Btn(s.ticketExplanationPrompt.transform, "Continue");
+		s.ticketGiftPrompt = Prompt(s, "GiftPrompt");
+		s.ticketGiftContinueButton = Btn(s.ticketGiftPrompt.transform, "Continue");
+		s.ticketBuyPrompt = Prompt(s, "BuyPrompt");
+		s.buyPromptExplanationText = Mesh(s.ticketBuyPrompt.transform, "Text");
+		s.ticketBuyYes3Button = Btn(s.ticketBuyPrompt.transform, "Yes3");
+		s.ticketBuyYes10Button = Btn(s.ticketBuyPrompt.transform, "Yes10");
+		s.ticketBuyNoButton = Btn(s.ticketBuyPrompt.transform, "No");
+		s.ticketLockPrompt = Prompt(s, "LockPrompt");
+		s.ticketLockButton = Btn(s.ticketLockPrompt.transform, "Ok");
+		s.ticketUsePrompt = Prompt(s, "UsePrompt");
+		s.ticketUseText = Mesh(s.ticketUsePrompt.transform, "Text").gameObject.AddComponent<rcString>();
+		s.ticketUseYesButton = Btn(s.ticketUsePrompt.transform, "Yes");
+		s.ticketUseNoButton = Btn(s.ticketUsePrompt.transform, "No");
+		return s;
+	}
+
+	// a map place: the object's name less its 3-letter prefix names the place
+	static GameObject Place(Transform parent, string place)
+	{
+		var l = Scene.Child(parent.gameObject, "Loc" + place).AddComponent<rcFrontEndMapLocation>();
+		l.transform.localPosition = new Vector3(0f, 0.2f * parent.childCount, 0f);
+		l.CentrePosition = Child(l, "Centre");
+		l.LockedIcon = Child(l, "Locked");
+		Btn(l, "Icon").gameObject.AddComponent<PulseIcon>();
+		return l.gameObject;
+	}
+
+	// the profile once the game daemon has started (rcGameDaemon.Start loads it again from its file)
+	static PlayerSettings Profile()
+	{
+		Scene.Profile();
+		Assert.NotNull(rcObjectMgr.gameDaemon);
+		Host.Frame();
+		return rcObjectMgr.playerSettings;
+	}
+
+	static readonly string[] Levels = { "Hastings", "HomeCounties", "LondonSouth", "LondonCentre", "LondonNorth", "Wessex", "Midlands",
+		"BlackpoolSouth", "BlackpoolCentre", "BlackpoolNorth", "Yorkshire", "Northumberland", "NewcastleSouth", "NewcastleCentre",
+		"NewcastleNorth", "ScottishBorders", "EdinburghSouth", "EdinburghCentre", "NorthSea", "ArcticCircle", "NorthPole" };
+
+	// the three a first profile starts with (rcChallengeManager.Init), then others that are ready at once
+	static readonly rcChallengeManager.ChallengeType[] ChallengeTypes = { rcChallengeManager.ChallengeType.TRAVEL_TO_X_LOCATION,
+		rcChallengeManager.ChallengeType.USE_X_TICKETS, rcChallengeManager.ChallengeType.JUMP_ABOVE_X_OBSTACLES_TOTAL,
+		rcChallengeManager.ChallengeType.TRAVEL_X_DISTANCE_TOTAL, rcChallengeManager.ChallengeType.COLLECT_X_SNOWFLAKES_TOTAL,
+		rcChallengeManager.ChallengeType.FLY_X_TIMES };
+
+	static void AssertLoads(string level)
+	{
+		Predicate<string> loading = l => l.EndsWith("Loading level: " + level);
+		for (int i = 0; i < 300 && !Scene.Log.Exists(loading); i++)
+			Host.Frame();
+		Assert.Contains(Scene.Log, loading);
+	}
+
+	// MainMenu_Baked: the front end opens on the main menu; the persistent AchievementManager is there since the
+	// home screen made it (B1)
+	static rcFrontEnd Menu(Action<rcFrontEnd> screens)
+	{
+		Assert.NotNull(rcObjectMgr.achievementManager);
+		return FrontEnd(rcFrontEnd.FrontEndUse.menuScene, f => { MainMenu(f); screens(f); });
+	}
+
+	// the front end under a HUD manager, with a ChallengeManager beside it (rcFrontEnd.Prepare finds both by name)
+	static rcFrontEnd FrontEnd(rcFrontEnd.FrontEndUse use, Action<rcFrontEnd> screens)
+	{
+		// the AchievementManager system prefab as the game ships it holds achievements (with none, its CheckAchievements
+		// coroutine never yields)
+		var details = ((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails;
+		details.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.FLY_DISTANCE,
+			displayTitle = "FE_STATS_GROUP_02_STAT_03", displayDescription = "FE_STATS_GROUP_02_STAT_03", target = 10, iconType = rcChallengeManager.IconType.NONE });
+		details.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.COLLECT_SNOWFLAKES,
+			displayTitle = "FE_STATS_GROUP_03_STAT_04", displayDescription = "FE_STATS_GROUP_03_STAT_04", target = 100, iconType = rcChallengeManager.IconType.NONE });
+		// rcHudManager makes its cameras and hit tests once a process (static); Host.Reset destroyed them
+		typeof(rcHudManager).GetField("inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		GameObject hud = Scene.Add<rcHudManager>("Layer_Built_HUD").gameObject;
+		Scene.Add<rcChallengeManager>("ChallengeManager", c =>
+		{
+			c.challengeDetails = new List<rcChallengeManager.ChallengeDetails>();
+			for (int i = 0; i < ChallengeTypes.Length; i++)
+				c.challengeDetails.Add(new rcChallengeManager.ChallengeDetails { challengeType = ChallengeTypes[i], displayName = "CURRENCY_UNITS",
+					shortTarget = 2, mediumTarget = 4, longTarget = 10, iconType = (rcChallengeManager.IconType)(i + 1) });
+		});
+		return Scene.Add<rcFrontEnd>("FrontEnd", f => { f.frontEndUse = use; screens(f); }, hud);
+	}
+
+	// the calls below run inside Host.Build (from FrontEnd): Awake sees the fields
+	static T Make<T>(rcFrontEnd fe, string name, bool scroller = false) where T : rcFrontEndScreen
+	{
+		GameObject go = Scene.Child(fe.gameObject, name);
+		if (scroller)
+			go.AddComponent<rcHudScrollingSelection>().scroller = Scene.Child(go, "Scroller");
+		return go.AddComponent<T>();
+	}
+
+	static T Tex<T>(Component parent, string name) where T : rcHudTexture
+	{
+		T t = Scene.Child(parent.gameObject, name).AddComponent<T>();
+		t.m_Texture = new Texture2D(1, 1);
+		return t;
+	}
+
+	static rcHudButton Btn(Component parent, string name)
+	{
+		return Tex<rcHudButton>(parent, name);
+	}
+
+	static rcHudText Text(Component parent, string name)
+	{
+		GameObject go = Scene.Child(parent.gameObject, name);
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<TextMesh>();
+		return go.AddComponent<rcHudText>();
+	}
+
+	static rcFrontEndMainMenuScreen MainMenu(rcFrontEnd fe)
+	{
+		var s = Make<rcFrontEndMainMenuScreen>(fe, "MainMenu", true);
+		s.frontEndController = fe;
+		s.backButton = Btn(s, "Back");
+		s.challengesButton = Btn(s, "Challenges");
+		s.achievementsButton = Btn(s, "Achievements");
+		s.friendsButton = Btn(s, "Friends");
+		s.statsButton = Btn(s, "Stats");
+		s.optionsButton = Btn(s, "Options");
+		return (rcFrontEndMainMenuScreen)(fe.mainMenuScreen = s);
+	}
+
+	static rcFrontEndOptionsScreen Options(rcFrontEnd fe)
+	{
+		var s = fe.optionsScreen = Make<rcFrontEndOptionsScreen>(fe, "Options", true);
+		s.frontEndController = fe;
+		s.scrollingSelection = s.GetComponent<rcHudScrollingSelection>();
+		s.backButton = Btn(s, "Back");
+		s.soundEffectsButton = Btn(s, "Sfx");
+		s.soundEffectsText = Text(s, "SfxText");
+		s.musicButton = Btn(s, "Music");
+		s.musicText = Text(s, "MusicText");
+		s.termsOfUseButton = Btn(s, "Terms");
+		s.privacyButton = Btn(s, "Privacy");
+		s.recordMetricsButton = Btn(s, "Metrics");
+		s.recordMetricsText = Text(s, "MetricsText");
+		s.creditsButton = Btn(s, "Credits");
+		s.resetGameButton = Btn(s, "Reset");
+		s.resetGamePrompt = Scene.Child(s.gameObject, "ResetPrompt");
+		s.resetYes = Tex<rcHudMultiStateButton>(s.resetGamePrompt.transform, "Yes");
+		s.resetNo = Tex<rcHudMultiStateButton>(s.resetGamePrompt.transform, "No");
+		s.resetNo.transform.position = new Vector3(2f, 0f, 0f);
+		return s;
+	}
+
+	static GameObject StatLinePrefab()
+	{
+		rcFrontEndStatsLine line = Host.Prefab("StatLine").AddComponent<rcFrontEndStatsLine>();
+		line.statText = Host.Prefab("Text", line.gameObject).AddComponent<TextMesh>();
+		line.statValue = Host.Prefab("Value", line.gameObject).AddComponent<TextMesh>();
+		return line.gameObject;
+	}
+
+	static string StatValue(rcFrontEndStats stats, string label)
+	{
+		return Array.Find(stats.GetComponentsInChildren<rcFrontEndStatsLine>(), l => l.statText.text == label).statValue.text;
+	}
+
+	static rcFrontEndStats Stats(rcFrontEnd fe)
+	{
+		var s = fe.statsScreen = Make<rcFrontEndStats>(fe, "Stats", true);
+		s.frontEndController = fe;
+		s.backButton = Btn(s, "Back");
+		s.statLinePrefab = StatLinePrefab();
+		s.lineSpacing = s.gap = 0.1f;
+		return s;
+	}
+
+	static rcCreditsScreen Credits(rcFrontEnd fe)
+	{
+		var s = Make<rcCreditsScreen>(fe, "Credits", true);
+		fe.creditsScreen = s;
+		s.frontEndController = fe;
+		s.backButton = Btn(s, "Back");
+		s.statLinePrefab = StatLinePrefab();
+		rcFrontEndCreditsLogo logo = Host.Prefab("Logo").AddComponent<rcFrontEndCreditsLogo>();
+		logo.hudTexture = logo.gameObject.AddComponent<rcHudTexture>();
+		logo.hudTexture.m_Texture = new Texture2D(1, 1);
+		s.creditsLogoPrefab = logo.gameObject;
+		s.privolorLogo = new Texture2D(1, 1);
+		s.tellalioLogo = new Texture2D(1, 1);
+		s.penguinLogo = new Texture2D(1, 1);
+		s.c4Logo = new Texture2D(1, 1);
+		s.lineSpacing = s.gap = 0.1f;
+		return s;
+	}
+
+	// one HUD texture a challenge icon type, as the scene's ChallengeIconManager lists them
+	static ChallengeIconManager Icons(Component parent)
+	{
+		var m = Child(parent, "Icons").AddComponent<ChallengeIconManager>();
+		m.ChallengeIconInfo = new List<ChallengeIconManager.IconInfo>();
+		for (int i = 1; i <= ChallengeTypes.Length; i++)
+			m.ChallengeIconInfo.Add(new ChallengeIconManager.IconInfo { IconType = (rcChallengeManager.IconType)i, HudTexture = Tex<rcHudTexture>(m, "Icon" + i) });
+		return m;
+	}
+
+	static rcFrontEndAchievementsScreen Achievements(rcFrontEnd fe)
+	{
+		var s = Make<rcFrontEndAchievementsScreen>(fe, "Achievements", true);
+		fe.achievementsScreen = s;
+		s.frontEndController = fe;
+		s.backButton = Btn(s, "Back");
+		s.gameServicesButton = Btn(s, "GooglePlay");
+		s.ChallengeIconManager = Icons(s);
+		rcFrontEndAchievementsItem item = Host.Prefab("Achievement").AddComponent<rcFrontEndAchievementsItem>();
+		foreach (string t in new[] { "nameText", "boughtNameText", "costText", "subTitleText", "boughtSubTitleText" })
+		{
+			GameObject go = Host.Prefab(t, item.gameObject);
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<TextMesh>();
+			typeof(rcFrontEndAchievementsItem).GetField(t).SetValue(item, go.AddComponent<rcHudText>());
+		}
+		foreach (string t in new[] { "PadlockIcon", "mainButton", "boughtDisplay" })
+		{
+			rcHudTexture tex = Host.Prefab(t, item.gameObject).AddComponent<rcHudTexture>();
+			tex.m_Texture = new Texture2D(1, 1);
+			typeof(rcFrontEndAchievementsItem).GetField(t).SetValue(item, tex);
+		}
+		item.Icon = Host.Prefab("Icon", item.gameObject).transform;
+		s.achievementPrefab = item.gameObject;
+		return s;
+	}
+
+	// next: the results scene's copy (Next, no Back)
+	static rcFrontEndChallengesScreen Challenges(rcFrontEnd fe, bool next)
+	{
+		var s = Make<rcFrontEndChallengesScreen>(fe, "Challenges");
+		fe.challengesScreen = s;
+		s.frontEndController = fe;
+		if (next)
+			s.nextButton = Btn(s, "Next");
+		else
+			s.backButton = Btn(s, "Back");
+		s.messagePrompt = Prompt(s, "FirstTimePrompt");
+		s.messageOkButton = Btn(s.messagePrompt.transform, "Ok");
+		s.ChallengesIconManager = Icons(s);
+		s.challengeDisplays = new rcFrontEndChallengeInfo[3];
+		for (int i = 0; i < 3; i++)
+		{
+			var d = s.challengeDisplays[i] = Child(s, "Challenge" + i).AddComponent<rcFrontEndChallengeInfo>();
+			d.title = Text(d, "Title");
+			d.progressBar = Tex<rcHudProgressBar>(Tex<rcHudTexture>(d, "Bar"), "Progress");
+			Btn(d, "SkipButton");
+			d.skipCost = Mesh(d, "SkipCost");
+			d.tickIcon = Tex<rcHudTexture>(d, "Tick");
+			d.tickIcon.gameObject.SetActive(false);
+			d.backgroundIcon = Tex<rcHudTexture>(d, "Background");
+		}
+		return s;
+	}
+
+	static rcFrontEndResultsScreen Results(rcFrontEnd fe)
+	{
+		var s = Make<rcFrontEndResultsScreen>(fe, "Results");
+		fe.resultsScreen = s;
+		s.frontEndController = fe;
+		s.playAgainButton = Btn(s, "PlayAgain");
+		s.shopButton = Btn(s, "Shop");
+		s.mainMenuButton = Btn(s, "MainMenu");
+		s.shopPrompt = Child(s, "ShopPrompt");
+		s.shopPromptButton = Btn(s.shopPrompt.transform, "Shop");
+		s.distanceTravelledNum = Mesh(s, "Distance");
+		s.lastLocationReached = Mesh(s, "LastLocation");
+		s.bestDistanceTravelledNum = Mesh(s, "Best");
+		s.newHighScoreText = Mesh(s, "NewHighScore");
+		s.previousBestText = Mesh(s, "PreviousBest");
+		s.newLocationsUnlockedText = Mesh(s, "NewLocations");
+		return s;
+	}
+
+	// the legacy front end: pre-play and use-ticket screens, one "<Level>Column" button a level, and the shop screen
+	// (inactive, as in a scene where it is not shown) that a ticketless tap hands over to
+	static rcFrontEndOnStart OnStart()
+	{
+		rcFrontEnd menu = FrontEnd(rcFrontEnd.FrontEndUse.mainGame, f => Home(f));
+		return Scene.Add<rcFrontEndOnStart>("OnStart", o =>
+		{
+			o.menuFrontend = menu;
+			var pre = Child(o, "PrePlay").AddComponent<rcFrontEndPrePlayScreen>();
+			pre.frontEndController = o;
+			pre.useTicketButton = Btn(pre, "UseTicket");
+			o.prePlayScreen = pre;
+			var use = o.useTicketScreen = Child(o, "UseTicket").AddComponent<rcFrontEndUseTicketScreen>();
+			use.frontEndController = o;
+			use.backButton = Btn(use, "Back");
+			use.snowflakesDisplay = Mesh(use, "Snowflakes");
+			use.locationButtonRoot = Child(use, "Columns");
+			foreach (string level in new[] { "Hastings", "HomeCounties", "Wessex" })
+				Btn(use.locationButtonRoot.transform, level + "Column");
+			use.shopLink = Prompt(o, "Shop").AddComponent<rcFrontEndShopScreen>();
+		}, menu.transform.parent.gameObject);
+	}
+
+	static rcHudButton Column(rcFrontEndUseTicketScreen screen, string level)
+	{
+		return screen.locationButtonRoot.transform.FindChild(level + "Column").GetComponent<rcHudButton>();
+	}
+	#endregion
+}
