@@ -1,6 +1,7 @@
 // The host's part of the start: stands in for the Unity player, which would load the boot scene and the
 // system prefabs from assets. It builds them in code, with only the fields the game reads at start-up.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -64,8 +65,29 @@ public static class Player
 		iap.unlimitedSnowflakesInfo = new rcIAPManager.rcBuySnowflakeInfo();
 
 		Register("GameServicesManager").AddComponent<rcGameServicesManager>();
-		Register("AchievementManager").AddComponent<rcAchievementManager>().achievementDetails = new System.Collections.Generic.List<rcAchievementManager.AchievementDetails>();
+		Register("AchievementManager").AddComponent<rcAchievementManager>().achievementDetails = AchievementDetails();
 		Register("SnowmanFacebookManager").AddComponent<rcFacebookManager>();
+	}
+
+	// the achievements' inspector list: one entry a type, its target the count in its name (else 1), its id the type's name
+	static List<rcAchievementManager.AchievementDetails> AchievementDetails()
+	{
+		var list = new List<rcAchievementManager.AchievementDetails>();
+		foreach (rcAchievementManager.AchievementType type in Enum.GetValues(typeof(rcAchievementManager.AchievementType)))
+		{
+			if (type == rcAchievementManager.AchievementType.NONE) continue;
+			string name = type.ToString();
+			var number = System.Text.RegularExpressions.Regex.Match(name, "[0-9]+");
+			var details = new rcAchievementManager.AchievementDetails();
+			details.achievementType = type;
+			details.displayTitle = name;
+			details.displayDescription = name;
+			details.target = number.Success ? int.Parse(number.Value) : 1;
+			details.gameServicesID = new rcAchievementManager.AchievementDetails.AchievementGameServicesID();
+			details.gameServicesID.idGooglePlay = name;
+			list.Add(details);
+		}
+		return list;
 	}
 
 	static GameObject Register(string name)

@@ -3,18 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Level = RunningGameMainController.LevelInfo;
 using LevelType = RunningGameMainController.LevelType;
 using Challenge = rcChallengeManager.ChallengeType;
 using Length = rcChallengeManager.ChallengeLength;
 using Achievement = rcAchievementManager.AchievementType;
 
+// D6..D14: the run's bonus sections, challenges, achievements and the end of a game, played in the main scene
+// (RunningGameMainController with its level controllers, HUD and player rig) over streamed level scenes.
 public class BonusTests
 {
-	readonly ITestOutputHelper output;
-	public BonusTests(ITestOutputHelper output) { this.output = output; }
-
 	// ---- D6 presents run ----
 	[Fact]
 	public void D6_PresentsRunCollectingEveryPresentWinsTheBonus()
@@ -108,6 +106,123 @@ public class BonusTests
 		Assert.Equal(0, s.TotalCheckpointCourseWins);
 		Assert.Equal(0, s.TotalSnowflakeCount);
 		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Finished Checkpoint Low" && e.value == "FAIL");
+		run.NoErrors();
+	}
+
+	// ---- D8 high checkpoint course ----
+	[Fact]
+	public void D8_HighCheckpointCourseOverTheAngelOfTheNorthIsFlownAfterTheTakeOff()
+	{
+		PlayerSettings s = Scene.Profile();
+		Run.Veteran(s);
+		s.CheckpointTutorialCompleted = true;
+		Run run = Run.Build("Northumberland", r =>
+		{
+			r.Event("Northumberland", LevelType.RaceOrCheckpoint, "High");
+			r.Main.forceCheckpoint = true;
+			r.Trail<rcCheckpointTrail>(r.CheckpointPatternsHigh, 6, 0.3f, 0.7f).isHigh = true;
+		});
+
+		Assert.True(run.Until(() => run.Main.DoingTransition));
+		Assert.True(run.Until(() => run.Main.InVista));
+		Assert.IsType<rcLevelControllerCheckpointHigh>(run.Main.CurrentLevelController);
+		Assert.True(run.Hud.checkpointsDisplay.gameObject.activeSelf);
+		Assert.StartsWith("High_s_", run.Player.spline.transform.parent.name);
+		Assert.True(run.Until(() => s.TotalCheckpointCourseWins == 1));
+
+		Assert.Equal("6/6", run.Hud.checkpointsDisplay.text.text);
+		Assert.Equal(1, s.HasWonAngelOfTheNorth);
+		Assert.Equal(25, s.CheckpointSnowflakesEarnedThisTurn);
+		Assert.Equal(25, s.TotalSnowflakeCount);
+		Assert.False(run.Main.InVista);
+		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Finished Checkpoint High" && e.value == "PASS");
+		Assert.True(run.Until(() => run.Shown.Contains("Every checkpoint cleared!"), 10));
+		run.NoErrors();
+	}
+
+	// ---- D9 race ----
+	[Fact]
+	public void D9_RaceOverTheNorthSeaIsWonByCatchingTheOtherSnowmanWithEverySpeedUp()
+	{
+		PlayerSettings s = Scene.Profile();
+		Run.Veteran(s);
+		s.RaceTutorialCompleted = true;
+		Run run = Run.Build("NorthSea", r =>
+		{
+			r.Event("NorthSea", LevelType.RaceOrCheckpoint, "High");
+			r.Main.forceRace = true;
+			r.Trail<rcPowerupTrail>(r.RacePatterns, 2, 0.3f, 0.5f);
+		});
+
+		Assert.True(run.Until(() => run.Main.InVista));
+		Assert.IsType<rcLevelControllerRace>(run.Main.CurrentLevelController);
+		float lead = run.Race.botFollower.timeM - run.Player.timeM;
+		Assert.True(lead > 30);
+		Assert.True(run.Until(() => s.TotalRaceWins == 1));
+
+		Assert.True(run.Race.botFollower.timeM - run.Player.timeM < 3);
+		Assert.Equal(1, s.TotalRaceDone);
+		Assert.Equal(1, s.HasWonTagNorthSea);
+		Assert.Equal(25, s.RaceSnowflakesEarnedThisTurn);
+		Assert.Equal(25, s.TotalSnowflakeCount);
+		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Tag Finished" && e.value == "PASS");
+		Assert.True(run.Until(() => run.Shown.Contains("You won the race!"), 10));
+		run.NoErrors();
+	}
+
+	// ---- D10 vista ----
+	[Fact]
+	public void D10_TheVistaIsFlownAfterATakeOffAtAFlatSpeedForAtLeastTenSeconds()
+	{
+		PlayerSettings s = Scene.Profile();
+		Run.Veteran(s);
+		Run run = Run.Build("Midlands", r => r.Event("Midlands", LevelType.Vista, "High").durationSecs = 4);
+		run.Seconds(2);
+		s.TotalBarrelRolls = 7;
+
+		Assert.True(run.Until(() => run.Main.DoingTransition));
+		run.Seconds(0.5f);
+		ProfileManager.Instance().Load();
+		Assert.Equal(7, s.TotalBarrelRolls);
+		Assert.True(run.Until(() => run.Main.CurrentLevelController is rcLevelControllerHighLevel));
+		float start = Time.time;
+		Assert.True(run.Until(() => run.Dragger.isEnabled));
+		Assert.StartsWith("High_s_", run.Player.spline.transform.parent.name);
+		Assert.True(run.Until(() => run.Player.speedM == 20f));
+		run.Seconds(1.5f);
+		Assert.Equal(20f, run.Player.speedM);
+
+		Assert.True(run.Until(() => run.Main.CurrentLevelController.HasFinished(run.Player)));
+		Assert.InRange(Time.time - start, 9.9f, 10.1f);
+		Assert.True(run.Until(() => run.Main.CurrentLevelController.GetType() == typeof(rcLevelControllerLowLevel) && !run.Main.DoingTransition));
+		Assert.StartsWith("Run_s_", run.Player.spline.transform.parent.name);
+		run.NoErrors();
+	}
+
+	// ---- D11 tutorials ----
+	// a first run loads Tutorial_Baked with the running level; the running tutorial asks for a swipe, praises it and moves on
+	[Fact]
+	public void D11_AFirstRunTeachesTheSwipeAndThenTheSnowflakes()
+	{
+		PlayerSettings s = Scene.Profile();
+		Run run = Run.Build("Hastings", r => Host.SetScene("Tutorial_Baked", Run.TutorialScene));
+
+		Assert.True(run.Until(() => run.Shown.Contains("Swipe to move!")));
+		Assert.IsType<rcSnowmanTutorialManagerImpl>(rcObjectMgr.snowmanTutorialManager);
+		Assert.True(s.TutorialBlockingObstacleSpawning && s.TutorialBlockingTrackSnowflakesSpawning);
+		Assert.True(GameObject.Find("screen01_swipeToMove").activeSelf);
+		run.Seconds(2);
+		Assert.False(s.SwipeTutorialCompleted);
+
+		run.Swipe(200);
+
+		Assert.True(run.Until(() => s.SwipeTutorialCompleted, 5));
+		Assert.Equal(rcMovementSystem.horizontalPosition.right, run.Dragger.GetLane());
+		Assert.Contains(run.Shown, t => new[] { "Well done!", "Great!", "Brilliant!", "Nice one!", "Super!" }.Contains(t));
+		Assert.True(run.Until(() => run.Shown.Contains("Aim for the snowflakes!"), 10));
+		Assert.False(s.TutorialBlockingTrackSnowflakesSpawning);
+		Assert.True(s.TutorialBlockingObstacleSpawning);
+		Assert.False(s.RunningTutorialCompleted);
 		run.NoErrors();
 	}
 
@@ -308,133 +423,6 @@ public class BonusTests
 		run.NoErrors();
 	}
 
-	// ---- D8 high checkpoint course ----
-	[Fact]
-	public void D8_HighCheckpointCourseOverTheAngelOfTheNorthIsFlownAfterTheTakeOff()
-	{
-		PlayerSettings s = Scene.Profile();
-		Run.Veteran(s);
-		s.CheckpointTutorialCompleted = true;
-		Run run = Run.Build("Northumberland", r =>
-		{
-			r.Event("Northumberland", LevelType.RaceOrCheckpoint, "High");
-			r.Main.forceCheckpoint = true;
-			r.Trail<rcCheckpointTrail>(r.CheckpointPatternsHigh, 6, 0.3f, 0.7f).isHigh = true;
-		});
-
-		Assert.True(run.Until(() => run.Main.DoingTransition));
-		Assert.True(run.Until(() => run.Main.InVista));
-		Assert.IsType<rcLevelControllerCheckpointHigh>(run.Main.CurrentLevelController);
-		Assert.True(run.Hud.checkpointsDisplay.gameObject.activeSelf);
-		Assert.StartsWith("High_s_", run.Player.spline.transform.parent.name);
-		Assert.True(run.Until(() => s.TotalCheckpointCourseWins == 1));
-
-		Assert.Equal("6/6", run.Hud.checkpointsDisplay.text.text);
-		Assert.Equal(1, s.HasWonAngelOfTheNorth);
-		Assert.Equal(25, s.CheckpointSnowflakesEarnedThisTurn);
-		Assert.Equal(25, s.TotalSnowflakeCount);
-		Assert.False(run.Main.InVista);
-		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Finished Checkpoint High" && e.value == "PASS");
-		Assert.True(run.Until(() => run.Shown.Contains("Every checkpoint cleared!"), 10));
-		run.NoErrors();
-	}
-
-	// ---- D9 race ----
-	[Fact]
-	public void D9_RaceOverTheNorthSeaIsWonByCatchingTheOtherSnowmanWithEverySpeedUp()
-	{
-		PlayerSettings s = Scene.Profile();
-		Run.Veteran(s);
-		s.RaceTutorialCompleted = true;
-		Run run = Run.Build("NorthSea", r =>
-		{
-			r.Event("NorthSea", LevelType.RaceOrCheckpoint, "High");
-			r.Main.forceRace = true;
-			r.Trail<rcPowerupTrail>(r.RacePatterns, 2, 0.3f, 0.5f);
-		});
-
-		Assert.True(run.Until(() => run.Main.InVista));
-		Assert.IsType<rcLevelControllerRace>(run.Main.CurrentLevelController);
-		float lead = run.Race.botFollower.timeM - run.Player.timeM;
-		Assert.True(lead > 30);
-		Assert.True(run.Until(() => s.TotalRaceWins == 1));
-
-		Assert.True(run.Race.botFollower.timeM - run.Player.timeM < 3);
-		Assert.Equal(1, s.TotalRaceDone);
-		Assert.Equal(1, s.HasWonTagNorthSea);
-		Assert.Equal(25, s.RaceSnowflakesEarnedThisTurn);
-		Assert.Equal(25, s.TotalSnowflakeCount);
-		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Tag Finished" && e.value == "PASS");
-		Assert.True(run.Until(() => run.Shown.Contains("You won the race!"), 10));
-		run.NoErrors();
-	}
-
-	// ---- D10 vista ----
-	[Fact]
-	public void D10_TheVistaIsFlownAfterATakeOffAtAFlatSpeedForAtLeastTenSeconds()
-	{
-		PlayerSettings s = Scene.Profile();
-		Run.Veteran(s);
-		Run run = Run.Build("Midlands", r => r.Event("Midlands", LevelType.Vista, "High").durationSecs = 4);
-		run.Seconds(2);
-		s.TotalBarrelRolls = 7;
-
-		Assert.True(run.Until(() => run.Main.DoingTransition));
-		run.Seconds(0.5f);
-		ProfileManager.Instance().Load();
-		Assert.Equal(7, s.TotalBarrelRolls);
-		Assert.True(run.Until(() => run.Main.CurrentLevelController is rcLevelControllerHighLevel));
-		float start = Time.time;
-		Assert.True(run.Until(() => run.Dragger.isEnabled));
-		Assert.StartsWith("High_s_", run.Player.spline.transform.parent.name);
-		Assert.True(run.Until(() => run.Player.speedM == 20f));
-		run.Seconds(1.5f);
-		Assert.Equal(20f, run.Player.speedM);
-
-		Assert.True(run.Until(() => run.Main.CurrentLevelController.HasFinished(run.Player)));
-		Assert.InRange(Time.time - start, 9.9f, 10.1f);
-		Assert.True(run.Until(() => run.Main.CurrentLevelController.GetType() == typeof(rcLevelControllerLowLevel) && !run.Main.DoingTransition));
-		Assert.StartsWith("Run_s_", run.Player.spline.transform.parent.name);
-		run.NoErrors();
-	}
-
-	// ---- D11 tutorials ----
-	// a first run loads Tutorial_Baked with the running level; the running tutorial asks for a swipe, praises it and moves on
-	[Fact]
-	public void D11_AFirstRunTeachesTheSwipeAndThenTheSnowflakes()
-	{
-		PlayerSettings s = Scene.Profile();
-		Run run = Run.Build("Hastings", r => Host.SetScene("Tutorial_Baked", Run.TutorialScene));
-
-		Assert.True(run.Until(() => run.Shown.Contains("Swipe to move!")));
-		Assert.IsType<rcSnowmanTutorialManagerImpl>(rcObjectMgr.snowmanTutorialManager);
-		Assert.True(s.TutorialBlockingObstacleSpawning && s.TutorialBlockingTrackSnowflakesSpawning);
-		Assert.True(GameObject.Find("screen01_swipeToMove").activeSelf);
-		run.Seconds(2);
-		Assert.False(s.SwipeTutorialCompleted);
-
-		run.Swipe(200);
-
-		Assert.True(run.Until(() => s.SwipeTutorialCompleted, 5));
-		Assert.Equal(rcMovementSystem.horizontalPosition.right, run.Dragger.GetLane());
-		Assert.Contains(run.Shown, t => new[] { "Well done!", "Great!", "Brilliant!", "Nice one!", "Super!" }.Contains(t));
-		Assert.True(run.Until(() => run.Shown.Contains("Aim for the snowflakes!"), 10));
-		Assert.False(s.TutorialBlockingTrackSnowflakesSpawning);
-		Assert.True(s.TutorialBlockingObstacleSpawning);
-		Assert.False(s.RunningTutorialCompleted);
-		run.NoErrors();
-	}
-
-	[Fact]
-	public void Z_Trace()
-	{
-		PlayerSettings s = Scene.Profile();
-		Run.Veteran(s);
-		Run run = Run.Build("Midlands", r => { Level v = r.Event("Midlands", LevelType.Vista, "High"); v.durationSecs = 10; });
-		for (int i = 0; i < 40; i++) { run.Seconds(1); output.WriteLine(i + ": " + run.Main.CurrentLevelController + " " + run.Main.currentLevelInfo.levelName + " z=" + run.Player.transform.position.z + " " + (run.Player.spline ? run.Player.spline.transform.parent.name : "-") + " lt=" + run.Main.CurrentLevelController?.CurrentLevelTime + " v=" + run.Player.speedM + " tr=" + run.Main.DoingTransition); }
-		foreach (string l in Scene.Log.Where(l => l.StartsWith("Error")).Select(l => string.Join("\n", l.Split('\n').Take(5))).Distinct().Take(12)) output.WriteLine(l);
-	}
-
 	#region scene
 	// The main scene (EndlessRunnerMain_Baked) as far as the run's code reaches, and one streamed level scene
 	// "<level>_Baked" whose section manager holds its sections in the scene (LevelSectionManagerPreLoaded).
@@ -618,7 +606,7 @@ public class BonusTests
 				new GameObject("Fog_setter").AddComponent<rcFogSetter>();
 
 				r.Hud = BuildHud();
-				rcFrontEndMapScreen map = new GameObject("Map").AddComponent<rcFrontEndMapScreen>();
+				new GameObject("Map").AddComponent<rcFrontEndMapScreen>();
 
 				RunningGameMainController main = new GameObject("RunningGameMainController").AddComponent<RunningGameMainController>();
 				main.cam = cam;

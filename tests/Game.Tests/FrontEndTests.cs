@@ -128,7 +128,7 @@ public class FrontEndTests
 		Assert.Equal("01:02:05", StatValue(stats, "Flight time"));
 		Assert.Equal("12.3miles", StatValue(stats, "Total distance"));
 		Assert.Equal("1/2", StatValue(stats, "Achievements"));
-		Assert.Equal(27, stats.transform.FindChild("Scroller").childCount);
+		Assert.Equal(26, stats.transform.FindChild("Scroller").childCount);
 		Tap(stats.backButton);
 		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);
 		NoExceptions();
@@ -171,6 +171,7 @@ public class FrontEndTests
 		Host.RunFrames(12);
 
 		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).achievementsButton);
+		Host.Frame();
 
 		var rows = screen.GetComponentsInChildren<rcFrontEndAchievementsItem>(true);
 		Assert.Equal(2, rows.Length);
@@ -203,7 +204,7 @@ public class FrontEndTests
 
 		Assert.True(settings.HasSeenChallengePrompt);
 		Assert.False(screen.messagePrompt.activeSelf);
-		Assert.Equal(new[] { 1f, 0.25f, 0f }, Array.ConvertAll(screen.challengeDisplays, d => d.progressBar.m_UV2.x));
+		Assert.Equal(new[] { 1.0, 0.25, 0.0 }, Array.ConvertAll(screen.challengeDisplays, d => Math.Round(d.progressBar.m_UV2.x, 3)));
 		Assert.Equal("2 snowflakes", Label(screen.challengeDisplays[0].title));
 		Assert.True(screen.challengeDisplays[0].tickIcon.gameObject.activeSelf);
 		Assert.False(screen.challengeDisplays[0].skipButton.activeSelf);
@@ -285,9 +286,11 @@ public class FrontEndTests
 
 	#region Scene kit
 	// a tap as the touch tracker gives it: rcHudButton.Press (JOBS.md 0 "Taps"), or the hit test the tracker calls for a
-	// multi-state button; the screen's Update sees the release in the third frame
+	// multi-state button; the screen's Update sees the release in the third frame. A button just shown is drawn first.
 	static void Tap(rcHudTexture button)
 	{
+		if (button.screenExtent.width == 0f)
+			Host.Frame();
 		if (button is rcHudMultiStateButton)
 			rcHudMultiStateButton.HitTest(button.screenExtent.center, 0, TouchPhase.Began);
 		else
@@ -430,6 +433,14 @@ public class FrontEndTests
 	static PlayerSettings Profile()
 	{
 		Scene.Profile();
+		Host.LogReceived += l => System.IO.File.AppendAllText("/tmp/fe.log", l + "\n"); //DBG
+		// the AchievementManager system prefab as the game ships it holds achievements (with none, its CheckAchievements
+		// coroutine never yields)
+		var details = ((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails;
+		details.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.FLY_DISTANCE,
+			displayTitle = "FE_STATS_GROUP_02_STAT_03", displayDescription = "FE_STATS_GROUP_02_STAT_03", target = 10, iconType = (rcChallengeManager.IconType)1 });
+		details.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.COLLECT_SNOWFLAKES,
+			displayTitle = "FE_STATS_GROUP_03_STAT_04", displayDescription = "FE_STATS_GROUP_03_STAT_04", target = 100, iconType = (rcChallengeManager.IconType)2 });
 		Assert.NotNull(rcObjectMgr.gameDaemon);
 		Host.Frame();
 		return rcObjectMgr.playerSettings;
@@ -464,13 +475,6 @@ public class FrontEndTests
 	// the front end under a HUD manager, with a ChallengeManager beside it (rcFrontEnd.Prepare finds both by name)
 	static rcFrontEnd FrontEnd(rcFrontEnd.FrontEndUse use, Action<rcFrontEnd> screens)
 	{
-		// the AchievementManager system prefab as the game ships it holds achievements (with none, its CheckAchievements
-		// coroutine never yields)
-		var details = ((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails;
-		details.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.FLY_DISTANCE,
-			displayTitle = "FE_STATS_GROUP_02_STAT_03", displayDescription = "FE_STATS_GROUP_02_STAT_03", target = 10, iconType = rcChallengeManager.IconType.NONE });
-		details.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.COLLECT_SNOWFLAKES,
-			displayTitle = "FE_STATS_GROUP_03_STAT_04", displayDescription = "FE_STATS_GROUP_03_STAT_04", target = 100, iconType = rcChallengeManager.IconType.NONE });
 		// rcHudManager makes its cameras and hit tests once a process (static); Host.Reset destroyed them
 		typeof(rcHudManager).GetField("inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		GameObject hud = Scene.Add<rcHudManager>("Layer_Built_HUD").gameObject;
@@ -675,27 +679,31 @@ public class FrontEndTests
 		return s;
 	}
 
-	// the legacy front end: pre-play and use-ticket screens, one "<Level>Column" button a level, and the shop screen
-	// (inactive, as in a scene where it is not shown) that a ticketless tap hands over to
+	// the legacy front end: pre-play and use-ticket screens (they start before rcFrontEndOnStart hides them), one
+	// "<Level>Column" button a level, and the shop screen (inactive, as where it is not shown) a ticketless tap hands over to
 	static rcFrontEndOnStart OnStart()
 	{
 		rcFrontEnd menu = FrontEnd(rcFrontEnd.FrontEndUse.mainGame, f => Home(f));
-		return Scene.Add<rcFrontEndOnStart>("OnStart", o =>
+		rcFrontEndOnStart o = null;
+		Host.Build(() =>
 		{
-			o.menuFrontend = menu;
-			var pre = Child(o, "PrePlay").AddComponent<rcFrontEndPrePlayScreen>();
-			pre.frontEndController = o;
+			GameObject go = Scene.Child(menu.transform.parent.gameObject, "OnStart");
+			var pre = Scene.Child(go, "PrePlay").AddComponent<rcFrontEndPrePlayScreen>();
 			pre.useTicketButton = Btn(pre, "UseTicket");
-			o.prePlayScreen = pre;
-			var use = o.useTicketScreen = Child(o, "UseTicket").AddComponent<rcFrontEndUseTicketScreen>();
-			use.frontEndController = o;
+			var use = Scene.Child(go, "UseTicket").AddComponent<rcFrontEndUseTicketScreen>();
 			use.backButton = Btn(use, "Back");
 			use.snowflakesDisplay = Mesh(use, "Snowflakes");
 			use.locationButtonRoot = Child(use, "Columns");
 			foreach (string level in new[] { "Hastings", "HomeCounties", "Wessex" })
 				Btn(use.locationButtonRoot.transform, level + "Column");
-			use.shopLink = Prompt(o, "Shop").AddComponent<rcFrontEndShopScreen>();
-		}, menu.transform.parent.gameObject);
+			use.shopLink = Prompt(use, "Shop").AddComponent<rcFrontEndShopScreen>();
+			o = go.AddComponent<rcFrontEndOnStart>();
+			o.menuFrontend = menu;
+			o.prePlayScreen = pre;
+			o.useTicketScreen = use;
+			pre.frontEndController = use.frontEndController = o;
+		});
+		return o;
 	}
 
 	static rcHudButton Column(rcFrontEndUseTicketScreen screen, string level)

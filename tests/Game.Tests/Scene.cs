@@ -27,6 +27,8 @@ public static class Scene
 		Player.RegisterSystemPrefabs();
 		// before the field is touched: its static constructor needs the GameDaemon prefab
 		typeof(rcObjectMgr).GetField("playerSettingsInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		// a new process makes the HUD cameras and the buttons' touch hooks again
+		typeof(rcHudManager).GetField("inited", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 	}
 
 	// Reset, then the profile as the main scene starts it: a GameData object whose ProfileManager holds the settings
@@ -34,7 +36,9 @@ public static class Scene
 	{
 		Reset();
 		UnityEngine.Object.Instantiate(Resources.Load("SystemPrefabs/GameData"));
-		ProfileManager.Instance().Init(new SavedGameData());
+		// the daemon's first frame starts the profile (ProfileManager.Init)
+		rcMainDaemon daemon = rcObjectMgr.gameDaemon;
+		Host.Frame();
 		return rcObjectMgr.playerSettings;
 	}
 

@@ -49,6 +49,7 @@ public class ServicesTests
 		Tap(f.tweet.sendButton);
 		Host.RunFrames(3);
 		Assert.False(f.tweet.gameObject.activeSelf);
+		Assert.DoesNotContain(Scene.Log, l => l.StartsWith("WWW: Error"));
 		Assert.Contains(Scene.Log, l => l.Contains("\"text\":\"" + Card + "\""));
 		Assert.Equal(1, ps.TotalTwitterCardSent);
 		Assert.True(f.screen.twitterAwardPrompt.activeSelf);
@@ -85,7 +86,7 @@ public class ServicesTests
 		FacebookService.ReceiveGiftRequest("Santa");
 		HomeScreen();
 		Host.RunFrames(400);
-		Assert.Equal("SANTA", rcObjectMgr.facebookManager.Gifts[0].from.ToUpper());
+		Assert.Equal("Santa", rcObjectMgr.facebookManager.Gifts[0].from);
 		Assert.Contains("Loading level: FrontEndShop_Baked", Scene.Log);
 	}
 
@@ -120,6 +121,32 @@ public class ServicesTests
 		AdScene();
 		Host.RunFrames(40);
 		Assert.Single(Scene.Log, l => l.StartsWith("EtceteraAndroid.askForReviewNow"));
+	}
+
+	[Fact]
+	public void E5_TheFirstRunWarnsAboutInAppPurchases()
+	{
+		PlayerSettings ps = Fresh();
+
+		MainScene();
+		Host.Frame();
+		Assert.True(ps.IntroWarningPrompted);
+		Assert.Contains("EtceteraAndroid alert: Welcome! - Snowflakes can be bought with real money. You can turn off in-app purchases in your device settings. [OK]", Scene.Log);
+		EtceteraAndroid.pressButton("OK");
+	}
+
+	[Fact]
+	public void E5_TheOptionsScreenOpensTheTermsAndPrivacyPages()
+	{
+		Fresh();
+		rcFrontEndOptionsScreen options = OptionsScene();
+
+		Tap(options.termsOfUseButton);
+		Tap(options.privacyButton);
+
+		Assert.Contains("EtceteraAndroid.showWebView: http://www.broadcaster.example/snowman_game/snowman_game_app_ts_and_cs.html", Scene.Log);
+		Assert.Contains("EtceteraAndroid.showWebView: http://www.broadcaster.example/viewers/privacy", Scene.Log);
+		NoErrors();
 	}
 
 	// ---- rules, branches and error paths ----
@@ -159,6 +186,27 @@ public class ServicesTests
 		Assert.False(f.frontEnd.TwitterManager.IsLoggingIn);
 		Assert.False(f.tweet.gameObject.activeSelf);
 		Assert.Equal(0, ps.TotalTwitterCardSent);
+	}
+
+	[Fact]
+	public void E2_SendingAfterSigningOutOnTheDeviceSendsNothingAndAsksToLogInAgain()
+	{
+		PlayerSettings ps = Fresh();
+		TwitterAndroid.signInTestUser("snowfan");
+		Friends f = FriendsScene();
+		Tap(f.screen.twitterButton);
+		Host.RunFrames(2);
+		Assert.True(f.tweet.gameObject.activeSelf);
+
+		TwitterAndroid.signInTestUser(null);
+		Tap(f.tweet.sendButton);
+		Host.RunFrames(3);
+
+		Assert.Contains("ERROR: User is now logged out of twitter", Scene.Log);
+		Assert.False(f.frontEnd.TwitterManager.IsLoggedIn);
+		Assert.Equal("Twitter", f.screen.twitterTitle.text);
+		Assert.Equal(0, ps.TotalTwitterCardSent);
+		Assert.False(f.screen.twitterErrorPrompt.activeSelf);
 	}
 
 	[Fact]
@@ -205,6 +253,7 @@ public class ServicesTests
 	public void E4_BeforeTheFirstGameOfTheSessionNoAdIsTried()
 	{
 		PlayerSettings ps = Fresh();
+		ps.FrontEndLoadInto = rcFrontEndBase.SCREEN.SHOP;
 
 		AdScene();
 		Host.RunFrames(40);
@@ -250,6 +299,13 @@ public class ServicesTests
 		TwitterAndroid.signInTestUser(null);
 		FacebookService.Reset();
 		PlayerSettings ps = Scene.Profile();
+		// the AchievementManager prefab holds the game's achievements: with none, its CheckAchievements loop never yields
+		((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails.Add(
+			new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.SEND_CHRISTMAS_CARD_TWITTER, target = 1,
+				displayTitle = "FE_FRIENDS_TWITTER_TITLE", displayDescription = "FE_FRIENDS_TWITTER_BODY" });
+		// the game daemon starts the profile (loads it back from its file) on its first frame, as at the game's start
+		Assert.NotNull(rcObjectMgr.gameDaemon);
+		Host.Frame();
 		foreach (Type t in new[] { typeof(GPGManager), typeof(TwitterManager), typeof(Chartboost.CBManager) })
 			foreach (FieldInfo fi in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(fi.FieldType))
@@ -375,6 +431,76 @@ public class ServicesTests
 		Host.Frame();
 		f.frontEnd.ChangeScreen(rcFrontEndBase.SCREEN.FRIENDS);
 		return f;
+	}
+
+	// EndlessRunnerMain's controller with what its Start reads (the level scene it streams is not there)
+	static void MainScene()
+	{
+		Host.Build(() =>
+		{
+			RunningGameMainController m = new GameObject("RunningGameMainController").AddComponent<RunningGameMainController>();
+			m.cam = Scene.Child(new GameObject("Layer_Gameplay"), "Main Camera").AddComponent<Camera>();
+			m.levelList = new List<RunningGameMainController.LevelInfo>();
+			foreach (string l in ("Hastings HomeCounties LondonSouth LondonCentre LondonNorth Wessex Midlands BlackpoolSouth BlackpoolCentre BlackpoolNorth Yorkshire " +
+				"Northumberland NewcastleSouth NewcastleCentre NewcastleNorth ScottishBorders EdinburghSouth EdinburghCentre NorthSea ArcticCircle NorthPole").Split(' '))
+				m.levelList.Add(new RunningGameMainController.LevelInfo { levelName = l, sceneName = l, durationSecs = 120, eventLevelName = "", fogAndSkyAssetBundle = "",
+					fogAndSkyAssetBundlePostEvent = "", followOnLevelNames = new string[0] });
+			m.difficultySettings = new[] { new RunningGameMainController.DifficultyInfo { durationSecs = 60f, startSpeed = 20f, endSpeed = 30f } };
+			m.player = m.playerSnowdog = new GameObject("Snowdog").AddComponent<rcSplineFollower>();
+			rcSnowdogNew dog = Scene.Child(m.playerSnowdog.gameObject, "Dog").AddComponent<rcSnowdogNew>();
+			dog.player = m.player;
+			dog.flakeCollider = dog.gameObject.AddComponent<SphereCollider>();
+			dog.snowdogMagnet = Scene.Child(dog.gameObject, "Magnet");
+			m.currentLevelInfo = m.levelList[0];
+			new GameObject("Map").AddComponent<rcFrontEndMapScreen>();
+			new GameObject("LevelController_Running").AddComponent<rcLevelControllerLowLevel>();
+			new GameObject("LevelController_Vista").AddComponent<rcLevelControllerHighLevel>();
+			new GameObject("LevelController_Race").AddComponent<rcLevelControllerRace>();
+			new GameObject("LevelController_CheckpointHigh").AddComponent<rcLevelControllerCheckpointHigh>();
+			new GameObject("LevelController_CheckpointLow").AddComponent<rcLevelControllerCheckpointLow>();
+			new GameObject("LevelController_FrontEnd").AddComponent<rcLevelControllerFrontEnd>();
+			new GameObject("LevelController_Presents").AddComponent<rcLevelControllerPresents>();
+			List<rcChallengeManager.ChallengeDetails> challenges = new GameObject("ChallengeManager").AddComponent<rcChallengeManager>().challengeDetails = new List<rcChallengeManager.ChallengeDetails>();
+			foreach (rcChallengeManager.ChallengeType t in new[] { rcChallengeManager.ChallengeType.TRAVEL_TO_X_LOCATION, rcChallengeManager.ChallengeType.USE_X_TICKETS,
+				rcChallengeManager.ChallengeType.JUMP_ABOVE_X_OBSTACLES_TOTAL, rcChallengeManager.ChallengeType.TRAVEL_X_DISTANCE_TOTAL })
+				challenges.Add(new rcChallengeManager.ChallengeDetails { challengeType = t, displayName = "CURRENCY_UNITS", shortTarget = 1000, mediumTarget = 1000, longTarget = 1000 });
+			foreach (string p in new[] { "CelebrationTiles", "ObstaclePatterns", "RacePatterns", "CheckpointPatternsHigh", "CheckpointPatternsLow", "PresentPatternsLow" })
+			{
+				GameObject go = new GameObject(p);
+				go.AddComponent<rcObjectList>().objectList = new GameObject[0];
+				go.AddComponent<rcObstaclePatternsList>();
+			}
+			new GameObject("Fog_setter").AddComponent<rcFogSetter>();
+		});
+		// the front end's map screen is awake, then hidden
+		GameObject.Find("Map").SetActive(false);
+	}
+
+	// MainMenu's front end with the Options screen (its list scrolls), opened as the main menu does
+	static rcFrontEndOptionsScreen OptionsScene()
+	{
+		rcFrontEnd fe = null;
+		rcFrontEndOptionsScreen s = null;
+		Host.Build(() =>
+		{
+			new GameObject("ChallengeManager").AddComponent<rcChallengeManager>();
+			fe = new GameObject("FrontEnd").AddComponent<rcFrontEnd>();
+			GameObject go = Scene.Child(fe.gameObject, "OptionsScreen");
+			rcHudScrollingSelection scroll = go.AddComponent<rcHudScrollingSelection>();
+			scroll.Camera = hudCam;
+			scroll.scroller = Scene.Child(go, "Scroller");
+			s = fe.optionsScreen = go.AddComponent<rcFrontEndOptionsScreen>();
+			s.frontEndController = fe;
+			s.scrollingSelection = scroll;
+			float x = -1.5f;
+			foreach (string b in new[] { "backButton", "soundEffectsButton", "musicButton", "termsOfUseButton", "privacyButton", "recordMetricsButton", "creditsButton", "resetGameButton" })
+				typeof(rcFrontEndOptionsScreen).GetField(b).SetValue(s, Hud<rcHudButton>(b, scroll.scroller, x += 0.3f));
+			foreach (string t in new[] { "soundEffectsText", "musicText", "recordMetricsText" })
+				typeof(rcFrontEndOptionsScreen).GetField(t).SetValue(s, Label(t, go).GetComponent<rcHudText>());
+		});
+		Host.Frame();
+		fe.ChangeScreen(rcFrontEndBase.SCREEN.OPTIONS);
+		return s;
 	}
 
 	// ChartBoost_Baked: both ad components on one object

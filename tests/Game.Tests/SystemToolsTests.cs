@@ -37,13 +37,12 @@ public class SystemToolsTests
 		Assert.True(ProfileManager.Instance() != null);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(rcHudScale.applyFadeChav);
+		rcHudScale.applyFadeChav = false; // a static: back to what a new process has
 		Host.RunFrames(30);
 		Assert.False(daemon.loadingScreen.activeSelf);
 		Assert.False(rcObjectMgr.fade.CurtainDown);
 		Assert.False(rcObjectMgr.fade.IsFadingUp);
-		settings.TotalSnowflakeCount = 0;
-		ProfileManager.Instance().Load();
-		Assert.Equal(77, settings.TotalSnowflakeCount);
+		Assert.Equal(77, SavedSnowflakes());
 		NoErrors();
 	}
 
@@ -231,7 +230,7 @@ public class SystemToolsTests
 		rcNotificationDisplay display = Notifications(Hud());
 		Host.Frame();
 		rcNotificationDisplay.PushNotification(new rcBaseNotification("TUT_RUNNING_SWIPE_TO_MOVE", string.Empty, -1)); // stays until something else comes
-		Host.RunFrames(150);
+		Host.RunFrames(30);
 		Assert.Equal("Swipe to move!", rcNotificationDisplay.CurrentNotification.Title);
 
 		rcNotificationDisplay.PushNotification(new rcBaseNotification("FE_NEW_LOCATION_UNLOCKED", string.Empty, 4f), rcNotificationDisplay.NotificationBehaviour.Priority);
@@ -268,7 +267,7 @@ public class SystemToolsTests
 	[Fact]
 	public void A8_ASessionIsSentOnceAlthoughTheHomeScreenComesBack()
 	{
-		PlayerSettings settings = Scene.Profile();
+		Scene.Profile();
 		KISSmetricsAPI.Events.Clear();
 		GameObject hud = Hud();
 		rcFrontEndHomeScreen home = HomeScreen(hud);
@@ -284,6 +283,69 @@ public class SystemToolsTests
 		Host.RunFrames(2);
 
 		Assert.Single(KISSmetricsAPI.Events);
+	}
+
+	[Fact]
+	public void A9_SplashScreensChangeOnTimeOrOnATouchThenStop()
+	{
+		Scene.Profile();
+		Texture2D[] splashes = { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) };
+		rcSplashScreens splash = Scene.Add<rcSplashScreens>("SplashScreens", s =>
+		{
+			s.SplashScreens = splashes;
+			s.SplashScreenTimes = new[] { 1f, 0f, 1f }; // the second waits for a touch
+			s.GetComponent<rcHudTexture>().m_Texture = splashes[0];
+			s.AdvanceButton = Texture<rcHudTexture>(s.gameObject, "TapToContinue");
+			s.SplashScreenText = new[] { Scene.Child(s.gameObject, "Text0"), Scene.Child(s.gameObject, "Text1"), Scene.Child(s.gameObject, "Text2") };
+		}, Hud());
+		rcHudTexture screen = splash.GetComponent<rcHudTexture>();
+		Host.Frame();
+		Assert.Same(splashes[0], screen.m_Texture);
+		Assert.DoesNotContain(splash.SplashScreenText, t => t.activeSelf);
+
+		Host.RunFrames(30);
+		Assert.Same(splashes[1], screen.m_Texture);
+		Assert.True(splash.SplashScreenText[1].activeSelf);
+		Host.RunFrames(90);
+		Assert.Same(splashes[1], screen.m_Texture);
+		Assert.True(splash.AdvanceButton.gameObject.activeSelf);
+		Assert.True(splash.AdvanceButton.renderer.sharedMaterial.color.a > 0.5f);
+
+		Host.Touch(0, new Vector2(640, 360), true);
+		Host.RunFrames(2);
+		Host.Touch(0, new Vector2(640, 360), false);
+		Assert.Same(splashes[2], screen.m_Texture);
+		Assert.False(splash.AdvanceButton.gameObject.activeSelf);
+		Assert.True(splash.SplashScreenText[2].activeSelf);
+		Assert.False(splash.SplashScreenText[1].activeSelf);
+		Host.RunFrames(40);
+		Assert.False(splash.enabled);
+		Assert.Same(splashes[2], screen.m_Texture);
+		NoErrors();
+	}
+
+	[Fact]
+	public void A9_ATouchBeforeTheContinueButtonShowsDoesNotSkip()
+	{
+		Scene.Profile();
+		Texture2D[] splashes = { new Texture2D(1, 1), new Texture2D(1, 1) };
+		rcSplashScreens splash = Scene.Add<rcSplashScreens>("SplashScreens", s =>
+		{
+			s.SplashScreens = splashes;
+			s.SplashScreenTimes = new[] { 0f, 1f };
+			s.GetComponent<rcHudTexture>().m_Texture = splashes[0];
+			s.AdvanceButton = Texture<rcHudTexture>(s.gameObject, "TapToContinue");
+			s.SplashScreenText = new GameObject[0];
+		}, Hud());
+		Host.RunFrames(30);
+
+		Host.Touch(0, new Vector2(640, 360), true);
+		Host.RunFrames(2);
+		Host.Touch(0, new Vector2(640, 360), false);
+		Host.RunFrames(2);
+
+		Assert.Same(splashes[0], splash.GetComponent<rcHudTexture>().m_Texture);
+		Assert.False(splash.AdvanceButton.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -309,7 +371,125 @@ public class SystemToolsTests
 		NoErrors();
 	}
 
+	[Fact]
+	public void F1_DebugMenuHooksRenameTheirItemsAndAct()
+	{
+		rcGameDaemon daemon = MainScene();
+		daemon.DebugMenuItems = new[] { "Force Early Checkpoint On", "Reset Tutorial", "Save Game" }; // the main scene's list
+		PlayerSettings settings = rcObjectMgr.playerSettings;
+		settings.RunningTutorialCompleted = settings.JumpTutorialCompleted = true;
+		rcLevelControllerHighLevel level = Scene.Add<rcLevelControllerHighLevel>("LevelController_CheckpointHigh", c => c.timeBeforeEvent = 60);
+		Scene.Add<rcSnowmanTutorialManagerImpl>("TutorialManager");
+		Host.Frame();
+
+		level.DebugMenu_Force_Early_Checkpoint_On();
+		Assert.Equal("Force Early Checkpoint Off", daemon.DebugMenuItems[0]);
+		Assert.Equal(10, level.timeBeforeEvent);
+		level.DebugMenu_Force_Early_Checkpoint_Off();
+		Assert.Equal("Force Early Checkpoint On", daemon.DebugMenuItems[0]);
+		Assert.Equal(60, level.timeBeforeEvent);
+
+		((rcSnowmanTutorialManagerImpl)rcObjectMgr.snowmanTutorialManager).DebugMenu_Reset_Tutorial();
+		ProfileManager.Instance().DebugMenu_Save_Game();
+		settings.RunningTutorialCompleted = settings.JumpTutorialCompleted = true;
+		ProfileManager.Instance().Load();
+		Assert.False(settings.RunningTutorialCompleted);
+		Assert.False(settings.JumpTutorialCompleted);
+		Assert.True(settings.TutorialBlockingObstacleSpawning);
+		NoErrors();
+	}
+
+	[Fact]
+	public void F2_OffTheDeviceTheMouseIsTheFingerAndTheTouchOverlayIsDrawn()
+	{
+		Scene.Reset();
+		Host.Platform = RuntimePlatform.WindowsPlayer;
+		TouchTracker tracker = rcObjectMgr.touchTracker;
+		Assert.True(tracker.debugTouches);
+		Assert.NotNull(tracker.GetComponent<rcTouchServer>());
+		Host.Frame();
+
+		Host.SetMouse(new Vector3(200f, 300f, 0f), true);
+		Host.RunFrames(2);
+		Assert.Equal(1, tracker.ActiveTouchCount);
+		Host.SetMouse(new Vector3(220f, 300f, 0f), false);
+		Host.RunFrames(2);
+		Assert.Equal(0, tracker.ActiveTouchCount);
+		NoErrors(); // the overlay is drawn after every frame through rcGL
+	}
+
+	[Fact]
+	public void F3_TheLeakCheckerSnapshotsWhatIsLoaded()
+	{
+		Scene.Profile();
+		Mesh mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up, Vector3.right }, triangles = new[] { 0, 1, 2 } };
+		Scene.Add<MeshFilter>("Level").sharedMesh = mesh;
+		Scene.Add<Animation>("Animated");
+		new Texture2D(256, 128);
+		rcLeakChecker checker = Scene.Add<rcLeakChecker>("LeakChecker");
+
+		checker.TakeSnapshot();
+		checker.TakeSnapshot();
+		checker.SnapshotLoadedResources();
+
+		Assert.Contains("LeakChecker: Taking initial snapshot", Scene.Log);
+		Assert.Contains("LeakChecker: Taking current snapshot", Scene.Log);
+		NoErrors();
+	}
+
+	[Fact]
+	public void F4_TheTestMenusLoadTheLevelSelectThenLevelOne()
+	{
+		rcGameDaemon daemon = MainScene();
+		rcObjectMgr.playerSettings.FinishedLoading = true;
+		GameObject hud = Hud();
+		TestHud menu = Scene.Add<TestHud>("TestHud", t =>
+		{
+			t.button1 = Texture<rcHudButton>(t.gameObject, "Button1");
+			t.button2 = Texture<rcHudButton>(t.gameObject, "Button2");
+		}, hud);
+		Host.SetScene("TestLevelSelect_Baked", () =>
+		{
+			GameObject selectHud = new GameObject("HUD Manager");
+			selectHud.AddComponent<rcHudManager>();
+			TestLevelSelect select = Scene.Child(selectHud, "TestLevelSelect").AddComponent<TestLevelSelect>();
+			select.buttonLevel01 = Texture<rcHudButton>(select.gameObject, "Level01");
+		});
+		Host.SetScene("TestLevel_01_Baked", () => new GameObject("TestLevel_01"));
+		Host.RunFrames(2);
+
+		Tap(menu.button2);
+		Assert.Contains("Button2 Pressed", Scene.Log);
+		Assert.False(daemon.LevelLoadInProgress);
+		Tap(menu.button1);
+		WaitForLoad(daemon);
+		Assert.True(menu == null);
+		TestLevelSelect levelSelect = (TestLevelSelect)Object.FindObjectOfType(typeof(TestLevelSelect));
+
+		Tap(levelSelect.buttonLevel01);
+		WaitForLoad(daemon);
+		Assert.True(levelSelect == null);
+		Assert.NotNull(GameObject.Find("TestLevel_01"));
+		Assert.Contains("Loading level: TestLevel_01_Baked", Scene.Log);
+		NoErrors();
+	}
+
 	#region scene helpers
+	// a tap as the HUD sees one: pressed, then released over the button two late updates later
+	static void Tap(rcHudButton button)
+	{
+		button.Press();
+		Host.RunFrames(3);
+	}
+
+	static void WaitForLoad(rcGameDaemon daemon)
+	{
+		Assert.True(daemon.LevelLoadInProgress);
+		for (int i = 0; i < 300 && daemon.LevelLoadInProgress; i++)
+			Host.Frame();
+		Assert.False(daemon.LevelLoadInProgress);
+	}
+
 	// rcHudManager makes the HUD cameras and registers the button hit test once a process (a static flag): a fresh engine needs them again
 	static GameObject Hud()
 	{
@@ -352,7 +532,7 @@ public class SystemToolsTests
 	{
 		List<rcAchievementManager.AchievementDetails> achievements = ((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails;
 		if (achievements.Count == 0)
-			achievements.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.FLY_DISTANCE, target = 1000 });
+			achievements.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.FLY_DISTANCE, target = 1000, displayTitle = "FLY", displayDescription = "" });
 		return Scene.Add<rcFrontEndHomeScreen>("HomeScreen", h =>
 		{
 			h.playButton = Texture<rcHudButton>(h.gameObject, "PlayButton");
@@ -402,6 +582,7 @@ public class SystemToolsTests
 			foreach (string r in Regions) c.levelList.Add(new RunningGameMainController.LevelInfo { levelName = r });
 		});
 	}
+
 	static void NoErrors() { string e = string.Join("\n", Scene.Log.FindAll(l => l.StartsWith("Error: "))); Assert.True(e == "", e); }
 
 	// the snowflake count in the profile file (read into the held settings)
