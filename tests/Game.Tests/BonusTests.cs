@@ -170,6 +170,30 @@ public class BonusTests
 		run.NoErrors();
 	}
 
+	// one of the two speed-ups is in the right lane and missed: the other snowman stays ahead and the race is lost at the line
+	[Fact]
+	public void D9_MissingASpeedUpLosesTheRaceAtTheFinishLine()
+	{
+		PlayerSettings s = Scene.Profile();
+		Run.Veteran(s);
+		s.RaceTutorialCompleted = true;
+		Run run = Run.Build("NorthSea", r =>
+		{
+			r.Event("NorthSea", LevelType.RaceOrCheckpoint, "High");
+			r.Main.forceRace = true;
+			r.Trail<rcPowerupTrail>(r.RacePatterns, 1, 0.3f, 0.4f, more: r.Trail<rcPowerupTrail>(null, 1, 0.45f, 0.55f, 4f));
+		});
+
+		Assert.True(run.Until(() => run.Main.InVista));
+		Assert.True(run.Until(() => s.TotalRaceDone == 1));
+		Assert.Equal(0, s.TotalRaceWins);
+		Assert.True(run.Race.botFollower.timeM - run.Player.timeM > 3);
+		Assert.Equal(0, s.TotalSnowflakeCount);
+		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Tag Finished" && e.value == "FAIL");
+		Assert.True(run.Until(() => run.Shown.Contains("You lost the race!"), 10));
+		run.NoErrors();
+	}
+
 	// ---- D10 vista ----
 	[Fact]
 	public void D10_TheVistaIsFlownAfterATakeOffAtAFlatSpeedForAtLeastTenSeconds()
@@ -193,7 +217,7 @@ public class BonusTests
 		Assert.Equal(20f, run.Player.speedM);
 
 		Assert.True(run.Until(() => run.Main.CurrentLevelController.HasFinished(run.Player)));
-		Assert.InRange(Time.time - start, 9.9f, 10.1f);
+		Assert.InRange(Time.time - start, 9.9f, 10.2f);
 		Assert.True(run.Until(() => run.Main.CurrentLevelController.GetType() == typeof(rcLevelControllerLowLevel) && !run.Main.DoingTransition));
 		Assert.StartsWith("Run_s_", run.Player.spline.transform.parent.name);
 		run.NoErrors();

@@ -4,8 +4,15 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class FrontEndTests
+public class FrontEndTests : IDisposable
 {
+	// game and stand-in statics these tests change, back as a new process has them
+	public void Dispose()
+	{
+		rcHudScale.applyFadeChav = false;
+		PlayGameServices.signInTestUser(null);
+	}
+
 	[Fact]
 	public void B1_HomeFirstActivationStartsTheSessionAndPlayOpensTheMap()
 	{
@@ -38,14 +45,10 @@ public class FrontEndTests
 	[Fact]
 	public void B2_UseATicketToStartAtAReachedPlace()
 	{
-		PlayerSettings settings = Profile();
-		settings.HasSeenMapIntro = settings.ShownMapTicketExplanation = settings.FinishedLoading = true;
-		settings.reachedLevels.Add("HomeCounties");
+		PlayerSettings settings = MapProfile();
 		settings.TicketCount = 1;
-		rcFrontEnd fe = MainGame();
-		rcFrontEndMapScreen map = fe.mapScreen;
-		Host.RunFrames(12);
-		fe.ChangeScreen(rcFrontEndBase.SCREEN.MAP); // as the home screen's play button does (B1)
+		rcFrontEndMapScreen map = MapScene();
+		rcFrontEnd fe = map.frontEndController;
 		Assert.Equal("HomeCounties", settings.FurthestLocationReached);
 
 		Tap(Icon(map.homeCountiesLocation));
@@ -127,7 +130,7 @@ public class FrontEndTests
 		Assert.Equal("7", StatValue(stats, "Games played"));
 		Assert.Equal("01:02:05", StatValue(stats, "Flight time"));
 		Assert.Equal("12.3miles", StatValue(stats, "Total distance"));
-		Assert.Equal("1/2", StatValue(stats, "Achievements"));
+		Assert.Equal("1/26", StatValue(stats, "Achievements"));
 		Assert.Equal(26, stats.transform.FindChild("Scroller").childCount);
 		Tap(stats.backButton);
 		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);
@@ -163,6 +166,8 @@ public class FrontEndTests
 	{
 		PlayerSettings settings = Profile();
 		settings.TotalDistance = 10f;
+		for (int i = 0; i < Achieved.Count; i++)
+			Achieved[i].iconType = rcChallengeManager.IconType.ACH_FlyDistance1 + i; // each achievement its own icon, as in the inspector
 		PlayGameServices.signInTestUser("Ann");
 		rcObjectMgr.gameServicesManager.GameServicesManager.Init(); // as the home screen does (B1)
 		rcObjectMgr.gameServicesManager.GameServicesManager.Login();
@@ -174,8 +179,8 @@ public class FrontEndTests
 		Host.Frame();
 
 		var rows = screen.GetComponentsInChildren<rcFrontEndAchievementsItem>(true);
-		Assert.Equal(2, rows.Length);
-		Assert.Equal("Total distance", Label(rows[0].nameText));
+		Assert.Equal(26, rows.Length);
+		Assert.EndsWith("FLY_DISTANCE", Label(rows[0].nameText));
 		Assert.True(rows[0].boughtDisplay.gameObject.activeSelf);
 		Assert.Same(rows[0].Icon, rows[0].AchievementIcon.transform.parent);
 		Assert.False(rows[1].boughtDisplay.gameObject.activeSelf);
@@ -217,18 +222,10 @@ public class FrontEndTests
 	[Fact]
 	public void B9_ResultsFlowFromTheMapThroughChallengesToTheShop()
 	{
-		PlayerSettings settings = Profile();
-		settings.FinishedLoading = true;
-		settings.selectedStartLocation = "Hastings";
-		settings.LevelsReachedThisRun = 1; // what the run's end leaves (D2)
-		settings.LevelsReachedThisGame = new List<string> { "HomeCounties" };
-		settings.LocalisedLevelName = "LOC_HomeCounties";
+		PlayerSettings settings = ResultsProfile();
 		settings.DistanceTravelledLastPlaysession = 12.345f;
-		settings.BestDistance = 5f;
-		settings.HasSeenChallengePrompt = true;
 		settings.TotalLevelReached = 2;
-		rcFrontEnd fe = FrontEnd(rcFrontEnd.FrontEndUse.resultsScreen, f => { Map(f); Challenges(f, true); Results(f); });
-		HudController(fe);
+		rcFrontEnd fe = ResultsScene();
 		var challenges = (rcFrontEndChallengesScreen)fe.challengesScreen;
 		var results = (rcFrontEndResultsScreen)fe.resultsScreen;
 		Host.RunFrames(45);
@@ -282,6 +279,154 @@ public class FrontEndTests
 		Assert.True(onStart.prePlayScreen.gameObject.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 		NoExceptions();
+	}
+
+	// ---- rules and error paths ----
+
+	[Theory]
+	[InlineData(true, "FrontEndShop_Baked")]
+	[InlineData(false, "MainMenu_Baked")]
+	public void B1_HomeShopAndMainMenuLoadTheirScenes(bool shop, string level)
+	{
+		PlayerSettings settings = Profile();
+		settings.HasSeenShopIntro = settings.FinishedLoading = true;
+		rcFrontEndHomeScreen home = HomeScene(settings);
+
+		Tap(shop ? home.shopButton : home.mainMenuButton);
+
+		AssertLoads(level);
+	}
+
+	[Fact]
+	public void B1_ShopAndMainMenuWaitForTheShopIntro()
+	{
+		rcFrontEndHomeScreen home = HomeScene(Profile());
+
+		Assert.True(home.playButton.gameObject.activeSelf);
+		Assert.False(home.shopButton.gameObject.activeSelf || home.mainMenuButton.gameObject.activeSelf);
+	}
+
+	// the harmless mistake: three tickets cost 2000 snowflakes; with fewer the IAP manager is asked for the shortfall
+	[Theory]
+	[InlineData(1999, 0, 1999)]
+	[InlineData(2000, 3, 0)]
+	public void B2_ThreeTicketsCost2000Snowflakes(int snowflakes, int tickets, int snowflakesLeft)
+	{
+		PlayerSettings settings = MapProfile();
+		settings.TotalSnowflakeCount = snowflakes;
+		rcFrontEndMapScreen map = MapScene();
+
+		Tap(Icon(map.homeCountiesLocation));
+		Assert.True(map.ticketBuyPrompt.activeSelf);
+		Host.RunFrames(5);
+		Tap(map.ticketBuyYes3Button);
+		Host.RunFrames(30);
+
+		Assert.Equal(tickets, settings.TicketCount);
+		Assert.Equal(snowflakesLeft, settings.TotalSnowflakeCount);
+		Assert.Equal(tickets == 0, map.ticketBuyPrompt.activeSelf);
+		Assert.Equal(tickets == 0, Scene.Log.Exists(l => l.EndsWith("CalculateProductToOffer. requiredSnowflakes=1")));
+		NoExceptions();
+	}
+
+	[Fact]
+	public void B2_LockedPlacesOnlyShowTheLockAndHastingsNeedsNoTicket()
+	{
+		PlayerSettings settings = MapProfile();
+		settings.reachedLevels.Clear();
+		rcFrontEndMapScreen map = MapScene();
+
+		Tap(Icon(map.wessexLocation));
+		Assert.True(map.ticketLockPrompt.activeSelf);
+		Host.RunFrames(5);
+		Tap(map.ticketLockButton);
+		Assert.False(map.ticketLockPrompt.activeSelf);
+		Host.RunFrames(5);
+		Tap(Icon(map.hastingsLocation));
+		Host.RunFrames(40);
+
+		Assert.True(map.frontEndController.StartGameSelected);
+		Assert.Equal("Hastings", settings.selectedStartLocation);
+		Assert.Equal(0, settings.TotalTicketsUsed);
+		NoExceptions();
+	}
+
+	[Theory]
+	[InlineData(true, 0)]
+	[InlineData(false, 5)]
+	public void B4_ResetGameAsksFirst(bool yes, int ticketsLeft)
+	{
+		PlayerSettings settings = Profile();
+		settings.TicketCount = 5;
+		rcFrontEndOptionsScreen options = OptionsScene();
+
+		Tap(options.resetGameButton);
+		Assert.True(options.resetGamePrompt.activeSelf);
+		Tap(yes ? options.resetYes : options.resetNo);
+
+		Assert.False(options.resetGamePrompt.activeSelf);
+		Assert.Equal(ticketsLeft, settings.TicketCount);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void B4_MetricsStayOffWhereTheServiceCannotBeUsed()
+	{
+		PlayerSettings settings = Profile();
+		rcFrontEndOptionsScreen options = OptionsScene();
+
+		Tap(options.recordMetricsButton);
+
+		Assert.True(options.recordMetricsButton.disabled);
+		Assert.True(settings.MetricsEnabled);
+		Assert.Equal("Record metrics: OFF", Label(options.recordMetricsText));
+	}
+
+	// after the first shop visit the results offer play again and the main menu (the prompt is gone)
+	[Theory]
+	[InlineData(true, "ChartBoost_Baked", rcFrontEndBase.SCREEN.HOME)]
+	[InlineData(false, "MainMenu_Baked", rcFrontEndBase.SCREEN.MAIN_MENU)]
+	public void B9_ResultsButtonsAfterTheFirstShopVisit(bool playAgain, string level, rcFrontEndBase.SCREEN loadInto)
+	{
+		PlayerSettings settings = ResultsProfile();
+		settings.HasBeenToTheShop = true;
+		settings.DistanceTravelledLastPlaysession = 3f;
+		rcFrontEnd fe = ResultsScene();
+		var results = (rcFrontEndResultsScreen)fe.resultsScreen;
+		fe.ChangeScreen(rcFrontEndBase.SCREEN.RESULTS); // as the challenges screen does when it is done
+		Host.Frame();
+
+		Assert.True(results.previousBestText.gameObject.activeSelf);
+		Assert.False(results.newHighScoreText.gameObject.activeSelf || results.shopPrompt.activeSelf);
+		Assert.Equal(5f, settings.BestDistance);
+		Tap(playAgain ? results.playAgainButton : results.mainMenuButton);
+
+		Assert.True(settings.FirstPlaythroughCompleted);
+		Assert.Equal(loadInto, settings.FrontEndLoadInto);
+		AssertLoads(level);
+	}
+
+	// what the orphaned path does: the hand-over goes to a front end with no SHOP screen, so nothing is shown and time
+	// stays stopped
+	[Fact]
+	public void B10_WithoutTicketsTheShopHandOverFindsNoShopScreen()
+	{
+		PlayerSettings settings = Profile();
+		settings.FinishedLoading = true;
+		settings.reachedLevels.Add("HomeCounties");
+		rcFrontEndOnStart onStart = OnStart();
+		Host.RunFrames(2);
+		onStart.ChangeScreen(rcFrontEndBase.SCREEN.USE_TICKET);
+
+		Tap(Column(onStart.useTicketScreen, "HomeCounties"));
+
+		rcFrontEndShopScreen shop = onStart.useTicketScreen.shopLink;
+		Assert.False(onStart.useTicketScreen.gameObject.activeSelf);
+		Assert.True(shop.stayPaused);
+		Assert.Equal(rcFrontEndShopScreen.SubShops.BOOSTS, shop.initialSubShop);
+		Assert.False(shop.gameObject.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("", onStart.DestinationSelected());
 	}
 
 	#region Scene kit
@@ -433,14 +578,6 @@ public class FrontEndTests
 	static PlayerSettings Profile()
 	{
 		Scene.Profile();
-		Host.LogReceived += l => System.IO.File.AppendAllText("/tmp/fe.log", l + "\n"); //DBG
-		// the AchievementManager system prefab as the game ships it holds achievements (with none, its CheckAchievements
-		// coroutine never yields)
-		var details = ((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails;
-		details.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.FLY_DISTANCE,
-			displayTitle = "FE_STATS_GROUP_02_STAT_03", displayDescription = "FE_STATS_GROUP_02_STAT_03", target = 10, iconType = (rcChallengeManager.IconType)1 });
-		details.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.COLLECT_SNOWFLAKES,
-			displayTitle = "FE_STATS_GROUP_03_STAT_04", displayDescription = "FE_STATS_GROUP_03_STAT_04", target = 100, iconType = (rcChallengeManager.IconType)2 });
 		Assert.NotNull(rcObjectMgr.gameDaemon);
 		Host.Frame();
 		return rcObjectMgr.playerSettings;
@@ -475,6 +612,7 @@ public class FrontEndTests
 	// the front end under a HUD manager, with a ChallengeManager beside it (rcFrontEnd.Prepare finds both by name)
 	static rcFrontEnd FrontEnd(rcFrontEnd.FrontEndUse use, Action<rcFrontEnd> screens)
 	{
+		rcHudScale.applyFadeChav = use == rcFrontEnd.FrontEndUse.menuScene; // as rcMainDaemon sets it loading the level
 		// rcHudManager makes its cameras and hit tests once a process (static); Host.Reset destroyed them
 		typeof(rcHudManager).GetField("inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		GameObject hud = Scene.Add<rcHudManager>("Layer_Built_HUD").gameObject;
@@ -512,7 +650,7 @@ public class FrontEndTests
 	static rcHudText Text(Component parent, string name)
 	{
 		GameObject go = Scene.Child(parent.gameObject, name);
-		go.AddComponent<MeshRenderer>();
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("x"));
 		go.AddComponent<TextMesh>();
 		return go.AddComponent<rcHudText>();
 	}
@@ -551,6 +689,63 @@ public class FrontEndTests
 		s.resetNo = Tex<rcHudMultiStateButton>(s.resetGamePrompt.transform, "No");
 		s.resetNo.transform.position = new Vector3(2f, 0f, 0f);
 		return s;
+	}
+
+	static rcFrontEndHomeScreen HomeScene(PlayerSettings settings)
+	{
+		rcFrontEnd fe = MainGame();
+		Host.Frame();
+		fe.ChangeScreen(settings.FrontEndLoadInto); // rcLevelControllerFrontEnd.ManualStart
+		Host.RunFrames(12);
+		return (rcFrontEndHomeScreen)fe.homeScreen;
+	}
+
+	static PlayerSettings MapProfile()
+	{
+		PlayerSettings settings = Profile();
+		settings.HasSeenMapIntro = settings.ShownMapTicketExplanation = settings.FinishedLoading = true;
+		settings.reachedLevels.Add("HomeCounties");
+		return settings;
+	}
+
+	// the map as the home screen's play button opens it (B1)
+	static rcFrontEndMapScreen MapScene()
+	{
+		rcFrontEnd fe = MainGame();
+		Host.RunFrames(12);
+		fe.ChangeScreen(rcFrontEndBase.SCREEN.MAP);
+		return fe.mapScreen;
+	}
+
+	static rcFrontEndOptionsScreen OptionsScene()
+	{
+		rcFrontEndOptionsScreen options = null;
+		rcFrontEnd fe = Menu(f => options = Options(f));
+		Host.RunFrames(12);
+		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).optionsButton);
+		return options;
+	}
+
+	// what the run's end leaves for Results_Baked (D2)
+	static PlayerSettings ResultsProfile()
+	{
+		PlayerSettings settings = Profile();
+		settings.FinishedLoading = settings.HasSeenChallengePrompt = true;
+		settings.selectedStartLocation = "Hastings";
+		settings.LevelsReachedThisRun = 1;
+		settings.LevelsReachedThisGame = new List<string> { "HomeCounties" };
+		settings.LocalisedLevelName = "LOC_HomeCounties";
+		settings.BestDistance = 5f;
+		return settings;
+	}
+
+	// Results_Baked: the front end opens on the results map, then challenges and results
+	static rcFrontEnd ResultsScene()
+	{
+		rcFrontEnd fe = FrontEnd(rcFrontEnd.FrontEndUse.resultsScreen, f => { Map(f); Challenges(f, true); Results(f); });
+		HudController(fe);
+		Host.Frame();
+		return fe;
 	}
 
 	static GameObject StatLinePrefab()
@@ -596,13 +791,18 @@ public class FrontEndTests
 	}
 
 	// one HUD texture a challenge icon type, as the scene's ChallengeIconManager lists them
-	static ChallengeIconManager Icons(Component parent)
+	static ChallengeIconManager Icons(Component parent, rcChallengeManager.IconType first, int count)
 	{
 		var m = Child(parent, "Icons").AddComponent<ChallengeIconManager>();
 		m.ChallengeIconInfo = new List<ChallengeIconManager.IconInfo>();
-		for (int i = 1; i <= ChallengeTypes.Length; i++)
-			m.ChallengeIconInfo.Add(new ChallengeIconManager.IconInfo { IconType = (rcChallengeManager.IconType)i, HudTexture = Tex<rcHudTexture>(m, "Icon" + i) });
+		for (int i = 0; i < count; i++)
+			m.ChallengeIconInfo.Add(new ChallengeIconManager.IconInfo { IconType = first + i, HudTexture = Tex<rcHudTexture>(m, "Icon" + i) });
 		return m;
+	}
+
+	static List<rcAchievementManager.AchievementDetails> Achieved
+	{
+		get { return ((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails; }
 	}
 
 	static rcFrontEndAchievementsScreen Achievements(rcFrontEnd fe)
@@ -612,12 +812,12 @@ public class FrontEndTests
 		s.frontEndController = fe;
 		s.backButton = Btn(s, "Back");
 		s.gameServicesButton = Btn(s, "GooglePlay");
-		s.ChallengeIconManager = Icons(s);
+		s.ChallengeIconManager = Icons(s, rcChallengeManager.IconType.ACH_FlyDistance1, Achieved.Count);
 		rcFrontEndAchievementsItem item = Host.Prefab("Achievement").AddComponent<rcFrontEndAchievementsItem>();
 		foreach (string t in new[] { "nameText", "boughtNameText", "costText", "subTitleText", "boughtSubTitleText" })
 		{
 			GameObject go = Host.Prefab(t, item.gameObject);
-			go.AddComponent<MeshRenderer>();
+			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("x"));
 			go.AddComponent<TextMesh>();
 			typeof(rcFrontEndAchievementsItem).GetField(t).SetValue(item, go.AddComponent<rcHudText>());
 		}
@@ -644,7 +844,7 @@ public class FrontEndTests
 			s.backButton = Btn(s, "Back");
 		s.messagePrompt = Prompt(s, "FirstTimePrompt");
 		s.messageOkButton = Btn(s.messagePrompt.transform, "Ok");
-		s.ChallengesIconManager = Icons(s);
+		s.ChallengesIconManager = Icons(s, (rcChallengeManager.IconType)1, ChallengeTypes.Length);
 		s.challengeDisplays = new rcFrontEndChallengeInfo[3];
 		for (int i = 0; i < 3; i++)
 		{
@@ -696,7 +896,7 @@ public class FrontEndTests
 			use.locationButtonRoot = Child(use, "Columns");
 			foreach (string level in new[] { "Hastings", "HomeCounties", "Wessex" })
 				Btn(use.locationButtonRoot.transform, level + "Column");
-			use.shopLink = Prompt(use, "Shop").AddComponent<rcFrontEndShopScreen>();
+			use.shopLink = Prompt(go.transform, "Shop").AddComponent<rcFrontEndShopScreen>();
 			o = go.AddComponent<rcFrontEndOnStart>();
 			o.menuFrontend = menu;
 			o.prePlayScreen = pre;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Level = RunningGameMainController.LevelInfo;
 using LevelType = RunningGameMainController.LevelType;
 using Parent = RunningGameMainController.ParentLevel;
@@ -11,9 +10,6 @@ using Parent = RunningGameMainController.ParentLevel;
 // D1..D5: the run (EndlessRunnerMain_Baked) and the level scenes it streams, built as far as the code reaches.
 public class RunTests
 {
-	readonly ITestOutputHelper output;
-	public RunTests(ITestOutputHelper output) { this.output = output; }
-
 	[Fact]
 	public void D1_RunFromTheFrontEndSteerJumpCollectSnowflakesAndReachTheNextLocation()
 	{
@@ -348,8 +344,6 @@ public class RunTests
 	public void D1_ALocationUnlocksOnlyTheFirstTimeItIsReached(bool reachedBefore)
 	{
 		PlayerSettings s = Profile(p => { if (reachedBefore) p.reachedLevels.Add("HomeCounties"); });
-		// the daemon fills the list again from the file when it starts
-		s.reachedLevels.Clear();
 		Run run = Run.Build("Hastings", new string[0]);
 		Until(() => run.Main.LevelsReachedThisGame.Contains("HomeCounties"), 1200);
 		Host.RunFrames(5);
@@ -495,20 +489,16 @@ public class RunTests
 		Host.Frame();
 	}
 
-	void Dump()
-	{
-		foreach (string l in Scene.Log.Where(l => l.StartsWith("Error") || l.Contains("rror")).Select(l => string.Join("\n", l.Split('\n').Take(5))).Distinct().Take(20)) output.WriteLine(l);
-	}
-
 	#region scene
+	// a returning player's profile (the tutorials done), as loaded at the start
 	static PlayerSettings Profile(Action<PlayerSettings> setup = null)
 	{
 		PlayerSettings s = Scene.Profile();
-		if (setup != null) setup(s);
 		s.IntroWarningPrompted = true;
 		s.RunningTutorialCompleted = s.SwipeTutorialCompleted = s.JumpTutorialCompleted = s.MotorbikeTutorialCompleted = s.SnowdogTutorialCompleted = true;
-		// the daemon loads the profile from its file when it starts
-		ProfileManager.Instance().Save();
+		// derived from RunningTutorialCompleted when the profile is loaded
+		s.TutorialBlockingObstacleSpawning = s.TutorialBlockingOffTrackSnowflakesSpawning = s.TutorialBlockingTrackSnowflakesSpawning = false;
+		if (setup != null) setup(s);
 		return s;
 	}
 

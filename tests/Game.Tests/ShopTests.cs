@@ -298,8 +298,10 @@ public class ShopTests : IDisposable
 		Tap(s.mysteryGiftButton.mainButton);
 		if (allOwned)
 		{
+			Assert.False(s.mysteryGiftButton.mainButton.gameObject.activeSelf);
 			Assert.Equal(600, ps.TotalSnowflakeCount);
 			Assert.False(g.gameObject.activeSelf);
+			NoErrors();
 			return;
 		}
 		Assert.Equal(100, ps.TotalSnowflakeCount);

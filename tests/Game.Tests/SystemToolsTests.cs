@@ -490,10 +490,8 @@ public class SystemToolsTests
 		Assert.False(daemon.LevelLoadInProgress);
 	}
 
-	// rcHudManager makes the HUD cameras and registers the button hit test once a process (a static flag): a fresh engine needs them again
 	static GameObject Hud()
 	{
-		typeof(rcHudManager).GetField("inited", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		return Scene.Add<rcHudManager>("HUD Manager").gameObject;
 	}
 
@@ -526,13 +524,8 @@ public class SystemToolsTests
 		}, hud);
 	}
 
-	// the home screen starts the system managers; the AchievementManager prefab holds its achievements (its checking loop
-	// never yields with none, and the host's stand-in prefab has none)
 	static rcFrontEndHomeScreen HomeScreen(GameObject hud)
 	{
-		List<rcAchievementManager.AchievementDetails> achievements = ((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails;
-		if (achievements.Count == 0)
-			achievements.Add(new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.FLY_DISTANCE, target = 1000, displayTitle = "FLY", displayDescription = "" });
 		return Scene.Add<rcFrontEndHomeScreen>("HomeScreen", h =>
 		{
 			h.playButton = Texture<rcHudButton>(h.gameObject, "PlayButton");
@@ -597,10 +590,8 @@ public class SystemToolsTests
 	static rcGameDaemon MainScene()
 	{
 		Scene.Profile();
-		rcGameDaemon daemon = rcObjectMgr.gameDaemon;
 		rcObjectMgr.SetPersistentTag();
-		Host.Frame();
-		return daemon;
+		return rcObjectMgr.gameDaemon;
 	}
 	#endregion
 }
