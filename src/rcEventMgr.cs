@@ -320,7 +320,7 @@ public class rcEventMgr : MonoBehaviour
         return newList;
     }
 
-    public rcActionList Fire(string eventId, rcAction.AudioType type, GameObject obj, bool addToStartedList)
+    public rcActionList Fire(string eventId, rcAction.AudioType type, GameObject obj, bool addToStartedList = true)
     {
         if (CanPlayActionList(eventId) == false ||
             CanPlayType(type) == false)

@@ -8,6 +8,7 @@ namespace Chartboost
 		public static event Action<string> didFailToLoadInterstitialEvent;
 		public static event Action<string> didCloseInterstitialEvent;
 
+		internal static void Reset() { didFailToLoadInterstitialEvent = null; didCloseInterstitialEvent = null; }
 		internal static void onDidFailToLoadInterstitial(string location) { PluginCallbacks.Later(() => didFailToLoadInterstitialEvent?.Invoke(location)); }
 	}
 }

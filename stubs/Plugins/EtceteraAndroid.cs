@@ -23,6 +23,8 @@ public static class EtceteraAndroid
 		Debug.Log("EtceteraAndroid alert: " + title + " - " + message + " [" + string.Join(" | ", buttons) + "]");
 	}
 
+	internal static void Reset() { alertButtons = null; }
+
 	public static void showWebView(string url)
 	{
 		Debug.Log("EtceteraAndroid.showWebView: " + url);

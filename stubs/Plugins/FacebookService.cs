@@ -33,6 +33,7 @@ public static class FacebookService
 	public static void Reset()
 	{
 		user = null;
+		lastId = 0;
 		received.Clear();
 		SentRequests.Clear();
 	}

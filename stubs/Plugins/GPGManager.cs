@@ -12,6 +12,7 @@ public class GPGManager : Prime31.AbstractManager
 	public static event Action<string, bool> unlockAchievementSucceededEvent;
 	public static event Action<string, string> unlockAchievementFailedEvent;
 
+	internal static void Reset() { authenticationSucceededEvent = null; authenticationFailedEvent = null; userSignedOutEvent = null; submitScoreSucceededEvent = null; submitScoreFailedEvent = null; unlockAchievementSucceededEvent = null; unlockAchievementFailedEvent = null; }
 	internal static void onAuthenticationSucceeded(string user) { PluginCallbacks.Later(() => authenticationSucceededEvent?.Invoke(user)); }
 	internal static void onAuthenticationFailed(string error) { PluginCallbacks.Later(() => authenticationFailedEvent?.Invoke(error)); }
 	internal static void onUserSignedOut() { PluginCallbacks.Later(() => userSignedOutEvent?.Invoke()); }

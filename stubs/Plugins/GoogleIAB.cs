@@ -56,6 +56,13 @@ public static class GoogleIAB
 		nextPurchaseApproved = true;
 	}
 
+	internal static void Reset()
+	{
+		inventory.Clear();
+		nextPurchaseApproved = false;
+		logging = false;
+	}
+
 	static void Log(string text)
 	{
 		if (logging)

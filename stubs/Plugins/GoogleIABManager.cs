@@ -12,6 +12,7 @@ public class GoogleIABManager : Prime31.AbstractManager
 	public static event Action<GooglePurchase> purchaseSucceededEvent;
 	public static event Action<string> purchaseFailedEvent;
 
+	internal static void Reset() { billingSupportedEvent = null; billingNotSupportedEvent = null; queryInventorySucceededEvent = null; queryInventoryFailedEvent = null; purchaseCompleteAwaitingVerificationEvent = null; purchaseSucceededEvent = null; purchaseFailedEvent = null; }
 	internal static void onBillingSupported() { PluginCallbacks.Later(() => billingSupportedEvent?.Invoke()); }
 	internal static void onQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus) { PluginCallbacks.Later(() => queryInventorySucceededEvent?.Invoke(purchases, skus)); }
 	internal static void onPurchaseSucceeded(GooglePurchase purchase) { PluginCallbacks.Later(() => purchaseSucceededEvent?.Invoke(purchase)); }

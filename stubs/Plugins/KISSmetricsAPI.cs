@@ -15,6 +15,12 @@ public static class KISSmetricsAPI
 	/// <summary>Events received, oldest first (tests read and clear this).</summary>
 	public static readonly List<Event> Events = new List<Event>();
 
+	internal static void Reset()
+	{
+		ApiKey = null;
+		Events.Clear();
+	}
+
 	/// <summary>Starts the service with an API key; any non-empty key is accepted.</summary>
 	public static bool Init(string apiKey)
 	{

@@ -18,6 +18,12 @@ public static class PlayGameServices
 			GPGManager.onUserSignedOut();
 	}
 
+	internal static void Reset()
+	{
+		signedInUser = null;
+		unlockedAchievements.Clear();
+	}
+
 	public static bool isSignedIn()
 	{
 		return signedInUser != null;

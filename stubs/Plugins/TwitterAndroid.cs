@@ -12,6 +12,8 @@ public static class TwitterAndroid
 		signedInUser = name;
 	}
 
+	internal static void Reset() { signedInUser = null; }
+
 	public static void init(string consumerKey, string consumerSecret)
 	{
 		Debug.Log("TwitterAndroid.init");

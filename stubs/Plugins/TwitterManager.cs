@@ -9,6 +9,7 @@ public class TwitterManager : Prime31.AbstractManager
 	public static event Action<string> requestDidFailEvent;
 	public static event Action<bool> tweetSheetCompletedEvent;
 
+	internal static void Reset() { loginSucceededEvent = null; loginFailedEvent = null; requestDidFinishEvent = null; requestDidFailEvent = null; tweetSheetCompletedEvent = null; }
 	internal static void onLoginSucceeded(string username) { PluginCallbacks.Later(() => loginSucceededEvent?.Invoke(username)); }
 	internal static void onLoginFailed(string error) { PluginCallbacks.Later(() => loginFailedEvent?.Invoke(error)); }
 	internal static void onRequestDidFinish(object result) { PluginCallbacks.Later(() => requestDidFinishEvent?.Invoke(result)); }

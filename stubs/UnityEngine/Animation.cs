@@ -10,45 +10,35 @@ namespace UnityEngine
 	{
 		Dictionary<string, object> m_Params = new Dictionary<string, object>();
 		public float speed = 1f;
-		internal float forcedNormalizedTime;
 		internal override void AfterClone() { m_Params = new Dictionary<string, object>(m_Params); }
 
 		T Get<T>(string n) { object v; return m_Params.TryGetValue(n, out v) && v is T ? (T)v : default(T); }
 		public void SetBool(string n, bool v) { m_Params[n] = v; }
 		public bool GetBool(string n) { return Get<bool>(n); }
 		public void SetFloat(string n, float v) { m_Params[n] = v; }
-		public float GetFloat(string n) { return Get<float>(n); }
 		public void SetInteger(string n, int v) { m_Params[n] = v; }
 		public int GetInteger(string n) { return Get<int>(n); }
-		public void SetTrigger(string n) { m_Params[n] = true; }
-		public void ForceStateNormalizedTime(float t) { forcedNormalizedTime = t; }
+		public void ForceStateNormalizedTime(float t) { }
 	}
-	// Clips are added with AddClip; enabled states advance by deltaTime * speed each frame.
-	public sealed class Animation : Behaviour, IEnumerable
+	// Enabled states advance by deltaTime * speed each frame.
+	public sealed class Animation : Behaviour
 	{
 		List<AnimationState> m_States = new List<AnimationState>();
 		bool m_Seen;
-		public AnimationClip clip;
-		public bool playAutomatically = true;
-		public WrapMode wrapMode = WrapMode.Default;
+		internal AnimationClip clip;
+		internal bool playAutomatically = true;
+		internal WrapMode wrapMode = WrapMode.Default;
 		public AnimationCullingType cullingType = AnimationCullingType.BasedOnRenderers;
 
 		internal override void AfterClone()
 		{
 			m_States = m_States.ConvertAll(s => new AnimationState(this, s.clip, s.name));
 		}
-		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
 		public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
 		public int GetClipCount() { return m_States.Count; }
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			m_States.RemoveAll(s => s.name == newName);
-			m_States.Add(new AnimationState(this, clip, newName));
-			if (this.clip == null) this.clip = clip;
-		}
 		public bool isPlaying { get { return m_States.Exists(s => s.enabled); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
-		public bool Play() { return clip != null && Play(m_States.Find(s => s.clip == clip)?.name ?? ""); }
+		internal bool Play() { return clip != null && Play(m_States.Find(s => s.clip == clip)?.name ?? ""); }
 		// Starts the state (without rewinding it if it is playing) and stops the others.
 		public bool Play(string name)
 		{
@@ -60,10 +50,6 @@ namespace UnityEngine
 			st.weight = 1f;
 			return true;
 		}
-		public void CrossFade(string name) { Play(name); }
-		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void Stop() { foreach (AnimationState s in m_States) s.Stop(); }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.Stop(); }
 		// Applies the states to the bones: there are no curves here, so nothing moves.
 		public void Sample() { }
 
@@ -84,7 +70,7 @@ namespace UnityEngine
 	{
 		readonly Animation m_Owner;
 		WrapMode m_WrapMode;
-		public readonly AnimationClip clip;
+		internal readonly AnimationClip clip;
 		public string name;
 		public bool enabled;
 		public float weight, speed = 1f, time;
@@ -102,10 +88,10 @@ namespace UnityEngine
 		}
 		internal void Stop() { enabled = false; time = 0f; weight = 0f; }
 	}
-	public sealed class AnimationClip : Object
+	internal sealed class AnimationClip : Object
 	{
-		public float length;
-		public WrapMode wrapMode = WrapMode.Default;
+		internal float length;
+		internal WrapMode wrapMode = WrapMode.Default;
 	}
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 	public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }

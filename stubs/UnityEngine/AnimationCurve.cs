@@ -7,12 +7,7 @@ namespace UnityEngine
 	public class AnimationCurve
 	{
 		readonly List<Keyframe> m_Keys = new List<Keyframe>();
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-		public Keyframe[] keys
-		{
-			get { return m_Keys.ToArray(); }
-			set { m_Keys.Clear(); if (value != null) m_Keys.AddRange(value); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
-		}
+		public AnimationCurve(params Keyframe[] keys) { if (keys != null) m_Keys.AddRange(keys); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
 		public int length { get { return m_Keys.Count; } }
 		public Keyframe this[int index] { get { return m_Keys[index]; } }
 		// Clamped outside the keys; cubic Hermite between keys from their tangents (an infinite tangent steps).

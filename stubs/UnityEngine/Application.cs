@@ -26,8 +26,9 @@ namespace UnityEngine
 				return p;
 			}
 		}
-		public static int targetFrameRate { get; set; } = -1;
-		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
+		public static int targetFrameRate { internal get; set; } = -1;
+		// nothing loads in the background here
+		public static ThreadPriority backgroundLoadingPriority { set { } }
 		public static string loadedLevelName { get { return level; } }
 
 		// a load asked for during a frame happens at the end of that frame, otherwise at once
@@ -40,7 +41,7 @@ namespace UnityEngine
 		}
 		public static void Quit() { Engine.quit = true; }
 
-		internal static void Reset() { plat = RuntimePlatform.Android; persistent = null; level = ""; targetFrameRate = -1; backgroundLoadingPriority = ThreadPriority.Normal; }
+		internal static void Reset() { plat = RuntimePlatform.Android; persistent = null; level = ""; targetFrameRate = -1; }
 	}
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }

@@ -25,10 +25,9 @@ namespace UnityEngine
 	// Reads file:// URLs and plain paths at once; anything else is not found (there is no network).
 	public sealed class WWW : IDisposable
 	{
-		public readonly string url;
+		readonly string url;
 		public byte[] bytes { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
 		public WWW(string url)
 		{
 			this.url = url;
@@ -38,7 +37,6 @@ namespace UnityEngine
 			bytes = new byte[0];
 			error = "not found";
 		}
-		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		// A bundle for the fetched file (holding no assets), or null when nothing was fetched.
 		AssetBundle m_Bundle;
 		public AssetBundle assetBundle { get { return error != null ? null : m_Bundle ?? (m_Bundle = new AssetBundle { name = Path.GetFileName(url) }); } }

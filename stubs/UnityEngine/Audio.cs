@@ -9,8 +9,8 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, dopplerLevel = 1f, time;
-		public bool loop, playOnAwake = true, ignoreListenerVolume;
+		public float volume = 1f, dopplerLevel = 1f, time;
+		public bool playOnAwake = true, ignoreListenerVolume;
 		bool m_Playing, m_Paused, m_Seen;
 
 		public bool isPlaying { get { return m_Playing && !m_Paused; } }
@@ -23,21 +23,18 @@ namespace UnityEngine
 		{
 			if (!m_Seen) { m_Seen = true; if (playOnAwake && clip != null) Play(); }
 			if (!isPlaying || AudioListener.pause || !enabled) return;
-			time += dt * pitch;
-			if (clip == null || clip.length <= 0f || time < clip.length) return;
-			if (loop) time %= clip.length;
-			else Stop();
+			time += dt;
+			if (clip != null && clip.length > 0f && time >= clip.length) Stop();
 		}
 	}
 	public sealed class AudioClip : Object
 	{
-		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
-		public int samples { get; private set; }
-		public int frequency { get; private set; }
-		public int channels { get; private set; }
+		internal float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
+		internal int samples { get; private set; }
+		internal int frequency { get; private set; }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 		}
 	}
 	public sealed class AudioListener : Behaviour

@@ -7,16 +7,15 @@ namespace UnityEngine
 {
 	public sealed class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
+		public float orthographicSize = 5f, depth;
+		internal float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public bool orthographic;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
 		public RenderTexture targetTexture;
-		public Rect rect = new Rect(0f, 0f, 1f, 1f);
+		internal Rect rect = new Rect(0f, 0f, 1f, 1f);
 		float? m_Aspect;
-		bool m_Custom, m_CustomView;
-		Matrix4x4 m_Projection, m_View;
 
 		// The first enabled camera tagged "MainCamera".
 		public static Camera main
@@ -45,28 +44,26 @@ namespace UnityEngine
 		}
 		public float aspect
 		{
-			get { return m_Aspect ?? (pixelHeight > 0 ? pixelRect.width / pixelRect.height : 1f); }
+			internal get { return m_Aspect ?? (pixelHeight > 0 ? pixelRect.width / pixelRect.height : 1f); }
 			set { m_Aspect = value; }
 		}
 
-		public Matrix4x4 projectionMatrix
+		internal Matrix4x4 projectionMatrix
 		{
 			get
 			{
-				if (m_Custom) return m_Projection;
 				if (!orthographic) return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
 				float w = orthographicSize * aspect;
 				return Matrix4x4.Ortho(-w, w, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
 			}
-			set { m_Projection = value; m_Custom = true; }
 		}
 		// Camera space looks down -z: the transform's inverse (without scale), z flipped.
-		public Matrix4x4 worldToCameraMatrix
+		internal Matrix4x4 worldToCameraMatrix
 		{
-			get { return m_CustomView ? m_View : Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; }
-			set { m_View = value; m_CustomView = true; }
+			get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; }
 		}
-		public void ResetWorldToCameraMatrix() { m_CustomView = false; }
+		// the view always follows the transform: there is no custom matrix to drop
+		public void ResetWorldToCameraMatrix() { }
 		Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
 		public Vector3 WorldToViewportPoint(Vector3 p)

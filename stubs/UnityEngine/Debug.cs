@@ -13,7 +13,6 @@ namespace UnityEngine
 		public static void LogWarning(object message) { Write("Warning: ", message); }
 		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
 		public static void Break() { }
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 

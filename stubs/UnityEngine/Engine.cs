@@ -88,8 +88,7 @@ namespace UnityEngine
 		internal static Component AddComponent(GameObject go, Type t)
 		{
 			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
+				if (go.GetComponent(r.m_Type0) == null) AddComponent(go, r.m_Type0);
 			var c = (Component)New(t);
 			c.go = go;
 			go.comps.Add(c);

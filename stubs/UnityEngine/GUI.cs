@@ -23,6 +23,4 @@ namespace UnityEngine
 		public Color textColor = Color.black;
 		public Texture2D background;
 	}
-	public sealed class Event { }
-	public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7, Layout = 8 }
 }

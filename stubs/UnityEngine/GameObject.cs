@@ -11,7 +11,6 @@ namespace UnityEngine
 		internal readonly Transform tr;
 		internal bool self = true, asset, keep;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool asset)
 		{
@@ -25,7 +24,7 @@ namespace UnityEngine
 
 		public Transform transform { get { return tr; } }
 		public GameObject gameObject { get { return this; } }
-		public string tag { get; set; } = "Untagged";
+		public string tag { internal get; set; } = "Untagged";
 		public int layer { get; set; }
 		public bool activeSelf { get { return self; } }
 		public bool activeInHierarchy
@@ -50,22 +49,21 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() where T : Component { return (T[])GetComponents(typeof(T)); }
-		public Component[] GetComponents(Type type)
+		internal Component[] GetComponents(Type type)
 		{
 			var l = new List<Component>();
 			foreach (var c in comps) if (type.IsInstanceOfType(c)) l.Add(c);
 			return Engine.Typed<Component>(l, type);
 		}
 		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
-		public Component GetComponentInChildren(Type type)
+		internal Component GetComponentInChildren(Type type)
 		{
 			var a = GetComponentsInChildren(type, false);
 			return a.Length > 0 ? a[0] : null;
 		}
 		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return (T[])GetComponentsInChildren(typeof(T), includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		internal Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			var l = new List<Component>();
 			Collect(this, type, includeInactive, l);
@@ -82,10 +80,8 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+		internal ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		// finds an active object by name, or by path: "/A/B" from a root, "A/B" anywhere
 		public static GameObject Find(string name)

@@ -39,7 +39,6 @@ namespace UnityEngine
 		public static void SetMouse(Vector3 position, bool button0Down) { Input.mouse = position; Input.buttons[0] = button0Down; }
 		// a finger: down the first time = Began, then Moved when the position changes, else Stationary; up = Ended (then gone)
 		public static void Touch(int fingerId, Vector2 position, bool down) { Input.SetTouch(fingerId, position, down); }
-		public static DeviceOrientation DeviceOrientation { set { Input.orientation = value; } }
 
 		public static RuntimePlatform Platform { set { Application.plat = value; } }
 		public static string PersistentDataPath { set { Application.persistent = value; } }

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal static readonly List<Touch> touches = new List<Touch>();
 		internal static readonly bool[] buttons = new bool[3];
 		internal static Vector3 mouse;
-		internal static DeviceOrientation orientation = DeviceOrientation.LandscapeLeft;
 
 		public static int touchCount { get { return touches.Count; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
@@ -21,7 +20,8 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyDown(string name) { KeyCode k; return Enum.TryParse(name, true, out k) && down.Contains(k); }
 		public static float GetAxis(string axisName) { return 0f; }
-		public static DeviceOrientation deviceOrientation { get { return orientation; } }
+		// the device lies as the game is played: landscape
+		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.LandscapeLeft; } }
 		public static Gyroscope gyro { get; } = new Gyroscope();
 
 		internal static void SetTouch(int fingerId, Vector2 position, bool isDown)
@@ -41,7 +41,7 @@ namespace UnityEngine
 			touches.RemoveAll(t => t.ph == TouchPhase.Ended || t.ph == TouchPhase.Canceled);
 			for (int i = 0; i < touches.Count; i++) { var u = touches[i]; u.ph = TouchPhase.Stationary; u.delta = Vector2.zero; touches[i] = u; }
 		}
-		internal static void Reset() { held.Clear(); down.Clear(); touches.Clear(); Array.Clear(buttons, 0, 3); mouse = Vector3.zero; orientation = DeviceOrientation.LandscapeLeft; }
+		internal static void Reset() { held.Clear(); down.Clear(); touches.Clear(); Array.Clear(buttons, 0, 3); mouse = Vector3.zero; }
 	}
 	public struct Touch
 	{
@@ -55,7 +55,6 @@ namespace UnityEngine
 	}
 	public class Gyroscope
 	{
-		public bool enabled { get; set; }
 		public Quaternion attitude { get { return Quaternion.identity; } }
 	}
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

@@ -7,10 +7,10 @@ namespace UnityEngine
 	{
 		float m_Time, m_Value, m_InTangent, m_OutTangent;
 		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
-		public float time { get { return m_Time; } set { m_Time = value; } }
-		public float value { get { return m_Value; } set { m_Value = value; } }
-		public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-		public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
+		internal Keyframe(float time, float value, float inTangent, float outTangent) { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
+		public float time { get { return m_Time; } }
+		internal float value { get { return m_Value; } }
+		internal float inTangent { get { return m_InTangent; } }
+		internal float outTangent { get { return m_OutTangent; } }
 	}
 }

@@ -20,7 +20,7 @@ namespace UnityEngine
 			shader = Shader.Find(m.Success ? m.Groups[1].Value : "");
 			name = "";
 		}
-		public Material(Material source) : this(source.shader)
+		internal Material(Material source) : this(source.shader)
 		{
 			m_Props = new Dictionary<string, object>(source.m_Props);
 			renderQueue = source.renderQueue;
@@ -47,20 +47,16 @@ namespace UnityEngine
 	}
 	public sealed class Shader : Object
 	{
-		static readonly HashSet<string> s_Keywords = new HashSet<string>();
-		static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
-
 		// Any name finds a shader of that name.
 		public static Shader Find(string name) { return new Shader { name = name }; }
-		public static string[] globalKeywords { get { string[] k = new string[s_Keywords.Count]; s_Keywords.CopyTo(k); return k; } }
-		public static void EnableKeyword(string k) { s_Keywords.Add(k); }
-		public static void DisableKeyword(string k) { s_Keywords.Remove(k); }
+		// Keywords and globals only steer drawing, and nothing is drawn or reads them back.
+		public static void EnableKeyword(string k) { }
+		public static void DisableKeyword(string k) { }
 		public static void WarmupAllShaders() { }
-		internal static void Reset() { s_Keywords.Clear(); s_Globals.Clear(); }
-		public static void SetGlobalColor(string p, Color c) { s_Globals[p] = c; }
-		public static void SetGlobalFloat(string p, float f) { s_Globals[p] = f; }
-		public static void SetGlobalVector(string p, Vector4 v) { s_Globals[p] = v; }
-		public static void SetGlobalMatrix(string p, Matrix4x4 m) { s_Globals[p] = m; }
-		public static void SetGlobalTexture(string p, Texture t) { s_Globals[p] = t; }
+		public static void SetGlobalColor(string p, Color c) { }
+		public static void SetGlobalFloat(string p, float f) { }
+		public static void SetGlobalVector(string p, Vector4 v) { }
+		public static void SetGlobalMatrix(string p, Matrix4x4 m) { }
+		public static void SetGlobalTexture(string p, Texture t) { }
 	}
 }

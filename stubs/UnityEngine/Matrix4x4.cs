@@ -5,13 +5,13 @@ namespace UnityEngine
 {
 	public struct Matrix4x4
 	{
-		public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
+		internal float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
 		public float this[int row, int column] { get { return this[row + column * 4]; } set { this[row + column * 4] = value; } }
 		// Column-major index, as Unity.
 		public float this[int index]
 		{
-			get
+			internal get
 			{
 				switch (index)
 				{
@@ -34,12 +34,12 @@ namespace UnityEngine
 				}
 			}
 		}
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
+		internal static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
 
-		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
+		internal Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
+		internal Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
+		internal void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
 		public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
 
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -60,7 +60,7 @@ namespace UnityEngine
 			m.m03 = -(right + left) / (right - left); m.m13 = -(top + bottom) / (top - bottom); m.m23 = -(zFar + zNear) / (zFar - zNear);
 			return m;
 		}
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
+		internal static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
 		{
 			float c = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
 			Matrix4x4 m = new Matrix4x4();
@@ -68,7 +68,7 @@ namespace UnityEngine
 			m.m22 = (zFar + zNear) / (zNear - zFar); m.m23 = 2f * zFar * zNear / (zNear - zFar); m.m32 = -1f;
 			return m;
 		}
-		public Matrix4x4 inverse
+		internal Matrix4x4 inverse
 		{
 			get
 			{
@@ -90,7 +90,7 @@ namespace UnityEngine
 				return m;
 			}
 		}
-		public Vector3 MultiplyPoint(Vector3 v)
+		internal Vector3 MultiplyPoint(Vector3 v)
 		{
 			Vector3 p = MultiplyPoint3x4(v);
 			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
@@ -112,9 +112,12 @@ namespace UnityEngine
 		{
 			return new Vector4(Vector4.Dot(a.GetRow(0), v), Vector4.Dot(a.GetRow(1), v), Vector4.Dot(a.GetRow(2), v), Vector4.Dot(a.GetRow(3), v));
 		}
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { for (int i = 0; i < 16; i++) if (a[i] != b[i]) return false; return true; }
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
-		public override bool Equals(object o) { return o is Matrix4x4 m && this == m; }
+		public override bool Equals(object o)
+		{
+			if (!(o is Matrix4x4 m)) return false;
+			for (int i = 0; i < 16; i++) if (this[i] != m[i]) return false;
+			return true;
+		}
 		public override int GetHashCode() { return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1); }
 		public override string ToString()
 		{

@@ -9,10 +9,8 @@ namespace UnityEngine
 	{
 		Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
 		Vector4[] m_Tangents = new Vector4[0];
-		Vector2[] m_Uv = new Vector2[0], m_Uv1 = new Vector2[0], m_Uv2 = new Vector2[0];
+		Vector2[] m_Uv = new Vector2[0], m_Uv2 = new Vector2[0];
 		Color[] m_Colors = new Color[0];
-		Matrix4x4[] m_Bindposes = new Matrix4x4[0];
-		BoneWeight[] m_BoneWeights = new BoneWeight[0];
 		int[] m_Triangles = new int[0];
 
 		// The arrays are copied in and out, as Unity does.
@@ -20,22 +18,24 @@ namespace UnityEngine
 		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = (Vector3[])value.Clone(); } }
 		public Vector4[] tangents { get { return (Vector4[])m_Tangents.Clone(); } set { m_Tangents = (Vector4[])value.Clone(); } }
 		public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = (Vector2[])value.Clone(); } }
-		public Vector2[] uv1 { get { return (Vector2[])m_Uv1.Clone(); } set { m_Uv1 = (Vector2[])value.Clone(); } }
+		// the second UV set (lightmaps) only matters when drawing, and nothing reads it back
+		public Vector2[] uv1 { set { } }
 		public Vector2[] uv2 { get { return (Vector2[])m_Uv2.Clone(); } set { m_Uv2 = (Vector2[])value.Clone(); } }
 		public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = (Color[])value.Clone(); } }
-		public Matrix4x4[] bindposes { get { return (Matrix4x4[])m_Bindposes.Clone(); } set { m_Bindposes = (Matrix4x4[])value.Clone(); } }
-		public BoneWeight[] boneWeights { get { return (BoneWeight[])m_BoneWeights.Clone(); } set { m_BoneWeights = (BoneWeight[])value.Clone(); } }
+		// nothing here can skin a mesh
+		public Matrix4x4[] bindposes { get { return new Matrix4x4[0]; } }
+		public BoneWeight[] boneWeights { get { return new BoneWeight[0]; } }
 		// Setting the triangles recomputes the bounds, as in Unity.
 		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = (int[])value.Clone(); RecalculateBounds(); } }
 		public int vertexCount { get { return m_Vertices.Length; } }
 		public int subMeshCount { get { return 1; } }
-		public Bounds bounds;
+		internal Bounds bounds;
 
 		public void Clear()
 		{
 			m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0];
-			m_Uv = new Vector2[0]; m_Uv1 = new Vector2[0]; m_Uv2 = new Vector2[0]; m_Colors = new Color[0];
-			m_BoneWeights = new BoneWeight[0]; m_Triangles = new int[0]; bounds = new Bounds();
+			m_Uv = new Vector2[0]; m_Uv2 = new Vector2[0]; m_Colors = new Color[0];
+			m_Triangles = new int[0]; bounds = new Bounds();
 		}
 		public void RecalculateBounds()
 		{

@@ -11,10 +11,9 @@ namespace UnityEngine
 		internal Action update, lateUpdate, fixedUpdate;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName)
 		{
-			var e = Engine.Send(this, methodName, value) as IEnumerator;
+			var e = Engine.Send(this, methodName, null) as IEnumerator;
 			return e == null ? null : StartCoroutine(e);
 		}
 		public void StopAllCoroutines() { Engine.Stop(this); }

@@ -17,7 +17,7 @@ namespace UnityEngine
 			get { var c = this as Component; return c != null && (object)c.go != null ? c.go.objName : objName; }
 			set { var c = this as Component; if (c != null && (object)c.go != null) c.go.objName = value; else objName = value; }
 		}
-		public HideFlags hideFlags { get; set; }
+		public HideFlags hideFlags { internal get; set; }
 		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
@@ -31,9 +31,7 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return Alive(o); }
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
 		public static Object Instantiate(Object original) { return Engine.Clone(original, false, Vector3.zero, Quaternion.identity); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, true, position, rotation); }
 		public static void DontDestroyOnLoad(Object target)

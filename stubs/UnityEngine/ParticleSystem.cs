@@ -11,37 +11,33 @@ namespace UnityEngine
 	{
 		public struct Particle
 		{
-			public Vector3 position, velocity;
-			public float lifetime, startLifetime, size;
-			public Color32 color;
+			public Vector3 position;
+			public float lifetime;
+			internal Vector3 velocity;
 		}
 		List<Particle> m_Particles = new List<Particle>();
 		bool m_Playing, m_Paused, m_Seen;
 		float m_EmitDebt;
-		public float duration = 5f, time, emissionRate = 10f, startLifetime = 5f, startSpeed = 5f, startSize = 1f;
-		public bool loop = true, playOnAwake = true, enableEmission = true;
-		public int maxParticles = 1000;
-		public Color startColor = Color.white;
+		public float duration = 5f, time;
+		public bool playOnAwake = true, enableEmission = true;
+		internal float emissionRate = 10f, startLifetime = 5f, startSpeed = 5f;
+		internal bool loop = true;
+		internal int maxParticles = 1000;
 
 		internal override void AfterClone() { m_Particles = new List<Particle>(m_Particles); }
 		public bool isPlaying { get { return m_Playing && !m_Paused; } }
-		public bool isPaused { get { return m_Paused; } }
 		public int particleCount { get { return m_Particles.Count; } }
 		ParticleSystem[] Family(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) { if (!p.m_Playing) p.time = 0f; p.m_Playing = true; p.m_Paused = false; p.m_Seen = true; } }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { foreach (ParticleSystem p in Family(withChildren)) { p.m_Playing = p.m_Paused = false; p.m_Seen = true; } }
-		public void Pause() { foreach (ParticleSystem p in Family(true)) if (p.m_Playing) p.m_Paused = true; }
-		public void Clear() { foreach (ParticleSystem p in Family(true)) p.m_Particles.Clear(); }
-		public bool IsAlive() { return IsAlive(true); }
-		public bool IsAlive(bool withChildren) { return Array.Exists(Family(withChildren), p => p.m_Playing || p.m_Particles.Count > 0); }
+		public void Stop() { foreach (ParticleSystem p in Family(true)) { p.m_Playing = p.m_Paused = false; p.m_Seen = true; } }
+		public bool IsAlive() { return Array.Exists(Family(true), p => p.m_Playing || p.m_Particles.Count > 0); }
 		public void Emit(int count)
 		{
 			Vector3 pos = transform.position, vel = transform.forward * startSpeed;
 			for (int i = 0; i < count && m_Particles.Count < maxParticles; i++)
-				m_Particles.Add(new Particle { position = pos, velocity = vel, lifetime = startLifetime, startLifetime = startLifetime, size = startSize, color = startColor });
+				m_Particles.Add(new Particle { position = pos, velocity = vel, lifetime = startLifetime });
 		}
 		public int GetParticles(Particle[] particles)
 		{
@@ -55,13 +51,12 @@ namespace UnityEngine
 			m_Particles.Clear();
 			for (int i = 0; i < size && i < particles.Length; i++) if (particles[i].lifetime > 0f) m_Particles.Add(particles[i]);
 		}
-		// Unity 4: restart (the default) clears and rewinds first; the system is left paused.
-		public void Simulate(float t) { Simulate(t, true, true); }
-		public void Simulate(float t, bool withChildren, bool restart)
+		// Unity 4: with children, and restarted (cleared and rewound) first; the system is left paused.
+		public void Simulate(float t)
 		{
-			foreach (ParticleSystem p in Family(withChildren))
+			foreach (ParticleSystem p in Family(true))
 			{
-				if (restart) { p.m_Particles.Clear(); p.time = 0f; p.m_EmitDebt = 0f; }
+				p.m_Particles.Clear(); p.time = 0f; p.m_EmitDebt = 0f;
 				p.m_Playing = true;
 				p.Advance(t);
 				p.m_Paused = true; p.m_Seen = true;
@@ -98,13 +93,11 @@ namespace UnityEngine
 			if (!m_Paused) Advance(dt);
 		}
 	}
-	// The legacy emitter keeps its settings and the particles asked for.
+	// The legacy emitter keeps its settings; it emits nothing (nothing here calls Emit).
 	public class ParticleEmitter : Component
 	{
-		public bool enabled = true, emit = true;
+		public bool emit = true;
 		public float maxEnergy = 3f;
-		public int particleCount { get; private set; }
-		public void Emit(int count) { particleCount += count; }
-		public void ClearParticles() { particleCount = 0; }
+		public void ClearParticles() { }
 	}
 }

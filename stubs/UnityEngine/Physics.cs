@@ -13,7 +13,7 @@ namespace UnityEngine
 
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray, out hit, distance, DefaultRaycastLayers); }
 		// The nearest enabled collider (triggers included, as in Unity 4) whose bounds the ray enters.
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
+		internal static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
 		{
 			hit = new RaycastHit();
 			bool found = false;
@@ -21,15 +21,8 @@ namespace UnityEngine
 			{
 				float d;
 				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-				Bounds b = c.bounds;
-				if (!b.IntersectRay(ray, out d) || d > distance || (found && d >= hit.distance)) continue;
-				Vector3 p = ray.GetPoint(d), q = p - b.center, e = b.extents;
-				int axis = 0;
-				float best = -1f;
-				for (int i = 0; i < 3; i++) { float r = e[i] > 0f ? Math.Abs(q[i]) / e[i] : 0f; if (r > best) { best = r; axis = i; } }
-				Vector3 n = Vector3.zero;
-				n[axis] = q[axis] >= 0f ? 1f : -1f;
-				hit = new RaycastHit { collider = c, distance = d, point = p, normal = n };
+				if (!c.bounds.IntersectRay(ray, out d) || d > distance || (found && d >= hit.distance)) continue;
+				hit = new RaycastHit { collider = c, distance = d };
 				found = true;
 			}
 			return found;
@@ -71,13 +64,9 @@ namespace UnityEngine
 		internal static void ResetMedia()
 		{
 			s_Touching.Clear();
-			Shader.Reset();
 			QualitySettings.s_Level = 2;
-			SystemInfo.model = SystemInfo.DefaultModel;
-			RenderSettings.skybox = null;
 			LightmapSettings.lightmaps = new LightmapData[0];
 			AudioListener.pause = false;
-			GUI.color = Color.white; Gizmos.color = Color.white; Gizmos.matrix = Matrix4x4.identity;
 		}
 		static void Send(string message, Collider a, Collider b)
 		{
@@ -114,7 +103,7 @@ namespace UnityEngine
 	}
 	public sealed class SphereCollider : Collider
 	{
-		public Vector3 center;
+		internal Vector3 center;
 		public float radius = 0.5f;
 		public override Bounds bounds
 		{
@@ -132,14 +121,12 @@ namespace UnityEngine
 	}
 	public class Collision
 	{
-		public Collider collider;
+		internal Collider collider;
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 	}
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point, normal;
-		public float distance;
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		internal float distance;
 	}
 }

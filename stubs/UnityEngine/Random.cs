@@ -6,13 +6,11 @@ namespace UnityEngine
 	// Xorshift128; a fixed seed at start so runs repeat.
 	public sealed class Random
 	{
-		static int s_Seed;
 		static uint s_X, s_Y, s_Z, s_W;
 		static Random() { seed = 0; }
-		public static int seed
+		internal static int seed
 		{
-			get { return s_Seed; }
-			set { s_Seed = value; s_X = (uint)value; s_Y = s_X * 1812433253u + 1u; s_Z = s_Y * 1812433253u + 1u; s_W = s_Z * 1812433253u + 1u; }
+			set { s_X = (uint)value; s_Y = s_X * 1812433253u + 1u; s_Z = s_Y * 1812433253u + 1u; s_W = s_Z * 1812433253u + 1u; }
 		}
 		static uint Next()
 		{

@@ -16,14 +16,14 @@ namespace UnityEngine
 			get { return m_Shared.Length > 0 ? m_Shared[0] : null; }
 			set { if (m_Shared.Length == 0) m_Shared = new Material[1]; m_Shared[0] = value; m_Instanced = false; }
 		}
-		public Material[] sharedMaterials { get { return (Material[])m_Shared.Clone(); } set { m_Shared = (Material[])value.Clone(); m_Instanced = false; } }
+		internal Material[] sharedMaterials { get { return (Material[])m_Shared.Clone(); } }
 		// As in Unity: the first read copies the shared materials, so edits stay with this renderer.
 		public Material material
 		{
 			get { Instance(); return sharedMaterial; }
 			set { sharedMaterial = value; m_Instanced = true; }
 		}
-		public Material[] materials { get { Instance(); return sharedMaterials; } set { sharedMaterials = value; m_Instanced = true; } }
+		public Material[] materials { get { Instance(); return sharedMaterials; } }
 		void Instance()
 		{
 			if (m_Instanced) return;

@@ -8,7 +8,7 @@ namespace UnityEngine
 	public class ScriptableObject : Object
 	{
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-		public static ScriptableObject CreateInstance(Type type)
+		internal static ScriptableObject CreateInstance(Type type)
 		{
 			var o = (ScriptableObject)Engine.New(type);
 			Engine.Send(o, "Awake", null);

@@ -10,24 +10,16 @@ namespace UnityEngine
 		internal static int s_Level = 2;
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 		public static int GetQualityLevel() { return s_Level; }
-		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
 	}
 	public sealed class RenderSettings { public static Material skybox; }
 	public sealed class LightmapSettings { public static LightmapData[] lightmaps = new LightmapData[0]; }
 	public sealed class LightmapData { public Texture2D lightmapFar, lightmapNear; }
-	// An Android phone; the host may set the model.
+	// An Android phone.
 	public sealed class SystemInfo
 	{
-		internal const string DefaultModel = "samsung GT-I9300";
-		internal static string model = DefaultModel;
-		public static string deviceModel { get { return model; } }
-		public static string deviceName { get { return "<unknown>"; } }
+		public static string deviceModel { get { return "samsung GT-I9300"; } }
 		public static string graphicsDeviceVersion { get { return "OpenGL ES 2.0"; } }
-		public static string operatingSystem { get { return "Android OS 4.2"; } }
-		public static int systemMemorySize { get { return 1024; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
-		public static bool supportsImageEffects { get { return true; } }
 	}
 	// Memory numbers from the .NET garbage collector, and sizes reckoned from the asset's data.
 	public sealed class Profiler

@@ -13,10 +13,9 @@ namespace UnityEngine
 		public TextAlignment alignment = TextAlignment.Left;
 		public float characterSize = 1f, lineSpacing = 1f, offsetZ, tabSize = 4f;
 		public int fontSize;
-		public Color color = Color.white;
 	}
 	public sealed class Font : Object { public Material material; }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextAlignment { Left, Center, Right }
-	public sealed class GUIText : Behaviour { public string text = ""; }
+	public sealed class GUIText : Behaviour { }
 }

@@ -7,8 +7,8 @@ namespace UnityEngine
 {
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
+		public virtual int width { get; internal set; }
+		public virtual int height { get; internal set; }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 		public int anisoLevel = 1;
@@ -37,22 +37,14 @@ namespace UnityEngine
 		}
 		public void SetPixel(int x, int y, Color c) { if (width > 0 && height > 0) m_Pixels[Index(x, y)] = c; }
 		public Color GetPixel(int x, int y) { return width > 0 && height > 0 ? m_Pixels[Index(x, y)] : new Color(); }
-		public void SetPixels(Color[] colors)
-		{
-			if (colors.Length != m_Pixels.Length) throw new ArgumentException("Array size must be at least width*height");
-			colors.CopyTo(m_Pixels, 0);
-		}
-		public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
 		public void Apply() { }
 	}
 	public sealed class Texture3D : Texture
 	{
 		Color[] m_Pixels;
-		int depth;
-		public TextureFormat format { get; private set; }
 		public Texture3D(int width, int height, int depth, TextureFormat format, bool mipmap)
 		{
-			this.width = width; this.height = height; this.depth = depth; this.format = format;
+			this.width = width; this.height = height;
 			m_Pixels = new Color[width * height * depth];
 		}
 		internal override void AfterClone() { m_Pixels = (Color[])m_Pixels.Clone(); }
@@ -65,12 +57,11 @@ namespace UnityEngine
 	}
 	public sealed class RenderTexture : Texture
 	{
-		public int depth;
 		public RenderTextureFormat format;
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
-			this.width = width; this.height = height; this.depth = depth; this.format = format;
+			this.width = width; this.height = height; this.format = format;
 		}
 		public bool Create() { return true; }
 	}

@@ -14,11 +14,11 @@ namespace UnityEngine
 
 		public static float time { get { return (float)t; } }
 		public static float deltaTime { get { return Engine.inFixed ? fixedDeltaTime : dt; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get { return 0.02f; } }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get { return frames; } }
 		public static float realtimeSinceStartup { get { return (float)real; } }
 
-		internal static void Reset() { t = real = fixedT = 0; dt = 0; frames = 0; fixedDeltaTime = 0.02f; timeScale = 1f; }
+		internal static void Reset() { t = real = fixedT = 0; dt = 0; frames = 0; timeScale = 1f; }
 	}
 }

@@ -1,25 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
-public class FrontEndTests : IDisposable
+public class FrontEndTests
 {
-	// game and stand-in statics these tests change, back as a new process has them
-	public void Dispose()
-	{
-		rcHudScale.applyFadeChav = false;
-		PlayGameServices.signInTestUser(null);
-	}
-
 	[Fact]
 	public void B1_HomeFirstActivationStartsTheSessionAndPlayOpensTheMap()
 	{
 		PlayerSettings settings = Profile();
 		settings.HasSeenShopIntro = true;
 		settings.HasSeenMapIntro = true;
-		KISSmetricsAPI.Events.Clear();
 		rcFrontEnd fe = MainGame();
 		var home = (rcFrontEndHomeScreen)fe.homeScreen;
 		Host.Frame();
@@ -85,11 +77,9 @@ public class FrontEndTests : IDisposable
 	{
 		PlayerSettings settings = Profile();
 		settings.CanUseKissMetrics = true;
-		KISSmetricsAPI.Events.Clear();
-		rcKISSMetrics.Init("key");
-		rcKISSMetrics.TurnKissmetricsOn(true);
+		Analytics(true);
 		rcFrontEndOptionsScreen options = null;
-		rcFrontEnd fe = Menu(f => options = Options(f));
+		rcFrontEnd fe = Menu(f => options = OptionsScreen(f));
 		Host.RunFrames(12);
 		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).optionsButton);
 		Assert.True(options.gameObject.activeSelf);
@@ -143,7 +133,7 @@ public class FrontEndTests : IDisposable
 		Profile();
 		rcFrontEndOptionsScreen options = null;
 		rcCreditsScreen credits = null;
-		rcFrontEnd fe = Menu(f => { options = Options(f); credits = Credits(f); });
+		rcFrontEnd fe = Menu(f => { options = OptionsScreen(f); credits = Credits(f); });
 		Host.RunFrames(12);
 		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).optionsButton);
 
@@ -235,7 +225,7 @@ public class FrontEndTests : IDisposable
 		Tap(fe.mapScreen.nextButton);
 		Assert.True(challenges.gameObject.activeSelf);
 		rcChallengeManager.ChallengeType first = rcChallengeManager.GetInstance().CurrentChallenges[0].ChallengeType;
-		for (int i = 0; i < 400 && !results.gameObject.activeSelf; i++) Host.Frame();
+		Until(() => results.gameObject.activeSelf, 400);
 
 		Assert.True(results.gameObject.activeSelf);
 		Assert.NotEqual(first, rcChallengeManager.GetInstance().CurrentChallenges[0].ChallengeType);
@@ -430,39 +420,9 @@ public class FrontEndTests : IDisposable
 	}
 
 	#region Scene kit
-	// a tap as the touch tracker gives it: rcHudButton.Press (JOBS.md 0 "Taps"), or the hit test the tracker calls for a
-	// multi-state button; the screen's Update sees the release in the third frame. A button just shown is drawn first.
-	static void Tap(rcHudTexture button)
-	{
-		if (button.screenExtent.width == 0f)
-			Host.Frame();
-		if (button is rcHudMultiStateButton)
-			rcHudMultiStateButton.HitTest(button.screenExtent.center, 0, TouchPhase.Began);
-		else
-			((rcHudButton)button).Press();
-		Host.RunFrames(3);
-	}
-
 	static string Label(Component text)
 	{
 		return text.GetComponent<TextMesh>().text;
-	}
-
-	static void NoExceptions()
-	{
-		Assert.DoesNotContain(Scene.Log, l => l.Contains("Exception"));
-	}
-
-	static GameObject Child(Component parent, string name)
-	{
-		return Scene.Child(parent.gameObject, name);
-	}
-
-	static TextMesh Mesh(Component parent, string name)
-	{
-		GameObject go = Child(parent, name);
-		go.AddComponent<MeshRenderer>();
-		return go.AddComponent<TextMesh>();
 	}
 
 	static GameObject Prompt(Component parent, string name)
@@ -483,44 +443,25 @@ public class FrontEndTests : IDisposable
 	{
 		rcFrontEnd fe = FrontEnd(rcFrontEnd.FrontEndUse.mainGame, f => { Home(f); Map(f); });
 		HudController(fe);
-		Scene.Add<Camera>("Main Camera", null, new GameObject("Layer_Gameplay")); // rcShadowController's
-		Scene.Add<RunningGameMainController>("MainController", m =>
-		{
-			m.enabled = false;
-			m.levelList = new List<RunningGameMainController.LevelInfo>();
-			foreach (string level in Levels)
-				m.levelList.Add(new RunningGameMainController.LevelInfo { levelName = level, localisedLevelName = "LOC_" + level });
-		});
+		Runner(false); // its camera is rcShadowController's
 		return fe;
 	}
 
 	static rcHUDController HudController(rcFrontEnd fe)
 	{
-		return Scene.Add<rcHUDController>("HUD Manager", h =>
-		{
-			var d = h.snowflakeDisplay = Child(h, "SnowflakeDisplay").AddComponent<rcSnowflakeDisplay>();
-			d.snowflakeText = Mesh(d, "Count");
-			d.increaseText = Mesh(d, "Increase");
-			d.ticketsText = Mesh(d, "Tickets");
-			d.ticketsIcon = Child(d, "TicketIcon");
-			d.TicketDisplay = Child(d, "TicketDisplay");
-			d.increaseDisplay = Child(d, "IncreaseDisplay");
-		}, fe.transform.parent.gameObject);
+		return Scene.Add<rcHUDController>("HUD Manager", h => h.snowflakeDisplay = SnowflakeDisplay(h.gameObject), fe.transform.parent.gameObject);
 	}
 
 	static rcFrontEndHomeScreen Home(rcFrontEnd fe)
 	{
-		var s = Make<rcFrontEndHomeScreen>(fe, "Home");
+		var s = HomeButtons(FrontEndScreen<rcFrontEndHomeScreen>(fe, "Home"));
 		s.frontEndController = fe;
-		s.playButton = Btn(s, "Play");
-		s.mainMenuButton = Btn(s, "MainMenu");
-		s.shopButton = Btn(s, "Shop");
 		return (rcFrontEndHomeScreen)(fe.homeScreen = s);
 	}
 
 	static rcFrontEndMapScreen Map(rcFrontEnd fe)
 	{
-		var s = fe.mapScreen = Make<rcFrontEndMapScreen>(fe, "Map", true);
+		var s = fe.mapScreen = FrontEndScreen<rcFrontEndMapScreen>(fe, "Map", true);
 		s.frontEndController = fe;
 		s.scrollingObj = s.GetComponent<rcHudScrollingSelection>();
 		Transform places = s.scrollingObj.scroller.transform;
@@ -539,27 +480,27 @@ public class FrontEndTests : IDisposable
 		s.arcticCircleLocation = Place(places, "ArcticCircle");
 		s.northPoleLocation = Place(places, "NorthPole");
 		s.title = Child(s, "Title");
-		s.backButton = Btn(s, "Back");
-		s.nextButton = Btn(s, "Next");
+		s.backButton = Hud<rcHudButton>(s, "Back");
+		s.nextButton = Hud<rcHudButton>(s, "Next");
 		s.pulseVFX = Child(s, "PulseVFX");
 		s.snowmanIcon = Child(s, "SnowmanIcon");
 		s.TicketIcon = Child(s, "TicketIcon");
-		s.mapTitle = Mesh(s, "MapTitle").gameObject.AddComponent<rcString>();
+		s.mapTitle = Localised(s, "MapTitle");
 		s.ticketExplanationPrompt = Prompt(s, "ExplainPrompt");
-		s.ticketExplanationContinueButton = Btn(s.ticketExplanationPrompt.transform, "Continue");
+		s.ticketExplanationContinueButton = Hud<rcHudButton>(s.ticketExplanationPrompt.transform, "Continue");
 		s.ticketGiftPrompt = Prompt(s, "GiftPrompt");
-		s.ticketGiftContinueButton = Btn(s.ticketGiftPrompt.transform, "Continue");
+		s.ticketGiftContinueButton = Hud<rcHudButton>(s.ticketGiftPrompt.transform, "Continue");
 		s.ticketBuyPrompt = Prompt(s, "BuyPrompt");
-		s.buyPromptExplanationText = Mesh(s.ticketBuyPrompt.transform, "Text");
-		s.ticketBuyYes3Button = Btn(s.ticketBuyPrompt.transform, "Yes3");
-		s.ticketBuyYes10Button = Btn(s.ticketBuyPrompt.transform, "Yes10");
-		s.ticketBuyNoButton = Btn(s.ticketBuyPrompt.transform, "No");
+		s.buyPromptExplanationText = Text(s.ticketBuyPrompt.transform, "Text");
+		s.ticketBuyYes3Button = Hud<rcHudButton>(s.ticketBuyPrompt.transform, "Yes3");
+		s.ticketBuyYes10Button = Hud<rcHudButton>(s.ticketBuyPrompt.transform, "Yes10");
+		s.ticketBuyNoButton = Hud<rcHudButton>(s.ticketBuyPrompt.transform, "No");
 		s.ticketLockPrompt = Prompt(s, "LockPrompt");
-		s.ticketLockButton = Btn(s.ticketLockPrompt.transform, "Ok");
+		s.ticketLockButton = Hud<rcHudButton>(s.ticketLockPrompt.transform, "Ok");
 		s.ticketUsePrompt = Prompt(s, "UsePrompt");
-		s.ticketUseText = Mesh(s.ticketUsePrompt.transform, "Text").gameObject.AddComponent<rcString>();
-		s.ticketUseYesButton = Btn(s.ticketUsePrompt.transform, "Yes");
-		s.ticketUseNoButton = Btn(s.ticketUsePrompt.transform, "No");
+		s.ticketUseText = Localised(s.ticketUsePrompt.transform, "Text");
+		s.ticketUseYesButton = Hud<rcHudButton>(s.ticketUsePrompt.transform, "Yes");
+		s.ticketUseNoButton = Hud<rcHudButton>(s.ticketUsePrompt.transform, "No");
 		return s;
 	}
 
@@ -570,35 +511,13 @@ public class FrontEndTests : IDisposable
 		l.transform.localPosition = new Vector3(0f, 0.2f * parent.childCount, 0f);
 		l.CentrePosition = Child(l, "Centre");
 		l.LockedIcon = Child(l, "Locked");
-		Btn(l, "Icon").gameObject.AddComponent<PulseIcon>();
+		Hud<rcHudButton>(l, "Icon").gameObject.AddComponent<PulseIcon>();
 		return l.gameObject;
 	}
 
-	// the profile once the game daemon has started (rcGameDaemon.Start loads it again from its file)
-	static PlayerSettings Profile()
-	{
-		Scene.Profile();
-		Assert.NotNull(rcObjectMgr.gameDaemon);
-		Host.Frame();
-		return rcObjectMgr.playerSettings;
-	}
-
-	static readonly string[] Levels = { "Hastings", "HomeCounties", "LondonSouth", "LondonCentre", "LondonNorth", "Wessex", "Midlands",
-		"BlackpoolSouth", "BlackpoolCentre", "BlackpoolNorth", "Yorkshire", "Northumberland", "NewcastleSouth", "NewcastleCentre",
-		"NewcastleNorth", "ScottishBorders", "EdinburghSouth", "EdinburghCentre", "NorthSea", "ArcticCircle", "NorthPole" };
-
-	// the three a first profile starts with (rcChallengeManager.Init), then others that are ready at once
-	static readonly rcChallengeManager.ChallengeType[] ChallengeTypes = { rcChallengeManager.ChallengeType.TRAVEL_TO_X_LOCATION,
-		rcChallengeManager.ChallengeType.USE_X_TICKETS, rcChallengeManager.ChallengeType.JUMP_ABOVE_X_OBSTACLES_TOTAL,
-		rcChallengeManager.ChallengeType.TRAVEL_X_DISTANCE_TOTAL, rcChallengeManager.ChallengeType.COLLECT_X_SNOWFLAKES_TOTAL,
-		rcChallengeManager.ChallengeType.FLY_X_TIMES };
-
 	static void AssertLoads(string level)
 	{
-		Predicate<string> loading = l => l.EndsWith("Loading level: " + level);
-		for (int i = 0; i < 300 && !Scene.Log.Exists(loading); i++)
-			Host.Frame();
-		Assert.Contains(Scene.Log, loading);
+		Until(() => Scene.Log.Exists(l => l.EndsWith("Loading level: " + level)), 300);
 	}
 
 	// MainMenu_Baked: the front end opens on the main menu; the persistent AchievementManager is there since the
@@ -609,86 +528,17 @@ public class FrontEndTests : IDisposable
 		return FrontEnd(rcFrontEnd.FrontEndUse.menuScene, f => { MainMenu(f); screens(f); });
 	}
 
-	// the front end under a HUD manager, with a ChallengeManager beside it (rcFrontEnd.Prepare finds both by name)
-	static rcFrontEnd FrontEnd(rcFrontEnd.FrontEndUse use, Action<rcFrontEnd> screens)
-	{
-		rcHudScale.applyFadeChav = use == rcFrontEnd.FrontEndUse.menuScene; // as rcMainDaemon sets it loading the level
-		// rcHudManager makes its cameras and hit tests once a process (static); Host.Reset destroyed them
-		typeof(rcHudManager).GetField("inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		GameObject hud = Scene.Add<rcHudManager>("Layer_Built_HUD").gameObject;
-		Scene.Add<rcChallengeManager>("ChallengeManager", c =>
-		{
-			c.challengeDetails = new List<rcChallengeManager.ChallengeDetails>();
-			for (int i = 0; i < ChallengeTypes.Length; i++)
-				c.challengeDetails.Add(new rcChallengeManager.ChallengeDetails { challengeType = ChallengeTypes[i], displayName = "CURRENCY_UNITS",
-					shortTarget = 2, mediumTarget = 4, longTarget = 10, iconType = (rcChallengeManager.IconType)(i + 1) });
-		});
-		return Scene.Add<rcFrontEnd>("FrontEnd", f => { f.frontEndUse = use; screens(f); }, hud);
-	}
-
-	// the calls below run inside Host.Build (from FrontEnd): Awake sees the fields
-	static T Make<T>(rcFrontEnd fe, string name, bool scroller = false) where T : rcFrontEndScreen
-	{
-		GameObject go = Scene.Child(fe.gameObject, name);
-		if (scroller)
-			go.AddComponent<rcHudScrollingSelection>().scroller = Scene.Child(go, "Scroller");
-		return go.AddComponent<T>();
-	}
-
-	static T Tex<T>(Component parent, string name) where T : rcHudTexture
-	{
-		T t = Scene.Child(parent.gameObject, name).AddComponent<T>();
-		t.m_Texture = new Texture2D(1, 1);
-		return t;
-	}
-
-	static rcHudButton Btn(Component parent, string name)
-	{
-		return Tex<rcHudButton>(parent, name);
-	}
-
-	static rcHudText Text(Component parent, string name)
-	{
-		GameObject go = Scene.Child(parent.gameObject, name);
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("x"));
-		go.AddComponent<TextMesh>();
-		return go.AddComponent<rcHudText>();
-	}
-
 	static rcFrontEndMainMenuScreen MainMenu(rcFrontEnd fe)
 	{
-		var s = Make<rcFrontEndMainMenuScreen>(fe, "MainMenu", true);
+		var s = FrontEndScreen<rcFrontEndMainMenuScreen>(fe, "MainMenu", true);
 		s.frontEndController = fe;
-		s.backButton = Btn(s, "Back");
-		s.challengesButton = Btn(s, "Challenges");
-		s.achievementsButton = Btn(s, "Achievements");
-		s.friendsButton = Btn(s, "Friends");
-		s.statsButton = Btn(s, "Stats");
-		s.optionsButton = Btn(s, "Options");
+		s.backButton = Hud<rcHudButton>(s, "Back");
+		s.challengesButton = Hud<rcHudButton>(s, "Challenges");
+		s.achievementsButton = Hud<rcHudButton>(s, "Achievements");
+		s.friendsButton = Hud<rcHudButton>(s, "Friends");
+		s.statsButton = Hud<rcHudButton>(s, "Stats");
+		s.optionsButton = Hud<rcHudButton>(s, "Options");
 		return (rcFrontEndMainMenuScreen)(fe.mainMenuScreen = s);
-	}
-
-	static rcFrontEndOptionsScreen Options(rcFrontEnd fe)
-	{
-		var s = fe.optionsScreen = Make<rcFrontEndOptionsScreen>(fe, "Options", true);
-		s.frontEndController = fe;
-		s.scrollingSelection = s.GetComponent<rcHudScrollingSelection>();
-		s.backButton = Btn(s, "Back");
-		s.soundEffectsButton = Btn(s, "Sfx");
-		s.soundEffectsText = Text(s, "SfxText");
-		s.musicButton = Btn(s, "Music");
-		s.musicText = Text(s, "MusicText");
-		s.termsOfUseButton = Btn(s, "Terms");
-		s.privacyButton = Btn(s, "Privacy");
-		s.recordMetricsButton = Btn(s, "Metrics");
-		s.recordMetricsText = Text(s, "MetricsText");
-		s.creditsButton = Btn(s, "Credits");
-		s.resetGameButton = Btn(s, "Reset");
-		s.resetGamePrompt = Scene.Child(s.gameObject, "ResetPrompt");
-		s.resetYes = Tex<rcHudMultiStateButton>(s.resetGamePrompt.transform, "Yes");
-		s.resetNo = Tex<rcHudMultiStateButton>(s.resetGamePrompt.transform, "No");
-		s.resetNo.transform.position = new Vector3(2f, 0f, 0f);
-		return s;
 	}
 
 	static rcFrontEndHomeScreen HomeScene(PlayerSettings settings)
@@ -720,7 +570,7 @@ public class FrontEndTests : IDisposable
 	static rcFrontEndOptionsScreen OptionsScene()
 	{
 		rcFrontEndOptionsScreen options = null;
-		rcFrontEnd fe = Menu(f => options = Options(f));
+		rcFrontEnd fe = Menu(f => options = OptionsScreen(f));
 		Host.RunFrames(12);
 		Tap(((rcFrontEndMainMenuScreen)fe.mainMenuScreen).optionsButton);
 		return options;
@@ -763,9 +613,9 @@ public class FrontEndTests : IDisposable
 
 	static rcFrontEndStats Stats(rcFrontEnd fe)
 	{
-		var s = fe.statsScreen = Make<rcFrontEndStats>(fe, "Stats", true);
+		var s = fe.statsScreen = FrontEndScreen<rcFrontEndStats>(fe, "Stats", true);
 		s.frontEndController = fe;
-		s.backButton = Btn(s, "Back");
+		s.backButton = Hud<rcHudButton>(s, "Back");
 		s.statLinePrefab = StatLinePrefab();
 		s.lineSpacing = s.gap = 0.1f;
 		return s;
@@ -773,10 +623,10 @@ public class FrontEndTests : IDisposable
 
 	static rcCreditsScreen Credits(rcFrontEnd fe)
 	{
-		var s = Make<rcCreditsScreen>(fe, "Credits", true);
+		var s = FrontEndScreen<rcCreditsScreen>(fe, "Credits", true);
 		fe.creditsScreen = s;
 		s.frontEndController = fe;
-		s.backButton = Btn(s, "Back");
+		s.backButton = Hud<rcHudButton>(s, "Back");
 		s.statLinePrefab = StatLinePrefab();
 		rcFrontEndCreditsLogo logo = Host.Prefab("Logo").AddComponent<rcFrontEndCreditsLogo>();
 		logo.hudTexture = logo.gameObject.AddComponent<rcHudTexture>();
@@ -790,16 +640,6 @@ public class FrontEndTests : IDisposable
 		return s;
 	}
 
-	// one HUD texture a challenge icon type, as the scene's ChallengeIconManager lists them
-	static ChallengeIconManager Icons(Component parent, rcChallengeManager.IconType first, int count)
-	{
-		var m = Child(parent, "Icons").AddComponent<ChallengeIconManager>();
-		m.ChallengeIconInfo = new List<ChallengeIconManager.IconInfo>();
-		for (int i = 0; i < count; i++)
-			m.ChallengeIconInfo.Add(new ChallengeIconManager.IconInfo { IconType = first + i, HudTexture = Tex<rcHudTexture>(m, "Icon" + i) });
-		return m;
-	}
-
 	static List<rcAchievementManager.AchievementDetails> Achieved
 	{
 		get { return ((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails; }
@@ -807,12 +647,12 @@ public class FrontEndTests : IDisposable
 
 	static rcFrontEndAchievementsScreen Achievements(rcFrontEnd fe)
 	{
-		var s = Make<rcFrontEndAchievementsScreen>(fe, "Achievements", true);
+		var s = FrontEndScreen<rcFrontEndAchievementsScreen>(fe, "Achievements", true);
 		fe.achievementsScreen = s;
 		s.frontEndController = fe;
-		s.backButton = Btn(s, "Back");
-		s.gameServicesButton = Btn(s, "GooglePlay");
-		s.ChallengeIconManager = Icons(s, rcChallengeManager.IconType.ACH_FlyDistance1, Achieved.Count);
+		s.backButton = Hud<rcHudButton>(s, "Back");
+		s.gameServicesButton = Hud<rcHudButton>(s, "GooglePlay");
+		s.ChallengeIconManager = ChallengeIcons(s, rcChallengeManager.IconType.ACH_FlyDistance1, Achieved.Count);
 		rcFrontEndAchievementsItem item = Host.Prefab("Achievement").AddComponent<rcFrontEndAchievementsItem>();
 		foreach (string t in new[] { "nameText", "boughtNameText", "costText", "subTitleText", "boughtSubTitleText" })
 		{
@@ -835,47 +675,34 @@ public class FrontEndTests : IDisposable
 	// next: the results scene's copy (Next, no Back)
 	static rcFrontEndChallengesScreen Challenges(rcFrontEnd fe, bool next)
 	{
-		var s = Make<rcFrontEndChallengesScreen>(fe, "Challenges");
+		var s = FrontEndScreen<rcFrontEndChallengesScreen>(fe, "Challenges");
 		fe.challengesScreen = s;
 		s.frontEndController = fe;
 		if (next)
-			s.nextButton = Btn(s, "Next");
+			s.nextButton = Hud<rcHudButton>(s, "Next");
 		else
-			s.backButton = Btn(s, "Back");
+			s.backButton = Hud<rcHudButton>(s, "Back");
 		s.messagePrompt = Prompt(s, "FirstTimePrompt");
-		s.messageOkButton = Btn(s.messagePrompt.transform, "Ok");
-		s.ChallengesIconManager = Icons(s, (rcChallengeManager.IconType)1, ChallengeTypes.Length);
-		s.challengeDisplays = new rcFrontEndChallengeInfo[3];
-		for (int i = 0; i < 3; i++)
-		{
-			var d = s.challengeDisplays[i] = Child(s, "Challenge" + i).AddComponent<rcFrontEndChallengeInfo>();
-			d.title = Text(d, "Title");
-			d.progressBar = Tex<rcHudProgressBar>(Tex<rcHudTexture>(d, "Bar"), "Progress");
-			Btn(d, "SkipButton");
-			d.skipCost = Mesh(d, "SkipCost");
-			d.tickIcon = Tex<rcHudTexture>(d, "Tick");
-			d.tickIcon.gameObject.SetActive(false);
-			d.backgroundIcon = Tex<rcHudTexture>(d, "Background");
-		}
-		return s;
+		s.messageOkButton = Hud<rcHudButton>(s.messagePrompt.transform, "Ok");
+		return ChallengeRows(s, ChallengeIcons(s, (rcChallengeManager.IconType)1, FrontEndChallenges.Length));
 	}
 
 	static rcFrontEndResultsScreen Results(rcFrontEnd fe)
 	{
-		var s = Make<rcFrontEndResultsScreen>(fe, "Results");
+		var s = FrontEndScreen<rcFrontEndResultsScreen>(fe, "Results");
 		fe.resultsScreen = s;
 		s.frontEndController = fe;
-		s.playAgainButton = Btn(s, "PlayAgain");
-		s.shopButton = Btn(s, "Shop");
-		s.mainMenuButton = Btn(s, "MainMenu");
+		s.playAgainButton = Hud<rcHudButton>(s, "PlayAgain");
+		s.shopButton = Hud<rcHudButton>(s, "Shop");
+		s.mainMenuButton = Hud<rcHudButton>(s, "MainMenu");
 		s.shopPrompt = Child(s, "ShopPrompt");
-		s.shopPromptButton = Btn(s.shopPrompt.transform, "Shop");
-		s.distanceTravelledNum = Mesh(s, "Distance");
-		s.lastLocationReached = Mesh(s, "LastLocation");
-		s.bestDistanceTravelledNum = Mesh(s, "Best");
-		s.newHighScoreText = Mesh(s, "NewHighScore");
-		s.previousBestText = Mesh(s, "PreviousBest");
-		s.newLocationsUnlockedText = Mesh(s, "NewLocations");
+		s.shopPromptButton = Hud<rcHudButton>(s.shopPrompt.transform, "Shop");
+		s.distanceTravelledNum = Text(s, "Distance");
+		s.lastLocationReached = Text(s, "LastLocation");
+		s.bestDistanceTravelledNum = Text(s, "Best");
+		s.newHighScoreText = Text(s, "NewHighScore");
+		s.previousBestText = Text(s, "PreviousBest");
+		s.newLocationsUnlockedText = Text(s, "NewLocations");
 		return s;
 	}
 
@@ -889,13 +716,13 @@ public class FrontEndTests : IDisposable
 		{
 			GameObject go = Scene.Child(menu.transform.parent.gameObject, "OnStart");
 			var pre = Scene.Child(go, "PrePlay").AddComponent<rcFrontEndPrePlayScreen>();
-			pre.useTicketButton = Btn(pre, "UseTicket");
+			pre.useTicketButton = Hud<rcHudButton>(pre, "UseTicket");
 			var use = Scene.Child(go, "UseTicket").AddComponent<rcFrontEndUseTicketScreen>();
-			use.backButton = Btn(use, "Back");
-			use.snowflakesDisplay = Mesh(use, "Snowflakes");
+			use.backButton = Hud<rcHudButton>(use, "Back");
+			use.snowflakesDisplay = Text(use, "Snowflakes");
 			use.locationButtonRoot = Child(use, "Columns");
 			foreach (string level in new[] { "Hastings", "HomeCounties", "Wessex" })
-				Btn(use.locationButtonRoot.transform, level + "Column");
+				Hud<rcHudButton>(use.locationButtonRoot.transform, level + "Column");
 			use.shopLink = Prompt(go.transform, "Shop").AddComponent<rcFrontEndShopScreen>();
 			o = go.AddComponent<rcFrontEndOnStart>();
 			o.menuFrontend = menu;

@@ -2,9 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Scene;
 
 public class ServicesTests
 {
@@ -28,7 +28,7 @@ public class ServicesTests
 		Assert.True(f.screen.gameservicesButton.gameObject.activeSelf);
 		Tap(f.screen.gameservicesButton);
 		Assert.Contains("PlayGameServices.showLeaderboard: YOUR_GOOGLE_PLAY_LEADERBOARD_ID AllTime", Scene.Log);
-		NoErrors();
+		NoExceptions();
 	}
 
 	[Fact]
@@ -58,7 +58,7 @@ public class ServicesTests
 		Tap(f.screen.twitterAwardPromptOkButton);
 		Assert.False(f.screen.twitterAwardPrompt.activeSelf);
 		Assert.Equal(flakes + 500, ps.TotalSnowflakeCount);
-		NoErrors();
+		NoExceptions();
 	}
 
 	[Fact]
@@ -128,7 +128,7 @@ public class ServicesTests
 	{
 		PlayerSettings ps = Fresh();
 
-		MainScene();
+		Run.Build("Hastings");
 		Host.Frame();
 		Assert.True(ps.IntroWarningPrompted);
 		Assert.Contains("EtceteraAndroid alert: Welcome! - Snowflakes can be bought with real money. You can turn off in-app purchases in your device settings. [OK]", Scene.Log);
@@ -146,7 +146,7 @@ public class ServicesTests
 
 		Assert.Contains("EtceteraAndroid.showWebView: http://www.broadcaster.example/snowman_game/snowman_game_app_ts_and_cs.html", Scene.Log);
 		Assert.Contains("EtceteraAndroid.showWebView: http://www.broadcaster.example/viewers/privacy", Scene.Log);
-		NoErrors();
+		NoExceptions();
 	}
 
 	// ---- rules, branches and error paths ----
@@ -283,7 +283,6 @@ public class ServicesTests
 	#region scene helpers (these tests only)
 
 	const string Card = "Happy Christmas from the snowman!";
-	static Camera hudCam;
 
 	sealed class Friends
 	{
@@ -292,31 +291,14 @@ public class ServicesTests
 		public rcTweetDisplay tweet;
 	}
 
-	// a fresh engine and profile, nobody signed in anywhere, no plugin handlers left by earlier tests' objects, and a HUD camera
+	// a fresh profile (nobody signed in anywhere) whose AchievementManager prefab holds the Twitter card's achievement
 	static PlayerSettings Fresh()
 	{
-		PlayGameServices.signInTestUser(null);
-		TwitterAndroid.signInTestUser(null);
-		FacebookService.Reset();
 		PlayerSettings ps = Scene.Profile();
 		// the AchievementManager prefab holds the game's achievements: with none, its CheckAchievements loop never yields
 		((GameObject)Resources.Load("SystemPrefabs/AchievementManager")).GetComponent<rcAchievementManager>().achievementDetails.Add(
 			new rcAchievementManager.AchievementDetails { achievementType = rcAchievementManager.AchievementType.SEND_CHRISTMAS_CARD_TWITTER, target = 1,
 				displayTitle = "FE_FRIENDS_TWITTER_TITLE", displayDescription = "FE_FRIENDS_TWITTER_BODY" });
-		// the game daemon starts the profile (loads it back from its file) on its first frame, as at the game's start
-		Assert.NotNull(rcObjectMgr.gameDaemon);
-		Host.Frame();
-		foreach (Type t in new[] { typeof(GPGManager), typeof(TwitterManager), typeof(Chartboost.CBManager) })
-			foreach (FieldInfo fi in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(fi.FieldType))
-					fi.SetValue(null, null);
-		Host.Build(() =>
-		{
-			hudCam = new GameObject("HudOrthoCamera").AddComponent<Camera>();
-			hudCam.orthographic = true;
-			hudCam.orthographicSize = 0.9375f;
-			hudCam.transform.position = new Vector3(0f, 0f, -10f);
-		});
 		return ps;
 	}
 
@@ -328,103 +310,59 @@ public class ServicesTests
 		return scores;
 	}
 
-	static void NoErrors()
-	{
-		Assert.DoesNotContain(Scene.Log, l => l.Contains("Exception"));
-	}
-
-	static T Hud<T>(string name, GameObject parent, float x = 0f) where T : rcHudTexture
-	{
-		GameObject go = Scene.Child(parent, name);
-		go.transform.position = new Vector3(x, 0f, 0f);
-		T t = go.AddComponent<T>();
-		t.m_Texture = new Texture2D(1, 1);
-		t.Camera = hudCam;
-		return t;
-	}
-
-	static TextMesh Label(string name, GameObject parent)
-	{
-		GameObject go = Scene.Child(parent, name);
-		TextMesh tm = go.AddComponent<TextMesh>();
-		go.AddComponent<rcHudText>().Camera = hudCam;
-		return tm;
-	}
-
-	// a tap once the screen has stopped skipping frames: released in the third frame
-	static void Tap(rcHudButton b)
+	// a tap (Scene.Tap) once the screen has stopped skipping frames
+	static void Tap(rcHudTexture b)
 	{
 		Host.RunFrames(6);
-		b.Press();
-		Host.RunFrames(3);
-	}
-
-	// what the touch tracker hands to the multi-state buttons for a touch on the button
-	static void Tap(rcHudMultiStateButton b)
-	{
-		Host.RunFrames(6);
-		rcHudMultiStateButton.HitTest(b.screenExtent.center, 0, TouchPhase.Began);
-		Host.RunFrames(3);
+		Scene.Tap(b);
 	}
 
 	// EndlessRunnerMain's home screen (the run's first section is placed, so loading has finished)
 	static rcFrontEndHomeScreen HomeScreen()
 	{
 		rcObjectMgr.playerSettings.FinishedLoading = true;
-		rcFrontEndHomeScreen home = null;
-		Host.Build(() =>
-		{
-			GameObject go = new GameObject("HomeScreen");
-			home = go.AddComponent<rcFrontEndHomeScreen>();
-			home.playButton = Hud<rcHudButton>("PlayButton", go);
-			home.mainMenuButton = Hud<rcHudButton>("MainMenuButton", go);
-			home.shopButton = Hud<rcHudButton>("ShopButton", go);
-		});
-		return home;
+		return Scene.HomeScreen(HudManager());
 	}
 
 	// MainMenu's front end with the Friends screen, its labels, the tweet display and the pop-ups, opened as the main menu does
 	static Friends FriendsScene()
 	{
 		Friends f = new Friends();
-		Host.Build(() =>
+		Scene.Add<rcTwitterManager>("TwitterManager");
+		f.frontEnd = Scene.FrontEnd(rcFrontEnd.FrontEndUse.mainGame, fe =>
 		{
-			new GameObject("ChallengeManager").AddComponent<rcChallengeManager>();
-			new GameObject("TwitterManager").AddComponent<rcTwitterManager>();
-			GameObject root = new GameObject("FrontEnd");
-			f.frontEnd = root.AddComponent<rcFrontEnd>();
-			GameObject go = Scene.Child(root, "FriendsScreen");
-			rcFrontEndFriendsScreen s = f.screen = go.AddComponent<rcFrontEndFriendsScreen>();
-			f.frontEnd.friendsScreen = s;
-			s.frontEndController = f.frontEnd;
-			s.facebookButton = Hud<rcHudButton>("FacebookButton", go, -1.2f);
-			s.facebookFailButton = Hud<rcHudButton>("FacebookFailButton", go, -1.2f);
-			s.twitterButton = Hud<rcHudButton>("TwitterButton", go);
-			s.twitterFailButton = Hud<rcHudButton>("TwitterFailButton", go);
-			s.gameservicesButton = Hud<rcHudButton>("GameServicesButton", go, 1.2f);
-			s.gameservicesFailedButton = Hud<rcHudButton>("GameServicesFailedButton", go, 1.2f);
+			rcFrontEndFriendsScreen s = f.screen = FrontEndScreen<rcFrontEndFriendsScreen>(fe, "FriendsScreen");
+			GameObject go = s.gameObject;
+			fe.friendsScreen = s;
+			s.frontEndController = fe;
+			s.facebookButton = Hud<rcHudButton>(go, "FacebookButton", null, -1.2f);
+			s.facebookFailButton = Hud<rcHudButton>(go, "FacebookFailButton", null, -1.2f);
+			s.twitterButton = Hud<rcHudButton>(go, "TwitterButton");
+			s.twitterFailButton = Hud<rcHudButton>(go, "TwitterFailButton");
+			s.gameservicesButton = Hud<rcHudButton>(go, "GameServicesButton", null, 1.2f);
+			s.gameservicesFailedButton = Hud<rcHudButton>(go, "GameServicesFailedButton", null, 1.2f);
 			foreach (string label in new[] { "facebookTitle", "facebookSubTitle", "twitterTitle", "twitterSubTitle", "gameservicesTitle",
 				"gameservicesSubTitle", "gameservicesFailedTitle", "gameservicesFailedSubTitle" })
-				typeof(rcFrontEndFriendsScreen).GetField(label).SetValue(s, Label(label, go));
+				typeof(rcFrontEndFriendsScreen).GetField(label).SetValue(s, HudText(go, label).GetComponent<TextMesh>());
 
 			GameObject d = Scene.Child(go, "TweetDisplay");
 			f.tweet = s.twitterDisplay = d.AddComponent<rcTweetDisplay>();
-			f.tweet.sendButton = Hud<rcHudMultiStateButton>("SendButton", d, -1f);
-			f.tweet.cancelButton = Hud<rcHudMultiStateButton>("CancelButton", d, 1f);
-			f.tweet.thumbnail = Hud<rcHudTexture>("Thumbnail", d);
+			f.tweet.sendButton = Hud<rcHudMultiStateButton>(d, "SendButton", null, -1f);
+			f.tweet.cancelButton = Hud<rcHudMultiStateButton>(d, "CancelButton", null, 1f);
+			f.tweet.thumbnail = Hud<rcHudTexture>(d, "Thumbnail");
 			f.tweet.tweetMessage = Scene.Child(d, "Message").AddComponent<TextMesh>();
 			f.tweet.tweetMessage.text = Card;
 			d.SetActive(false);
 
 			s.facebookPrompt = Scene.Child(go, "FacebookPrompt");
-			s.facebookYesButton = Hud<rcHudMultiStateButton>("YesButton", s.facebookPrompt, -1f);
-			s.facebookNoButton = Hud<rcHudMultiStateButton>("NoButton", s.facebookPrompt, 1f);
+			s.facebookYesButton = Hud<rcHudMultiStateButton>(s.facebookPrompt, "YesButton", null, -1f);
+			s.facebookNoButton = Hud<rcHudMultiStateButton>(s.facebookPrompt, "NoButton", null, 1f);
 			s.facebookPrompt.SetActive(false);
 			foreach (string prompt in new[] { "facebookCantSendPrompt", "facebookAwardPrompt", "twitterAwardPrompt", "twitterErrorPrompt" })
 			{
 				GameObject p = Scene.Child(go, prompt);
 				typeof(rcFrontEndFriendsScreen).GetField(prompt).SetValue(s, p);
-				typeof(rcFrontEndFriendsScreen).GetField(prompt + "OkButton").SetValue(s, Hud<rcHudMultiStateButton>("OkButton", p));
+				typeof(rcFrontEndFriendsScreen).GetField(prompt + "OkButton").SetValue(s, Hud<rcHudMultiStateButton>(p, "OkButton"));
 				p.SetActive(false);
 			}
 		});
@@ -433,71 +371,11 @@ public class ServicesTests
 		return f;
 	}
 
-	// EndlessRunnerMain's controller with what its Start reads (the level scene it streams is not there)
-	static void MainScene()
-	{
-		Host.Build(() =>
-		{
-			RunningGameMainController m = new GameObject("RunningGameMainController").AddComponent<RunningGameMainController>();
-			m.cam = Scene.Child(new GameObject("Layer_Gameplay"), "Main Camera").AddComponent<Camera>();
-			m.levelList = new List<RunningGameMainController.LevelInfo>();
-			foreach (string l in ("Hastings HomeCounties LondonSouth LondonCentre LondonNorth Wessex Midlands BlackpoolSouth BlackpoolCentre BlackpoolNorth Yorkshire " +
-				"Northumberland NewcastleSouth NewcastleCentre NewcastleNorth ScottishBorders EdinburghSouth EdinburghCentre NorthSea ArcticCircle NorthPole").Split(' '))
-				m.levelList.Add(new RunningGameMainController.LevelInfo { levelName = l, sceneName = l, durationSecs = 120, eventLevelName = "", fogAndSkyAssetBundle = "",
-					fogAndSkyAssetBundlePostEvent = "", followOnLevelNames = new string[0] });
-			m.difficultySettings = new[] { new RunningGameMainController.DifficultyInfo { durationSecs = 60f, startSpeed = 20f, endSpeed = 30f } };
-			m.player = m.playerSnowdog = new GameObject("Snowdog").AddComponent<rcSplineFollower>();
-			rcSnowdogNew dog = Scene.Child(m.playerSnowdog.gameObject, "Dog").AddComponent<rcSnowdogNew>();
-			dog.player = m.player;
-			dog.flakeCollider = dog.gameObject.AddComponent<SphereCollider>();
-			dog.snowdogMagnet = Scene.Child(dog.gameObject, "Magnet");
-			m.currentLevelInfo = m.levelList[0];
-			new GameObject("Map").AddComponent<rcFrontEndMapScreen>();
-			new GameObject("LevelController_Running").AddComponent<rcLevelControllerLowLevel>();
-			new GameObject("LevelController_Vista").AddComponent<rcLevelControllerHighLevel>();
-			new GameObject("LevelController_Race").AddComponent<rcLevelControllerRace>();
-			new GameObject("LevelController_CheckpointHigh").AddComponent<rcLevelControllerCheckpointHigh>();
-			new GameObject("LevelController_CheckpointLow").AddComponent<rcLevelControllerCheckpointLow>();
-			new GameObject("LevelController_FrontEnd").AddComponent<rcLevelControllerFrontEnd>();
-			new GameObject("LevelController_Presents").AddComponent<rcLevelControllerPresents>();
-			List<rcChallengeManager.ChallengeDetails> challenges = new GameObject("ChallengeManager").AddComponent<rcChallengeManager>().challengeDetails = new List<rcChallengeManager.ChallengeDetails>();
-			foreach (rcChallengeManager.ChallengeType t in new[] { rcChallengeManager.ChallengeType.TRAVEL_TO_X_LOCATION, rcChallengeManager.ChallengeType.USE_X_TICKETS,
-				rcChallengeManager.ChallengeType.JUMP_ABOVE_X_OBSTACLES_TOTAL, rcChallengeManager.ChallengeType.TRAVEL_X_DISTANCE_TOTAL })
-				challenges.Add(new rcChallengeManager.ChallengeDetails { challengeType = t, displayName = "CURRENCY_UNITS", shortTarget = 1000, mediumTarget = 1000, longTarget = 1000 });
-			foreach (string p in new[] { "CelebrationTiles", "ObstaclePatterns", "RacePatterns", "CheckpointPatternsHigh", "CheckpointPatternsLow", "PresentPatternsLow" })
-			{
-				GameObject go = new GameObject(p);
-				go.AddComponent<rcObjectList>().objectList = new GameObject[0];
-				go.AddComponent<rcObstaclePatternsList>();
-			}
-			new GameObject("Fog_setter").AddComponent<rcFogSetter>();
-		});
-		// the front end's map screen is awake, then hidden
-		GameObject.Find("Map").SetActive(false);
-	}
-
 	// MainMenu's front end with the Options screen (its list scrolls), opened as the main menu does
 	static rcFrontEndOptionsScreen OptionsScene()
 	{
-		rcFrontEnd fe = null;
 		rcFrontEndOptionsScreen s = null;
-		Host.Build(() =>
-		{
-			new GameObject("ChallengeManager").AddComponent<rcChallengeManager>();
-			fe = new GameObject("FrontEnd").AddComponent<rcFrontEnd>();
-			GameObject go = Scene.Child(fe.gameObject, "OptionsScreen");
-			rcHudScrollingSelection scroll = go.AddComponent<rcHudScrollingSelection>();
-			scroll.Camera = hudCam;
-			scroll.scroller = Scene.Child(go, "Scroller");
-			s = fe.optionsScreen = go.AddComponent<rcFrontEndOptionsScreen>();
-			s.frontEndController = fe;
-			s.scrollingSelection = scroll;
-			float x = -1.5f;
-			foreach (string b in new[] { "backButton", "soundEffectsButton", "musicButton", "termsOfUseButton", "privacyButton", "recordMetricsButton", "creditsButton", "resetGameButton" })
-				typeof(rcFrontEndOptionsScreen).GetField(b).SetValue(s, Hud<rcHudButton>(b, scroll.scroller, x += 0.3f));
-			foreach (string t in new[] { "soundEffectsText", "musicText", "recordMetricsText" })
-				typeof(rcFrontEndOptionsScreen).GetField(t).SetValue(s, Label(t, go).GetComponent<rcHudText>());
-		});
+		rcFrontEnd fe = Scene.FrontEnd(rcFrontEnd.FrontEndUse.mainGame, f => s = OptionsScreen(f));
 		Host.Frame();
 		fe.ChangeScreen(rcFrontEndBase.SCREEN.OPTIONS);
 		return s;

@@ -1,18 +1,13 @@
 // The shop and the economy (JOBS.md section C): each test builds the part of FrontEndShop_Baked that its path reads.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 using Head = rcSnowmanController.HeadItem;
 
-public class ShopTests : IDisposable
+public class ShopTests
 {
-	public ShopTests() { ResetPlugins(false); }
-	public void Dispose() { ResetPlugins(false); }
-
 	[Fact]
 	public void C1_FirstVisitGivesTheSnowflakeGiftThenBackLeavesTheShop()
 	{
@@ -34,7 +29,7 @@ public class ShopTests : IDisposable
 		Frames(90);
 		Assert.Contains("Loading level: ChartBoost_Baked", Scene.Log);
 		Assert.True(s == null);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -56,7 +51,7 @@ public class ShopTests : IDisposable
 		Assert.False(ps.UsingCustomSnowman);
 		Assert.True(s.billySnowman.activeSelf && !s.costumeSnowman.activeSelf);
 		Assert.False(woolly.epuippedTextures[0].activeSelf);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -84,7 +79,7 @@ public class ShopTests : IDisposable
 		Assert.Equal((int)Head.HAT_BOBBLE, ps.CustomSnowmanHat);
 		Frames(90);
 		Assert.Contains("Loading level: ChartBoost_Baked", Scene.Log);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -103,7 +98,7 @@ public class ShopTests : IDisposable
 		Tap(s.motorbikeTripleButton.mainButton);
 		Assert.Equal(3, ps.NumberMotorbikeBoostAvailable);
 		Assert.Equal(950, ps.TotalSnowflakeCount);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -120,15 +115,15 @@ public class ShopTests : IDisposable
 		Assert.Equal(4, ps.CurrentSnowdogDurationLevel);
 		Assert.Equal(2000, ps.TotalSnowflakeCount);
 		Assert.Equal(1, ps.HasBoughtAllUpgrades);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
 	public void C6_AGiftFromASignedInFacebookFriendGivesAHatAndLeaves()
 	{
+		PlayerSettings ps = Profile(0);
 		FacebookService.SignInTestUser("Ann");
 		string id = FacebookService.ReceiveGiftRequest("Bob");
-		PlayerSettings ps = Profile(0);
 		rcObjectMgr.facebookManager.StartLogin(false);
 		Host.Frame();
 		rcFrontEndShopScreen s = Open(gift: true);
@@ -148,7 +143,7 @@ public class ShopTests : IDisposable
 		Tap(g.acceptButton);
 		Frames(90);
 		Assert.Contains("Loading level: ChartBoost_Baked", Scene.Log);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -170,7 +165,7 @@ public class ShopTests : IDisposable
 		Frames(100);
 		Assert.True(s.gameObject.activeSelf && !c.gameObject.activeSelf);
 		Assert.True(s.backButton.gameObject.activeSelf);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -201,7 +196,7 @@ public class ShopTests : IDisposable
 		Tap(s.motorbikeButton.mainButton);
 		Assert.Equal(1, ps.NumberMotorbikeBoostAvailable);
 		Assert.Equal(975, ps.TotalSnowflakeCount);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	// rules, branches and error paths
@@ -238,7 +233,7 @@ public class ShopTests : IDisposable
 		Assert.Equal(1, ps.CurrentSnowdogDurationLevel);
 		Assert.False(ps.BoughtHeadItems[Head.HAT_WOOLLY]);
 		Assert.DoesNotContain(Scene.Log, l => l.Contains("Preparing to purchase"));
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -255,11 +250,10 @@ public class ShopTests : IDisposable
 		Assert.False(s.buyDoubleSnowflakesButton.button.mainButton.gameObject.activeSelf);
 
 		// a new install on the same account: the store still owns the (unconsumed) double snowflakes
-		ResetPlugins(true);
-		ps = Profile(0);
+		ps = Profile(0, owned: "double_snowflakes");
 		Open();
 		Assert.Equal(2, ps.InGameSnowflakeMultiplier);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -281,7 +275,7 @@ public class ShopTests : IDisposable
 		Tap(s.boostsButton);
 		Tap(s.checkpointTenTicketButton.mainButton);
 		Assert.Equal(10, ps.TicketCount);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Theory]
@@ -301,7 +295,7 @@ public class ShopTests : IDisposable
 			Assert.False(s.mysteryGiftButton.mainButton.gameObject.activeSelf);
 			Assert.Equal(600, ps.TotalSnowflakeCount);
 			Assert.False(g.gameObject.activeSelf);
-			NoErrors();
+			Scene.NoExceptions();
 			return;
 		}
 		Assert.Equal(100, ps.TotalSnowflakeCount);
@@ -314,14 +308,14 @@ public class ShopTests : IDisposable
 		Tap(g.acceptButton);
 		Assert.True(s.gameObject.activeSelf && !g.gameObject.activeSelf);
 		Assert.True(s.boostsScrollingSelection.gameObject.activeSelf);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
 	public void C6_NoGiftIsOpenedWhenNobodyIsSignedIn()
 	{
-		FacebookService.ReceiveGiftRequest("Bob");
 		PlayerSettings ps = Profile(0);
+		FacebookService.ReceiveGiftRequest("Bob");
 		rcObjectMgr.facebookManager.StartLogin(false);
 		Host.Frame();
 		Assert.False(rcObjectMgr.facebookManager.IsLoggedIn);
@@ -330,7 +324,7 @@ public class ShopTests : IDisposable
 		Assert.False(s.frontEndController.mysteryGiftScreen.gameObject.activeSelf);
 		Assert.Empty(ps.GiftsAccepted);
 		Assert.Equal(0, Owned(ps));
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -349,7 +343,7 @@ public class ShopTests : IDisposable
 		Assert.False(ps.BoughtHeadItems[Head.HAT_BOBBLE]);
 		Assert.Equal(1000, ps.TotalSnowflakeCount);
 		Assert.True(Costume(s, "HAT_WOOLLY").activeSelf && !Costume(s, "HAT_BOBBLE").activeSelf);
-		NoErrors();
+		Scene.NoExceptions();
 	}
 
 	#region scene helpers
@@ -359,28 +353,22 @@ public class ShopTests : IDisposable
 	// the store's products (the IAPManager system prefab) and the shop's pack buttons name the same ones
 	static readonly string[] Packs = { "snowflakes_1000", "snowflakes_5000" };
 
-	// billing, dialogs and Facebook as on a fresh device: the plugin stand-ins keep static state between tests
-	static void ResetPlugins(bool keepStoreInventory)
-	{
-		const BindingFlags Static = BindingFlags.Static | BindingFlags.NonPublic;
-		foreach (Type t in new[] { typeof(GoogleIABManager), typeof(EtceteraAndroidManager) })
-			foreach (FieldInfo f in t.GetFields(Static))
-				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
-		typeof(GoogleIAB).GetField("nextPurchaseApproved", Static).SetValue(null, false);
-		if (!keepStoreInventory) ((IList)typeof(GoogleIAB).GetField("inventory", Static).GetValue(null)).Clear();
-		typeof(EtceteraAndroid).GetField("alertButtons", Static).SetValue(null, null);
-		FacebookService.Reset();
-	}
-
-	static PlayerSettings Profile(int snowflakes, bool seenIntro = true)
+	// owned: a product the store account already owns (bought and not consumed), as on a new install
+	static PlayerSettings Profile(int snowflakes, bool seenIntro = true, string owned = null)
 	{
 		PlayerSettings ps = Scene.Profile();
+		if (owned != null)
+		{
+			// bought before this install: its answer reaches no one here
+			GoogleIAB.approveNextPurchase();
+			GoogleIAB.purchaseProduct(owned);
+			Host.Frame();
+		}
 		rcIAPManager iap = ((GameObject)Resources.Load("SystemPrefabs/IAPManager")).GetComponent<rcIAPManager>();
 		iap.buySnowflakesInfo = new[] { Product(Packs[0], 1000, 1), Product(Packs[1], 5000, 3) };
 		iap.doubleSnowflakesInfo = Product("double_snowflakes", 0, 1);
 		iap.unlimitedSnowflakesInfo = Product("unlimited_snowflakes", 0, 0);
-		// the game runs before the shop is entered: the daemon loads the profile, the home screen starts billing
-		Assert.NotNull(rcObjectMgr.gameDaemon);
+		// the game runs before the shop is entered: the home screen starts billing
 		rcObjectMgr.iapManager.Go();
 		Frames(4);
 		ps.TotalSnowflakeCount = snowflakes;
@@ -391,11 +379,6 @@ public class ShopTests : IDisposable
 	static rcIAPManager.rcBuySnowflakeInfo Product(string id, int snowflakes, int rewardPoints)
 	{
 		return new rcIAPManager.rcBuySnowflakeInfo { name = id.ToUpper(), storeProductName = id, numSnowflakes = snowflakes, rewardPoints = rewardPoints };
-	}
-
-	static void NoErrors()
-	{
-		Assert.DoesNotContain(Scene.Log, l => l.Contains("Exception"));
 	}
 
 	static int Owned(PlayerSettings ps)
@@ -419,20 +402,10 @@ public class ShopTests : IDisposable
 		}
 	}
 
-	// a tap: the screen sees Released in the third frame (JOBS.md section 0 "Taps")
-	static void Tap(rcHudButton b)
+	// a tap (Scene.Tap) in frames that hand the HUD camera over
+	static void Tap(rcHudTexture b)
 	{
-		if (b.screenExtent.width <= 0) Frames(2);
-		b.Press();
-		Frames(3);
-	}
-
-	// a tap on a multi-state button (tabs, prompts), through its hit test as the touch tracker calls it
-	static void Tap(rcHudMultiStateButton b)
-	{
-		if (b.screenExtent.width <= 0) Frames(2);
-		Assert.True(rcHudMultiStateButton.HitTest(b.screenExtent.center, 0, TouchPhase.Began));
-		Frames(4);
+		Scene.Tap(b, Frames);
 	}
 
 	// the hat list opened: its row buttons, in catalogue order
@@ -456,43 +429,43 @@ public class ShopTests : IDisposable
 	static rcFrontEndShopScreen BuildShop(bool gift, bool challenges)
 	{
 		GameObject root = new GameObject("FrontEndShop");
-		hudCam = Go("HudOrthoCamera", root).AddComponent<Camera>();
+		hudCam = Scene.Child(root, "HudOrthoCamera").AddComponent<Camera>();
 		hudCam.orthographic = true;
 		hudCam.transform.position = new Vector3(0f, 0f, -10f);
 		multiStateCount = 0;
 
 		rcFrontEndShop shop = root.AddComponent<rcFrontEndShop>();
-		shop.ShopTitle = Go("ShopTitle", root);
-		shop.snowflakeDisplay = SnowflakeDisplay(root);
-		rcFrontEndShopScreen s = shop.shopScreen = Go("ShopScreen", root).AddComponent<rcFrontEndShopScreen>();
+		shop.ShopTitle = Scene.Child(root, "ShopTitle");
+		shop.snowflakeDisplay = Scene.SnowflakeDisplay(root);
+		rcFrontEndShopScreen s = shop.shopScreen = Scene.Child(root, "ShopScreen").AddComponent<rcFrontEndShopScreen>();
 		GameObject g = s.gameObject;
 		s.frontEndController = shop;
 		s.snowflakeDisplay = shop.snowflakeDisplay;
 		s.backButton = Hud<rcHudButton>("Back", g);
 
 		// prompts
-		s.shopWelcomePrompt = Go("WelcomePrompt", g);
+		s.shopWelcomePrompt = Scene.Child(g, "WelcomePrompt");
 		s.welcomeOkButton = Hud<rcHudButton>("Ok", s.shopWelcomePrompt);
-		s.snowflakeGiftPrompt = Go("GiftPrompt", g);
+		s.snowflakeGiftPrompt = Scene.Child(g, "GiftPrompt");
 		s.giftOkButton = Hud<rcHudButton>("Ok", s.snowflakeGiftPrompt);
-		s.buyCostumePrompt = Go("BuyCostumePrompt", g);
+		s.buyCostumePrompt = Scene.Child(g, "BuyCostumePrompt");
 		s.buyCostumeYes = Hud<rcHudMultiStateButton>("Yes", s.buyCostumePrompt);
 		s.buyCostumeNo = Hud<rcHudMultiStateButton>("No", s.buyCostumePrompt);
-		s.costumeCost = Text("Cost", s.buyCostumePrompt);
-		s.inifinitePrompt = Go("UnlimitedPrompt", g).AddComponent<rcHudOkPrompt>();
+		s.costumeCost = Scene.Text(s.buyCostumePrompt, "Cost");
+		s.inifinitePrompt = Scene.Child(g, "UnlimitedPrompt").AddComponent<rcHudOkPrompt>();
 		s.inifinitePrompt.okButton = Hud<rcHudButton>("Ok", s.inifinitePrompt.gameObject);
 		s.inifinitePrompt.gameObject.SetActive(false);
 
 		// affordable-item badges on the tabs
-		s.affordableCostumesButton = Go("CostumesBadge", g);
-		s.affordableCostumesText = Text("Count", s.affordableCostumesButton);
-		s.affordableUpgradesButton = Go("UpgradesBadge", g);
-		s.affordableUpgradesText = Text("Count", s.affordableUpgradesButton);
-		s.affordableBoostsButton = Go("BoostsBadge", g);
-		s.affordableBoostsText = Text("Count", s.affordableBoostsButton);
+		s.affordableCostumesButton = Scene.Child(g, "CostumesBadge");
+		s.affordableCostumesText = Scene.Text(s.affordableCostumesButton, "Count");
+		s.affordableUpgradesButton = Scene.Child(g, "UpgradesBadge");
+		s.affordableUpgradesText = Scene.Text(s.affordableUpgradesButton, "Count");
+		s.affordableBoostsButton = Scene.Child(g, "BoostsBadge");
+		s.affordableBoostsText = Scene.Text(s.affordableBoostsButton, "Count");
 
 		// the tabs and their lists
-		GameObject d = s.shopDisplays = Go("Displays", g);
+		GameObject d = s.shopDisplays = Scene.Child(g, "Displays");
 		s.snowflakesButton = Hud<rcHudMultiStateButton>("SnowflakesTab", d);
 		s.boostsButton = Hud<rcHudMultiStateButton>("BoostsTab", d);
 		s.upgradesButton = Hud<rcHudMultiStateButton>("UpgradesTab", d);
@@ -531,12 +504,12 @@ public class ShopTests : IDisposable
 		s.neckItems = new List<rcFrontEndShopScreen.NeckCostumeInfo>();
 		s.chestItems = new List<rcFrontEndShopScreen.ChestCostumeInfo>();
 		s.waistItems = new List<rcFrontEndShopScreen.WaistCostumeInfo>();
-		s.costumeCamera = Go("CostumeCamera", root).AddComponent<Camera>();
-		rcSnowmanController man = Go("Snowman", s.costumeCamera.gameObject).AddComponent<rcSnowmanController>();
+		s.costumeCamera = Scene.Child(root, "CostumeCamera").AddComponent<Camera>();
+		rcSnowmanController man = Scene.Child(s.costumeCamera.gameObject, "Snowman").AddComponent<rcSnowmanController>();
 		man.DisableEverythingForShops = true;
-		s.billySnowman = Go("Billy", man.gameObject);
-		s.costumeSnowman = Go("CostumeSnowman", man.gameObject);
-		man.headObjectInfo = s.headItems.ConvertAll(h => new rcSnowmanController.CostumeInfoHeadItem { type = h.id, costumeObject = Go(h.id.ToString(), s.costumeSnowman), additional = new GameObject[0] });
+		s.billySnowman = Scene.Child(man.gameObject, "Billy");
+		s.costumeSnowman = Scene.Child(man.gameObject, "CostumeSnowman");
+		man.headObjectInfo = s.headItems.ConvertAll(h => new rcSnowmanController.CostumeInfoHeadItem { type = h.id, costumeObject = Scene.Child(s.costumeSnowman, h.id.ToString()), additional = new GameObject[0] });
 		man.faceObjectInfo = new List<rcSnowmanController.CostumeInfoFaceItem>();
 		man.neckObjectInfo = new List<rcSnowmanController.CostumeInfoNeckItem>();
 		man.chestObjectInfo = new List<rcSnowmanController.CostumeInfoChestItem>();
@@ -554,7 +527,7 @@ public class ShopTests : IDisposable
 		rcFrontEndCostumeButtonInitialiser init = s.costumesScrollingSelection.gameObject.AddComponent<rcFrontEndCostumeButtonInitialiser>();
 		init.billySnowman = s.billySnowman;
 		init.costumeSnowman = s.costumeSnowman;
-		init.defaultSnowmanButton = CostumeButton(Go("BillyButton", content));
+		init.defaultSnowmanButton = CostumeButton(Scene.Child(content, "BillyButton"));
 		GameObject prefab = Host.Prefab("CostumeButton");
 		CostumeButton(prefab);
 
@@ -563,11 +536,11 @@ public class ShopTests : IDisposable
 		var neck = Slot<rcFrontEndCostumeButtonControllerNeckgear>("Neck", content, prefab, s);
 		var chest = Slot<rcFrontEndCostumeButtonControllerChestgear>("Chest", content, prefab, s);
 		var waist = Slot<rcFrontEndCostumeButtonControllerWaistgear>("Waist", content, prefab, s);
-		head.parentButton = Tab(head); head.bottomOutline = Go("Outline", head.gameObject); head.faceGear = face;
-		face.parentButton = Tab(face); face.bottomOutline = Go("Outline", face.gameObject); face.neckGear = neck;
-		neck.parentButton = Tab(neck); neck.bottomOutline = Go("Outline", neck.gameObject); neck.chestGear = chest;
-		chest.parentButton = Tab(chest); chest.bottomOutline = Go("Outline", chest.gameObject); chest.waistGear = waist;
-		waist.parentButton = Tab(waist); waist.bottomOutline = Go("Outline", waist.gameObject); waist.initialiser = init;
+		head.parentButton = Tab(head); head.bottomOutline = Scene.Child(head.gameObject, "Outline"); head.faceGear = face;
+		face.parentButton = Tab(face); face.bottomOutline = Scene.Child(face.gameObject, "Outline"); face.neckGear = neck;
+		neck.parentButton = Tab(neck); neck.bottomOutline = Scene.Child(neck.gameObject, "Outline"); neck.chestGear = chest;
+		chest.parentButton = Tab(chest); chest.bottomOutline = Scene.Child(chest.gameObject, "Outline"); chest.waistGear = waist;
+		waist.parentButton = Tab(waist); waist.bottomOutline = Scene.Child(waist.gameObject, "Outline"); waist.initialiser = init;
 		init.headController = head;
 		init.controllers = new List<rcFrontEndCostumeButtonControllerBase> { head, face, neck, chest, waist };
 		return init;
@@ -575,7 +548,7 @@ public class ShopTests : IDisposable
 
 	static T Slot<T>(string name, GameObject content, GameObject prefab, rcFrontEndShopScreen s) where T : rcFrontEndCostumeButtonControllerBase
 	{
-		T c = Go(name, content).AddComponent<T>();
+		T c = Scene.Child(content, name).AddComponent<T>();
 		c.buttonPrefab = prefab;
 		c.billySnowman = s.billySnowman;
 		c.costumeSnowman = s.costumeSnowman;
@@ -591,77 +564,52 @@ public class ShopTests : IDisposable
 	static rcFrontEndCostumeButton CostumeButton(GameObject go)
 	{
 		rcFrontEndCostumeButton b = go.AddComponent<rcFrontEndCostumeButton>();
-		b.nameText = HudText("Name", go);
-		b.cost = HudText("Cost", go);
+		b.nameText = Scene.HudText(go, "Name");
+		b.cost = Scene.HudText(go, "Cost");
 		b.mainButton = b.equipButton = Hud<rcHudButton>("Button", go);
 		b.icon = Hud<rcHudTexture>("Icon", go);
-		b.snowflakeDisplay = Go("Price", go);
-		b.outlineMid = Go("Outline", go);
-		b.epuippedTextures = new[] { Go("Equipped", go) };
+		b.snowflakeDisplay = Scene.Child(go, "Price");
+		b.outlineMid = Scene.Child(go, "Outline");
+		b.epuippedTextures = new[] { Scene.Child(go, "Equipped") };
 		return b;
 	}
 
 	static rcFrontEndReceivedMysteryGiftScreen GiftScreen(rcFrontEndShop shop)
 	{
-		rcFrontEndReceivedMysteryGiftScreen g = Go("GiftScreen", shop.gameObject).AddComponent<rcFrontEndReceivedMysteryGiftScreen>();
+		rcFrontEndReceivedMysteryGiftScreen g = Scene.Child(shop.gameObject, "GiftScreen").AddComponent<rcFrontEndReceivedMysteryGiftScreen>();
 		g.frontEndController = shop;
 		g.backButton = Hud<rcHudButton>("Back", g.gameObject);
 		g.acceptButton = Hud<rcHudButton>("Accept", g.gameObject);
-		g.commonTitle = Text("Title", g.gameObject);
-		g.text = Text("Text", g.gameObject, true);
-		g.buttonText = Text("ButtonText", g.gameObject);
-		g.unopenedPresent = Go("Unopened", g.gameObject);
-		g.openedPresent = Go("Opened", g.gameObject);
+		g.commonTitle = Scene.Text(g.gameObject, "Title");
+		g.text = Scene.Localised(g.gameObject, "Text").GetComponent<TextMesh>();
+		g.buttonText = Scene.Text(g.gameObject, "ButtonText");
+		g.unopenedPresent = Scene.Child(g.gameObject, "Unopened");
+		g.openedPresent = Scene.Child(g.gameObject, "Opened");
 		g.openedPresentHudTexture = Hud<rcHudTexture>("Present", g.openedPresent);
-		g.openPresentText = Text("PresentName", g.openedPresent, true);
+		g.openPresentText = Scene.Localised(g.openedPresent, "PresentName").GetComponent<TextMesh>();
 		return g;
 	}
 
 	static rcFrontEndChallengesScreen ChallengesScreen(rcFrontEndShop shop)
 	{
-		rcChallengeManager m = Go("ChallengeManager", shop.gameObject).AddComponent<rcChallengeManager>();
-		m.challengeDetails = new List<rcChallengeManager.ChallengeDetails>();
-		foreach (rcChallengeManager.ChallengeType t in new[] { rcChallengeManager.ChallengeType.TRAVEL_TO_X_LOCATION, rcChallengeManager.ChallengeType.USE_X_TICKETS,
-			rcChallengeManager.ChallengeType.JUMP_ABOVE_X_OBSTACLES_TOTAL, rcChallengeManager.ChallengeType.TRAVEL_X_DISTANCE_TOTAL, rcChallengeManager.ChallengeType.COLLECT_X_SNOWFLAKES_TOTAL })
-			m.challengeDetails.Add(new rcChallengeManager.ChallengeDetails { challengeType = t, displayName = t.ToString(), shortTarget = 1, mediumTarget = 2, longTarget = 3 });
+		rcChallengeManager m = Scene.Child(shop.gameObject, "ChallengeManager").AddComponent<rcChallengeManager>();
+		m.challengeDetails = Scene.Challenges(1, 2, 3, null, rcChallengeManager.ChallengeType.TRAVEL_TO_X_LOCATION, rcChallengeManager.ChallengeType.USE_X_TICKETS,
+			rcChallengeManager.ChallengeType.JUMP_ABOVE_X_OBSTACLES_TOTAL, rcChallengeManager.ChallengeType.TRAVEL_X_DISTANCE_TOTAL, rcChallengeManager.ChallengeType.COLLECT_X_SNOWFLAKES_TOTAL);
 
-		rcFrontEndChallengesScreen c = Go("ChallengesScreen", shop.gameObject).AddComponent<rcFrontEndChallengesScreen>();
+		rcFrontEndChallengesScreen c = Scene.Child(shop.gameObject, "ChallengesScreen").AddComponent<rcFrontEndChallengesScreen>();
 		c.frontEndShopController = shop;
-		c.ChallengesIconManager = Go("Icons", c.gameObject).AddComponent<ChallengeIconManager>();
-		rcHudTexture icon = Hud<rcHudTexture>("Icon", c.ChallengesIconManager.gameObject);
-		c.ChallengesIconManager.ChallengeIconInfo = new List<ChallengeIconManager.IconInfo> { new ChallengeIconManager.IconInfo { IconType = rcChallengeManager.IconType.NONE, HudTexture = icon } };
-		c.challengeDisplays = new rcFrontEndChallengeInfo[3];
-		for (int i = 0; i < 3; i++)
-		{
-			rcFrontEndChallengeInfo d = c.challengeDisplays[i] = Go("Challenge" + i, c.gameObject).AddComponent<rcFrontEndChallengeInfo>();
-			d.backgroundIcon = Hud<rcHudTexture>("Background", d.gameObject);
-			d.progressBar = Hud<rcHudProgressBar>("Bar", d.backgroundIcon.gameObject);
-			d.title = HudText("Title", d.gameObject);
-			d.tickIcon = Hud<rcHudTexture>("Tick", d.gameObject);
-			d.skipButton = Go("SkipButton", d.gameObject);
-			d.icon = icon;
-		}
+		Scene.ChallengeRows(c, Scene.ChallengeIcons(c, rcChallengeManager.IconType.NONE, 1, hudCam), hudCam);
+		foreach (rcFrontEndChallengeInfo d in c.challengeDisplays)
+			d.icon = c.ChallengesIconManager.ChallengeIconInfo[0].HudTexture;
 		return c;
-	}
-
-	static rcSnowflakeDisplay SnowflakeDisplay(GameObject parent)
-	{
-		rcSnowflakeDisplay d = Go("SnowflakeDisplay", parent).AddComponent<rcSnowflakeDisplay>();
-		d.snowflakeText = Text("Count", d.gameObject);
-		d.increaseDisplay = Go("Increase", d.gameObject);
-		d.increaseText = Text("Text", d.increaseDisplay);
-		d.TicketDisplay = Go("Tickets", d.gameObject);
-		d.ticketsText = Text("Count", d.TicketDisplay);
-		d.ticketsIcon = Go("Icon", d.TicketDisplay);
-		return d;
 	}
 
 	// a scrolling list, its content under "Content" (the scroller)
 	static GameObject List(out rcHudScrollingSelection sel, string name, GameObject parent)
 	{
-		sel = Go(name, parent).AddComponent<rcHudScrollingSelection>();
+		sel = Scene.Child(parent, name).AddComponent<rcHudScrollingSelection>();
 		sel.Camera = hudCam;
-		return sel.scroller = Go("Content", sel.gameObject);
+		return sel.scroller = Scene.Child(sel.gameObject, "Content");
 	}
 
 	// an upgrade track: levels 1..3 are bought in turn, level 4 shows the track full
@@ -675,46 +623,23 @@ public class ShopTests : IDisposable
 
 	static rcFrontEndShopItemButton Item(string name, GameObject parent)
 	{
-		rcFrontEndShopItemButton b = Go(name, parent).AddComponent<rcFrontEndShopItemButton>();
-		b.nameText = b.boughtNameText = Text("Name", b.gameObject, true).GetComponent<rcString>();
-		b.subTitleText = b.boughtSubTitleText = Text("SubTitle", b.gameObject, true).GetComponent<rcString>();
-		b.costDisplay = Go("CostDisplay", b.gameObject);
-		b.costText = Text("Cost", b.costDisplay);
+		rcFrontEndShopItemButton b = Scene.Child(parent, name).AddComponent<rcFrontEndShopItemButton>();
+		b.nameText = b.boughtNameText = Scene.Localised(b.gameObject, "Name");
+		b.subTitleText = b.boughtSubTitleText = Scene.Localised(b.gameObject, "SubTitle");
+		b.costDisplay = Scene.Child(b.gameObject, "CostDisplay");
+		b.costText = Scene.Text(b.costDisplay, "Cost");
 		b.mainButton = Hud<rcHudButton>("Button", b.gameObject);
 		b.boughtDisplay = Hud<rcHudTexture>("Bought", b.gameObject);
 		return b;
 	}
 
-	// a HUD quad (1x1 placeholder texture) seen by the HUD camera; multi-state buttons each get a place of their own
+	// a HUD quad seen by the HUD camera; multi-state buttons each get a place of their own
 	static T Hud<T>(string name, GameObject parent) where T : rcHudTexture
 	{
-		T t = Go(name, parent).AddComponent<T>();
-		t.m_Texture = new Texture2D(1, 1);
-		t.Camera = hudCam;
+		T t = Scene.Hud<T>(parent, name, hudCam);
 		if (t is rcHudMultiStateButton)
 			t.transform.position = new Vector3(-8f + 1.2f * multiStateCount++, 4f, 0f);
 		return t;
-	}
-
-	static rcHudText HudText(string name, GameObject parent)
-	{
-		return Text(name, parent).gameObject.AddComponent<rcHudText>();
-	}
-
-	static TextMesh Text(string name, GameObject parent, bool localised = false)
-	{
-		GameObject go = Go(name, parent);
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Text"));
-		TextMesh t = go.AddComponent<TextMesh>();
-		if (localised) go.AddComponent<rcString>();
-		return t;
-	}
-
-	static GameObject Go(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 	#endregion
 }

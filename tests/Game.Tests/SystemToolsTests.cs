@@ -1,8 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using Object = UnityEngine.Object;
 
 public class SystemToolsTests
@@ -37,7 +36,6 @@ public class SystemToolsTests
 		Assert.True(ProfileManager.Instance() != null);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(rcHudScale.applyFadeChav);
-		rcHudScale.applyFadeChav = false; // a static: back to what a new process has
 		Host.RunFrames(30);
 		Assert.False(daemon.loadingScreen.activeSelf);
 		Assert.False(rcObjectMgr.fade.CurtainDown);
@@ -185,7 +183,7 @@ public class SystemToolsTests
 	public void A7_FirstArrivalShowsTheUnlockNotificationAndTheLocationBanner()
 	{
 		Scene.Profile();
-		GameObject hud = Hud();
+		GameObject hud = HudManager();
 		rcNotificationDisplay display = Notifications(hud);
 		rcNewLocationDisplay banner = LocationBanner(hud);
 		Host.Frame();
@@ -214,7 +212,7 @@ public class SystemToolsTests
 	public void A7_TheSameNotificationPushedTwiceIsQueuedOnce()
 	{
 		Scene.Profile();
-		Notifications(Hud());
+		Notifications(HudManager());
 		Host.Frame();
 
 		rcNotificationDisplay.PushNotification(new rcBaseNotification("TUT_JUMP", string.Empty, 4f));
@@ -227,7 +225,7 @@ public class SystemToolsTests
 	public void A7_APriorityNotificationCancelsOneThatStaysUp()
 	{
 		Scene.Profile();
-		rcNotificationDisplay display = Notifications(Hud());
+		rcNotificationDisplay display = Notifications(HudManager());
 		Host.Frame();
 		rcNotificationDisplay.PushNotification(new rcBaseNotification("TUT_RUNNING_SWIPE_TO_MOVE", string.Empty, -1)); // stays until something else comes
 		Host.RunFrames(30);
@@ -248,9 +246,7 @@ public class SystemToolsTests
 	public void A8_TheFirstHomeScreenStartsAnalyticsAndSendsTheSessionWhileMetricsAreOn(bool metricsOn)
 	{
 		PlayerSettings settings = Scene.Profile();
-		KISSmetricsAPI.Events.Clear();
-		KISSmetricsAPI.ApiKey = null;
-		rcFrontEndHomeScreen home = HomeScreen(Hud());
+		rcFrontEndHomeScreen home = HomeScreen(HudManager());
 		Host.Frame();
 		settings.MetricsEnabled = metricsOn;
 
@@ -268,8 +264,7 @@ public class SystemToolsTests
 	public void A8_ASessionIsSentOnceAlthoughTheHomeScreenComesBack()
 	{
 		Scene.Profile();
-		KISSmetricsAPI.Events.Clear();
-		GameObject hud = Hud();
+		GameObject hud = HudManager();
 		rcFrontEndHomeScreen home = HomeScreen(hud);
 		Host.Frame();
 		home.OnActivate(true);
@@ -295,9 +290,9 @@ public class SystemToolsTests
 			s.SplashScreens = splashes;
 			s.SplashScreenTimes = new[] { 1f, 0f, 1f }; // the second waits for a touch
 			s.GetComponent<rcHudTexture>().m_Texture = splashes[0];
-			s.AdvanceButton = Texture<rcHudTexture>(s.gameObject, "TapToContinue");
+			s.AdvanceButton = Hud<rcHudTexture>(s.gameObject, "TapToContinue");
 			s.SplashScreenText = new[] { Scene.Child(s.gameObject, "Text0"), Scene.Child(s.gameObject, "Text1"), Scene.Child(s.gameObject, "Text2") };
-		}, Hud());
+		}, HudManager());
 		rcHudTexture screen = splash.GetComponent<rcHudTexture>();
 		Host.Frame();
 		Assert.Same(splashes[0], screen.m_Texture);
@@ -334,9 +329,9 @@ public class SystemToolsTests
 			s.SplashScreens = splashes;
 			s.SplashScreenTimes = new[] { 0f, 1f };
 			s.GetComponent<rcHudTexture>().m_Texture = splashes[0];
-			s.AdvanceButton = Texture<rcHudTexture>(s.gameObject, "TapToContinue");
+			s.AdvanceButton = Hud<rcHudTexture>(s.gameObject, "TapToContinue");
 			s.SplashScreenText = new GameObject[0];
-		}, Hud());
+		}, HudManager());
 		Host.RunFrames(30);
 
 		Host.Touch(0, new Vector2(640, 360), true);
@@ -442,18 +437,18 @@ public class SystemToolsTests
 	{
 		rcGameDaemon daemon = MainScene();
 		rcObjectMgr.playerSettings.FinishedLoading = true;
-		GameObject hud = Hud();
+		GameObject hud = HudManager();
 		TestHud menu = Scene.Add<TestHud>("TestHud", t =>
 		{
-			t.button1 = Texture<rcHudButton>(t.gameObject, "Button1");
-			t.button2 = Texture<rcHudButton>(t.gameObject, "Button2");
+			t.button1 = Hud<rcHudButton>(t.gameObject, "Button1");
+			t.button2 = Hud<rcHudButton>(t.gameObject, "Button2");
 		}, hud);
 		Host.SetScene("TestLevelSelect_Baked", () =>
 		{
 			GameObject selectHud = new GameObject("HUD Manager");
 			selectHud.AddComponent<rcHudManager>();
 			TestLevelSelect select = Scene.Child(selectHud, "TestLevelSelect").AddComponent<TestLevelSelect>();
-			select.buttonLevel01 = Texture<rcHudButton>(select.gameObject, "Level01");
+			select.buttonLevel01 = Hud<rcHudButton>(select.gameObject, "Level01");
 		});
 		Host.SetScene("TestLevel_01_Baked", () => new GameObject("TestLevel_01"));
 		Host.RunFrames(2);
@@ -475,63 +470,15 @@ public class SystemToolsTests
 	}
 
 	#region scene helpers
-	// a tap as the HUD sees one: pressed, then released over the button two late updates later
-	static void Tap(rcHudButton button)
-	{
-		button.Press();
-		Host.RunFrames(3);
-	}
-
 	static void WaitForLoad(rcGameDaemon daemon)
 	{
 		Assert.True(daemon.LevelLoadInProgress);
-		for (int i = 0; i < 300 && daemon.LevelLoadInProgress; i++)
-			Host.Frame();
-		Assert.False(daemon.LevelLoadInProgress);
-	}
-
-	static GameObject Hud()
-	{
-		return Scene.Add<rcHudManager>("HUD Manager").gameObject;
-	}
-
-	static rcHudText Text(GameObject parent, string name)
-	{
-		return Scene.Add<rcHudText>(name, t =>
-		{
-			t.gameObject.AddComponent<TextMesh>();
-			t.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Snowman/TextShader"));
-		}, parent);
-	}
-
-	static T Texture<T>(GameObject parent, string name) where T : rcHudTexture
-	{
-		return Scene.Add<T>(name, t => t.m_Texture = new Texture2D(1, 1), parent);
+		Until(() => !daemon.LevelLoadInProgress, 300);
 	}
 
 	static rcNotificationDisplay Notifications(GameObject hud)
 	{
-		return Scene.Add<rcNotificationDisplay>("NotificationDisplay", n =>
-		{
-			n.container = Texture<rcHudTexture>(n.gameObject, "Container");
-			n.StandardNotificationContainer = Scene.Child(n.container.gameObject, "Standard");
-			n.IconNotificationContainer = Scene.Child(n.container.gameObject, "Icon");
-			n.NotificationTitle = Text(n.StandardNotificationContainer, "Title");
-			n.IconNotificationTitle = Text(n.IconNotificationContainer, "Title");
-			n.IconNotificationDesc = Text(n.IconNotificationContainer, "Description");
-			n.notificationTickIcon = Texture<rcHudTexture>(n.IconNotificationContainer, "Tick");
-			n.notificationIcon = Texture<rcHudTexture>(n.notificationTickIcon.gameObject, "ChallengeIcon");
-		}, hud);
-	}
-
-	static rcFrontEndHomeScreen HomeScreen(GameObject hud)
-	{
-		return Scene.Add<rcFrontEndHomeScreen>("HomeScreen", h =>
-		{
-			h.playButton = Texture<rcHudButton>(h.gameObject, "PlayButton");
-			h.mainMenuButton = Texture<rcHudButton>(h.gameObject, "MainMenuButton");
-			h.shopButton = Texture<rcHudButton>(h.gameObject, "ShopButton");
-		}, hud);
+		return Scene.Add<rcNotificationDisplay>("NotificationDisplay", n => Scene.Notifications(n), hud);
 	}
 
 	// the banner, hidden at x -1 and shown at x 0.5, with one screen a region
@@ -541,10 +488,7 @@ public class SystemToolsTests
 		{
 			d.offsetFromAnchor.x = -1f;
 			d.targetXOffset = 0.5f;
-			d.titleText = Text(d.gameObject, "Title");
-			foreach (FieldInfo f in typeof(rcNewLocationDisplay).GetFields())
-				if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("Screen"))
-					f.SetValue(d, Scene.Child(d.gameObject, f.Name));
+			Scene.LocationBanner(d);
 		}, hud);
 	}
 
@@ -558,22 +502,6 @@ public class SystemToolsTests
 		list.AddAction(play);
 		Host.RegisterResource("Events/" + id, list);
 		return list;
-	}
-
-	static readonly string[] Regions = { "Hastings", "HomeCounties", "LondonSouth", "LondonCentre", "LondonNorth", "Wessex", "Midlands", "BlackpoolSouth", "BlackpoolCentre",
-		"BlackpoolNorth", "Yorkshire", "Northumberland", "NewcastleSouth", "NewcastleCentre", "NewcastleNorth", "ScottishBorders", "EdinburghSouth", "EdinburghCentre",
-		"NorthSea", "ArcticCircle", "NorthPole" };
-
-	// the runner level's controller with what its Awake reads: the level list and the gameplay camera (its Start needs the whole level, jobs D)
-	static RunningGameMainController Runner()
-	{
-		GameObject gameplay = new GameObject("Layer_Gameplay");
-		Scene.Child(gameplay, "Main Camera").AddComponent<Camera>();
-		return Scene.Add<RunningGameMainController>("MainController", c =>
-		{
-			c.levelList = new List<RunningGameMainController.LevelInfo>();
-			foreach (string r in Regions) c.levelList.Add(new RunningGameMainController.LevelInfo { levelName = r });
-		});
 	}
 
 	static void NoErrors() { string e = string.Join("\n", Scene.Log.FindAll(l => l.StartsWith("Error: "))); Assert.True(e == "", e); }
