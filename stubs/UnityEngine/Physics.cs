@@ -101,20 +101,6 @@ namespace UnityEngine
 		public Vector3 center, size = Vector3.one;
 		internal override Bounds LocalBounds() { return new Bounds(center, size); }
 	}
-	public sealed class SphereCollider : Collider
-	{
-		internal Vector3 center;
-		public float radius = 0.5f;
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 s = transform.lossyScale;
-				float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-				return new Bounds(transform.TransformPoint(center), Vector3.one * (r * 2f));
-			}
-		}
-	}
 	public sealed class Rigidbody : Component
 	{
 		public bool useGravity = true, isKinematic;

@@ -44,7 +44,7 @@ namespace UnityEngine
 		public int childCount { get { return kids.Count; } }
 		public Transform GetChild(int index) { return kids[index]; }
 		public IEnumerator GetEnumerator() { return kids.ToArray().GetEnumerator(); }
-		public Transform Find(string name)
+		internal Transform Find(string name)
 		{
 			var t = this;
 			foreach (var part in name.Split('/'))

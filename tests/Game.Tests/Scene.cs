@@ -419,9 +419,9 @@ public static class Scene
 				r.Dog.thisSplineFollower = dogFollower;
 				r.Dog.obstacleObserver = observer;
 				r.Dog.snowdogMagnet = Child(r.Dog.gameObject, "Magnet");
-				SphereCollider flakes = r.Dog.gameObject.AddComponent<SphereCollider>();
+				BoxCollider flakes = r.Dog.gameObject.AddComponent<BoxCollider>();
 				flakes.isTrigger = true;
-				flakes.radius = 5f;
+				flakes.size = Vector3.one * 10f;
 				r.Dog.flakeCollider = flakes;
 				r.Dog.dogRenderer = r.Dog.gameObject.AddComponent<MeshRenderer>();
 				r.Dog.animator = r.Dog.gameObject.AddComponent<Animator>();

@@ -361,8 +361,8 @@ public class SystemToolsTests
 		Assert.Null(GameObject.Find("Tree_Low(Clone)"));
 		Assert.True(rcObjectMgr.useDynamicShadows);
 		Assert.False(rcObjectMgr.preloadRunningSections);
-		Assert.NotNull(runner.transform.Find("ShadowController").GetComponent<rcShadowController>());
-		Assert.NotNull(runner.transform.Find("SnowfallController").GetComponent<rcSnowfallController>());
+		Assert.NotNull(runner.transform.FindChild("ShadowController").GetComponent<rcShadowController>());
+		Assert.NotNull(runner.transform.FindChild("SnowfallController").GetComponent<rcSnowfallController>());
 		NoErrors();
 	}
 
