@@ -1,3 +1,4 @@
+// Named only by a using line (rcFrontEndFriendsScreen); nothing is used from it.
 namespace Social
 {
 }

@@ -2,11 +2,9 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// An editable control point of an rcSpline, baked into rcSplineBaked.DataPoint.
+/// An editable control point of an rcSpline (its points list); nothing in the game reads one.
 /// </summary>
 [Serializable]
 public class rcSplinePoint
 {
-	public Vector3 position;
-	public Quaternion rotation = Quaternion.identity;
 }

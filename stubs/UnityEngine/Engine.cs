@@ -406,10 +406,10 @@ namespace UnityEngine
 			co.waiter = null;
 			if (w != null && !w.done && w.wait == co) { w.wait = null; Step(w); }
 		}
+		// coroutines end when their object is deactivated or destroyed; invokes of a destroyed script are skipped when due
 		internal static void Stop(MonoBehaviour mb)
 		{
 			foreach (var co in routines) if (co.owner == mb) co.done = true;
-			invokes.RemoveAll(i => i.Item1 == mb);
 		}
 		static readonly Dictionary<Type, PropertyInfo> isDoneCache = new Dictionary<Type, PropertyInfo>();
 		static bool Ready(Coroutine co)
