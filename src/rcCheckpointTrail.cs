@@ -114,6 +114,7 @@ public class rcCheckpointTrail : rcItemTrail
 	{
 		// Must be created before RespawnItems, which fills it through GetScriptReference.
 		pickups = new List<rcCheckpointHigh>();
+		status = GameStatus.ongoing;
 		gameobjectTitle = "CheckpointLow";
 		if (isHigh)
 		{

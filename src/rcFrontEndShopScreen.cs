@@ -1040,7 +1040,7 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 				else
 				{
 					showBuySnowflakesBox = true;
-					requiredSnowflakes = 1000;
+					requiredSnowflakes = checkpointTripleTicketCost;
 				}
 			}
 
@@ -1062,7 +1062,7 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 				else
 				{
 					showBuySnowflakesBox = true;
-					requiredSnowflakes = 1500;
+					requiredSnowflakes = checkpointTenTicketCost;
 				}
 			}
 

@@ -124,6 +124,8 @@ public class rcLevelControllerCheckpointLow : rcLevelControllerLowLevel
 		hudController.checkpointsDisplay.gameObject.SetActive(true);
 		
 		ClearCheckpointsHud();
+
+		rcObjectMgr.snowmanTutorialManager.StartCheckpointTutorial(false);
 		
 		timerStarted = false;
 		mainController.GameTimer.PauseTimer ();

@@ -178,6 +178,8 @@ public class rcLevelControllerPresents : rcLevelControllerLowLevel
 
         ClearPresentsHud();
 
+        rcObjectMgr.snowmanTutorialManager.StartPresentsTutorial();
+
         player.GetComponentInChildren<rcPlayerDragger>().SetNewMovementBounds(new Vector2(3f,2f),15f);
         rcCameraController.GetInstance().cameraFocusAmount = 0f;
 

@@ -519,7 +519,6 @@ public class rcMovementSystem {
 								rcObjectMgr.playerSettings.MotorbikeSnowflakesLastPlaysession += 1;
 							}
 							rcObjectMgr.snowmanTutorialManager.Tapped = true;
-							RunningGameMainController.GetInstance().GameSnowflakeCount++;
 						}
 						
 						return;
@@ -591,7 +590,6 @@ public class rcMovementSystem {
 								if (!t.HasBeenCollected) {
 									t.CollectedSnowflake(true, true);
 									rcObjectMgr.snowmanTutorialManager.Tapped = true;
-									RunningGameMainController.GetInstance().GameSnowflakeCount++;
 								}
 								
 								return;

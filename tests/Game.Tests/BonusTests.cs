@@ -16,8 +16,15 @@ public class BonusTests
 	[Fact]
 	public void D6_PresentsRunCollectingEveryPresentWinsTheBonus()
 	{
-		PlayerSettings s = Scene.Veteran();
-		Run run = Run.Build("BlackpoolCentre", setup: r => { r.Event("BlackpoolCentre", LevelType.PickupOrCheckpoint); r.Main.forcePresent = true; r.Trail<rcPresentTrail>(r.PresentPatterns, 16); });
+		// in a player's first games the snowdog lesson is still to come: the tutorial layer stays loaded
+		PlayerSettings s = Scene.Veteran(p => p.SnowdogTutorialCompleted = false);
+		Run run = Run.Build("BlackpoolCentre", setup: r =>
+		{
+			r.Event("BlackpoolCentre", LevelType.PickupOrCheckpoint);
+			r.Main.forcePresent = true;
+			r.Trail<rcPresentTrail>(r.PresentPatterns, 16);
+			Host.SetScene("Tutorial_Baked", TutorialScene);
+		});
 
 		Assert.True(run.Until(() => run.Hud.presentsDisplay.gameObject.activeSelf));
 		Assert.IsType<rcLevelControllerPresents>(run.Main.CurrentLevelController);
@@ -33,6 +40,8 @@ public class BonusTests
 		Assert.Contains("Collect the presents!", run.Shown);
 		Assert.False(run.Hud.presentsDisplay.gameObject.activeSelf);
 		Assert.Equal(0, s.HasWonPresentsRunInArcticCircle);
+		// the first presents run shows its lesson
+		Assert.True(s.PresentsTutorialCompleted);
 		run.NoErrors();
 	}
 
@@ -61,8 +70,15 @@ public class BonusTests
 	[Fact]
 	public void D7_LowCheckpointCourseFlyingThroughEveryHoopWins()
 	{
-		PlayerSettings s = Scene.Veteran();
-		Run run = Run.Build("Midlands", setup: r => { r.Event("Midlands", LevelType.PickupOrCheckpoint); r.Main.forceCheckpoint = true; r.Trail<rcCheckpointTrail>(r.CheckpointPatternsLow, 10); });
+		// in a player's first games the snowdog lesson is still to come: the tutorial layer stays loaded
+		PlayerSettings s = Scene.Veteran(p => p.SnowdogTutorialCompleted = false);
+		Run run = Run.Build("Midlands", setup: r =>
+		{
+			r.Event("Midlands", LevelType.PickupOrCheckpoint);
+			r.Main.forceCheckpoint = true;
+			r.Trail<rcCheckpointTrail>(r.CheckpointPatternsLow, 10);
+			Host.SetScene("Tutorial_Baked", TutorialScene);
+		});
 
 		Assert.True(run.Until(() => run.Hud.checkpointsDisplay.gameObject.activeSelf));
 		Assert.IsType<rcLevelControllerCheckpointLow>(run.Main.CurrentLevelController);
@@ -76,6 +92,8 @@ public class BonusTests
 		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Finished Checkpoint Low" && e.value == "PASS");
 		Assert.True(run.Until(() => run.Main.CurrentLevelController.GetType() == typeof(rcLevelControllerLowLevel)));
 		Assert.False(run.Hud.checkpointsDisplay.gameObject.activeSelf);
+		// the first course shows its lesson, which ends after the course
+		Assert.True(run.Until(() => s.CheckpointTutorialCompleted, 5));
 		run.NoErrors();
 	}
 
@@ -131,6 +149,29 @@ public class BonusTests
 		Assert.False(run.Main.InVista);
 		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Finished Checkpoint High" && e.value == "PASS");
 		Assert.True(run.Until(() => run.Shown.Contains("Every checkpoint cleared!"), 10));
+		run.NoErrors();
+	}
+
+	// the hoop layouts come back from the pool: a second course in the game is won on its own hoops
+	[Fact]
+	public void D8_ASecondHighCourseInOneGameIsJudgedOnItsOwnHoops()
+	{
+		PlayerSettings s = Scene.Veteran();
+		s.CheckpointTutorialCompleted = true;
+		Run run = Run.Build("Northumberland", setup: r =>
+		{
+			r.Event("Northumberland", LevelType.RaceOrCheckpoint, "High");
+			r.Event("NewcastleSouth", LevelType.RaceOrCheckpoint, "High");
+			r.Main.forceCheckpoint = true;
+			r.Trail<rcCheckpointTrail>(r.CheckpointPatternsHigh, 6, 0.3f, 0.7f).isHigh = true;
+			// a course long enough for the landing that starts when 0.81 of it is flown
+			Host.SetScene("High_Baked", () => Run.LevelScene("High", LevelSectionManager.SectionType.HIGH, 1000f));
+		});
+
+		Assert.True(run.Until(() => s.TotalCheckpointCourseWins == 1, 60));
+		Assert.True(run.Until(() => s.TotalCheckpointCourseDone == 2, 90));
+		Assert.Equal(2, s.TotalCheckpointCourseWins);
+		Assert.Equal("6/6", run.Hud.checkpointsDisplay.text.text);
 		run.NoErrors();
 	}
 

@@ -404,11 +404,12 @@ public class RunTests
 		Component flake = tapOnly
 			? (Component)rcObjectMgr.FindObjectsOfType<rcTapSnowflake>().Where(f => !f.HasBeenCollected && f.transform.position.z > z + 10f).OrderBy(f => f.transform.position.z).First()
 			: rcObjectMgr.FindObjectsOfType<rcSnowflakePickup>().Where(f => !f.HasBeenCollected && f.transform.position.z > z + 10f).OrderBy(f => f.transform.position.z).First();
-		int before = s.TotalSnowflakeCount;
+		int before = s.TotalSnowflakeCount, game = run.Main.GameSnowflakeCount;
 		TapAt(run.Cam.WorldToScreenPoint(flake.transform.position));
 		Assert.True(tapOnly ? ((rcTapSnowflake)flake).HasBeenCollected : ((rcSnowflakePickup)flake).HasBeenCollected);
 		Assert.True(flake.transform.position.z > run.Player.transform.position.z + 5f);
 		Assert.Equal(before + 1, s.TotalSnowflakeCount);
+		Assert.Equal(game + 1, run.Main.GameSnowflakeCount);
 		Assert.Equal(tapOnly ? 1 : 0, s.TotalSnowflakesEverTapped);
 		Assert.Equal(tapOnly ? 1 : 0, s.SnowflakesTappedThisGame);
 	}

@@ -610,7 +610,7 @@ public static class Scene
 
 		// a level scene: the geometry layer and its section manager holding six straight sections, each with a tap-only
 		// snowflake off the track, up to the right
-		static void LevelScene(string name, LevelSectionManager.SectionType type, float length = 100f)
+		public static void LevelScene(string name, LevelSectionManager.SectionType type, float length = 100f)
 		{
 			GameObject layer = new GameObject("Layer_Geometry_" + name);
 			LevelSectionManagerPreLoaded mgr = Child(layer, "SectionManager_" + name).AddComponent<LevelSectionManagerPreLoaded>();

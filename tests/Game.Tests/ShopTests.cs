@@ -98,6 +98,9 @@ public class ShopTests
 		Tap(s.motorbikeTripleButton.mainButton);
 		Assert.Equal(3, ps.NumberMotorbikeBoostAvailable);
 		Assert.Equal(950, ps.TotalSnowflakeCount);
+		// ten tickets cost 5000: the offer covers the 4050 short
+		Tap(s.checkpointTenTicketButton.mainButton);
+		Assert.Single(Scene.Log.FindAll(l => l.StartsWith("EtceteraAndroid alert: Not enough snowflakes - Buy 5000 snowflakes")));
 		Scene.NoExceptions();
 	}
 
