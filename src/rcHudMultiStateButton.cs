@@ -6,7 +6,12 @@ using System.Collections.Generic;
 
 public class rcHudMultiStateButton : rcHudTexture
 {
-	public static class ButtonState { public const int kNormal = 0, kSelected = 1; }
+	public static class ButtonState
+	{
+		public const int kNormal = 0;
+		public const int kSelected = 1;
+	}
+
 	private int currentButtonState;
 	public int State
 	{

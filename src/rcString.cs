@@ -35,7 +35,8 @@ public class rcString : MonoBehaviour
 		if (string.IsNullOrEmpty(key) || key == "ID_NONE")
 			return;
 		string text = rcStringMgr.GetString(key);
-		// as in rcBaseNotification: a text that is no key (callers also pass localised text) is shown as it is
+		// Callers also pass text that is already localised. As in rcBaseNotification, text that is not a
+		// key is shown as it is.
 		if (text.ToLower().Contains("missing"))
 			text = key;
 		if (parameters != null)

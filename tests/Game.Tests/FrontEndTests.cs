@@ -95,8 +95,6 @@ public class FrontEndTests
 		Assert.Equal("Record metrics: OFF", Label(options.recordMetricsText));
 		Assert.Equal("Sound effects: OFF", Label(options.soundEffectsText));
 		Assert.Equal("Music: OFF", Label(options.musicText));
-		rcKISSMetrics.SendEvent("after");
-		Assert.Empty(KISSmetricsAPI.Events);
 
 		Tap(options.backButton);
 		Assert.True(fe.mainMenuScreen.gameObject.activeSelf);

@@ -434,7 +434,7 @@ public class RunTests
 
 	// debug keys: M starts a motorbike ride, D sends the snowdog
 	[Fact]
-	public void D4_DebugKeysMAndD()
+	public void F2_DebugKeysMAndD()
 	{
 		PlayerSettings s = Veteran();
 		Run run = Run.Build("Hastings", new string[0]);

@@ -35,16 +35,11 @@ public class ServicesTests
 	public void E2_TwitterLoginThenTheChristmasCardIsTweetedAndAwarded()
 	{
 		PlayerSettings ps = Fresh();
-		TwitterAndroid.signInTestUser("snowfan");
 		string card = Application.streamingAssetsPath + "/TwitterCard/postcard1.jpg";
 		Directory.CreateDirectory(Path.GetDirectoryName(card));
 		if (!File.Exists(card)) File.WriteAllBytes(card, new byte[0]);
-		Friends f = FriendsScene();
-
-		Tap(f.screen.twitterButton);
-		Host.RunFrames(2);
+		Friends f = TwitterLoggedIn();
 		Assert.True(f.frontEnd.TwitterManager.IsLoggedIn);
-		Assert.True(f.tweet.gameObject.activeSelf);
 
 		Tap(f.tweet.sendButton);
 		Host.RunFrames(3);
@@ -68,10 +63,7 @@ public class ServicesTests
 		FacebookService.SignInTestUser("Mary");
 		Friends f = FriendsScene();
 
-		Tap(f.screen.facebookButton);
-		Assert.True(f.screen.facebookPrompt.activeSelf);
-		Tap(f.screen.facebookYesButton);
-		Host.RunFrames(8);
+		FacebookLogin(f);
 
 		Assert.True(rcObjectMgr.facebookManager.IsLoggedIn);
 		Assert.True(ps.LoggedIntoFacebook);
@@ -192,11 +184,7 @@ public class ServicesTests
 	public void E2_SendingAfterSigningOutOnTheDeviceSendsNothingAndAsksToLogInAgain()
 	{
 		PlayerSettings ps = Fresh();
-		TwitterAndroid.signInTestUser("snowfan");
-		Friends f = FriendsScene();
-		Tap(f.screen.twitterButton);
-		Host.RunFrames(2);
-		Assert.True(f.tweet.gameObject.activeSelf);
+		Friends f = TwitterLoggedIn();
 
 		TwitterAndroid.signInTestUser(null);
 		Tap(f.tweet.sendButton);
@@ -215,9 +203,7 @@ public class ServicesTests
 		PlayerSettings ps = Fresh();
 		Friends f = FriendsScene();
 
-		Tap(f.screen.facebookButton);
-		Tap(f.screen.facebookYesButton);
-		Host.RunFrames(8);
+		FacebookLogin(f);
 
 		Assert.False(rcObjectMgr.facebookManager.IsLoggedIn);
 		Assert.False(ps.LoggedIntoFacebook);
@@ -237,9 +223,7 @@ public class ServicesTests
 		ps.LastPresentSentDay = DateTime.Now.Day;
 		Friends f = FriendsScene();
 
-		Tap(f.screen.facebookButton);
-		Tap(f.screen.facebookYesButton);
-		Host.RunFrames(8);
+		FacebookLogin(f);
 
 		Assert.True(rcObjectMgr.facebookManager.IsLoggedIn);
 		Assert.True(f.screen.facebookCantSendPrompt.activeSelf);
@@ -322,6 +306,26 @@ public class ServicesTests
 	{
 		rcObjectMgr.playerSettings.FinishedLoading = true;
 		return Scene.HomeScreen(HudManager());
+	}
+
+	// snowfan signed in on the device taps Twitter on the friends screen: the card to tweet comes up
+	static Friends TwitterLoggedIn()
+	{
+		TwitterAndroid.signInTestUser("snowfan");
+		Friends f = FriendsScene();
+		Tap(f.screen.twitterButton);
+		Host.RunFrames(2);
+		Assert.True(f.tweet.gameObject.activeSelf);
+		return f;
+	}
+
+	// Facebook tapped on the friends screen and its prompt answered yes
+	static void FacebookLogin(Friends f)
+	{
+		Tap(f.screen.facebookButton);
+		Assert.True(f.screen.facebookPrompt.activeSelf);
+		Tap(f.screen.facebookYesButton);
+		Host.RunFrames(8);
 	}
 
 	// MainMenu's front end with the Friends screen, its labels, the tweet display and the pop-ups, opened as the main menu does

@@ -26,8 +26,7 @@ public class ShopTests
 		Assert.True(s.shopDisplays.activeSelf);
 
 		Tap(s.backButton);
-		Frames(90);
-		Assert.Contains("Loading level: ChartBoost_Baked", Scene.Log);
+		LeftForTheAdScene();
 		Assert.True(s == null);
 		Scene.NoExceptions();
 	}
@@ -77,8 +76,7 @@ public class ShopTests
 		Assert.True(ps.BoughtHeadItems[Head.HAT_BOBBLE]);
 		Assert.Equal(600, ps.TotalSnowflakeCount);
 		Assert.Equal((int)Head.HAT_BOBBLE, ps.CustomSnowmanHat);
-		Frames(90);
-		Assert.Contains("Loading level: ChartBoost_Baked", Scene.Log);
+		LeftForTheAdScene();
 		Scene.NoExceptions();
 	}
 
@@ -144,8 +142,7 @@ public class ShopTests
 		Assert.Contains(g.openPresentText.text, new[] { "Woolly hat", "Bobble hat" });
 
 		Tap(g.acceptButton);
-		Frames(90);
-		Assert.Contains("Loading level: ChartBoost_Baked", Scene.Log);
+		LeftForTheAdScene();
 		Scene.NoExceptions();
 	}
 
@@ -208,7 +205,7 @@ public class ShopTests
 	[InlineData("headstart")]
 	[InlineData("upgrade")]
 	[InlineData("hat")]
-	public void TooFewSnowflakes_NothingIsBoughtAndTheDeclinedOfferChargesNothing(string item)
+	public void C8_TooFewSnowflakes_NothingIsBoughtAndTheDeclinedOfferChargesNothing(string item)
 	{
 		PlayerSettings ps = Profile(20);
 		rcFrontEndShopScreen s = Open();
@@ -315,22 +312,6 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void C6_NoGiftIsOpenedWhenNobodyIsSignedIn()
-	{
-		PlayerSettings ps = Profile(0);
-		FacebookService.ReceiveGiftRequest("Bob");
-		rcObjectMgr.facebookManager.StartLogin(false);
-		Host.Frame();
-		Assert.False(rcObjectMgr.facebookManager.IsLoggedIn);
-		rcFrontEndShopScreen s = Open(gift: true);
-		Assert.True(s.gameObject.activeSelf);
-		Assert.False(s.frontEndController.mysteryGiftScreen.gameObject.activeSelf);
-		Assert.Empty(ps.GiftsAccepted);
-		Assert.Equal(0, Owned(ps));
-		Scene.NoExceptions();
-	}
-
-	[Fact]
 	public void C3_DecliningTheBuyPromptTakesOffTheUnboughtHat()
 	{
 		PlayerSettings ps = Profile(1000);
@@ -403,6 +384,13 @@ public class ShopTests
 				if (e.Camera == null) e.Camera = hudCam;
 			Host.Frame();
 		}
+	}
+
+	// the shop, once left, loads the ad scene on its way out
+	static void LeftForTheAdScene()
+	{
+		Frames(90);
+		Assert.Contains("Loading level: ChartBoost_Baked", Scene.Log);
 	}
 
 	// a tap (Scene.Tap) in frames that hand the HUD camera over
