@@ -514,7 +514,7 @@ public static class Scene
 		// the run logged no script exception apart from the shader bundle (StreamingAssets content that cannot exist here)
 		public void NoErrors()
 		{
-			Assert.Empty(Log.Where(l => l.StartsWith("Error") && l.Contains("Exception") && !l.Contains("LoadShaderAssetBundle")));
+			Assert.DoesNotContain(Log, l => l.StartsWith("Error") && l.Contains("Exception") && !l.Contains("LoadShaderAssetBundle"));
 		}
 
 		public Level Level(string name) { return Main.levelList.Find(l => l.levelName == name); }
