@@ -536,13 +536,8 @@ public static class Scene
 		public T Trail<T>(rcObjectList patterns, int count, float from = 0.1f, float to = 0.9f, float x = 0f, params rcItemTrail[] more) where T : rcItemTrail
 		{
 			GameObject p = Host.Prefab("Layout_" + typeof(T).Name);
-			T trail = Host.Prefab("Trail", p).AddComponent<T>();
-			trail.items = new List<GameObject>();
-			trail.numberInTrail = count;
-			trail.startingDistance = from;
-			trail.endingDistance = to;
+			T trail = ItemTrail<T>(Host.Prefab("Trail", p), count, from, to);
 			trail.gridDisplacement = new Vector2(x, 0);
-			trail.gridExpansionPositive = Vector2.one;
 			if (patterns == null) return trail;
 			foreach (rcItemTrail t in more) t.transform.parent = p.transform;
 			rcObstacleLayout layout = EmptyLayout(p, 1);
@@ -687,6 +682,18 @@ public static class Scene
 			return p;
 		}
 
+		// an item trail of count items along from..to of its section's spline
+		static T ItemTrail<T>(GameObject go, int count, float from, float to) where T : rcItemTrail
+		{
+			T trail = go.AddComponent<T>();
+			trail.items = new List<GameObject>();
+			trail.numberInTrail = count;
+			trail.startingDistance = from;
+			trail.endingDistance = to;
+			trail.gridExpansionPositive = Vector2.one;
+			return trail;
+		}
+
 		static rcObstacleLayout EmptyLayout(GameObject p, int difficulty)
 		{
 			rcObstacleLayout l = p.AddComponent<rcObstacleLayout>();
@@ -714,13 +721,7 @@ public static class Scene
 				switch (kind)
 				{
 					case "flakes":
-						rcSnowflakeTrail trail = at.AddComponent<rcSnowflakeTrail>();
-						trail.numberInTrail = 5;
-						trail.gridExpansionPositive = Vector2.one;
-						trail.startingDistance = 0.2f;
-						trail.endingDistance = 0.8f;
-						trail.items = new List<GameObject>();
-						l.cachedItemPatterns.Add(trail);
+						l.cachedItemPatterns.Add(ItemTrail<rcSnowflakeTrail>(at, 5, 0.2f, 0.8f));
 						break;
 					case "obstacle":
 						rcGroundObstacle g = at.AddComponent<rcGroundObstacle>();
@@ -730,13 +731,8 @@ public static class Scene
 						break;
 					case "speed":
 					case "slow":
-						rcPowerupTrail cubes = at.AddComponent<rcPowerupTrail>();
+						rcPowerupTrail cubes = ItemTrail<rcPowerupTrail>(at, 1, 0.5f, 0.6f);
 						cubes.powerType = kind == "speed" ? rcPowerupTrail.PowerUpType.speed : rcPowerupTrail.PowerUpType.slow;
-						cubes.numberInTrail = 1;
-						cubes.gridExpansionPositive = Vector2.one;
-						cubes.startingDistance = 0.5f;
-						cubes.endingDistance = 0.6f;
-						cubes.items = new List<GameObject>();
 						l.cachedItemPatterns.Add(cubes);
 						break;
 					case "bike": l.cachedBikeObstacles.Add(at.AddComponent<rcBikeObstacle>()); break;
