@@ -111,7 +111,7 @@ public class LightningBoltShuriken: MonoBehaviour
 		    if (particleCount < zigs) {
 		        particleSystem.Emit(zigs - particleCount);
 		    }
-			particles = new ParticleSystem.Particle[100];
+			particles = new ParticleSystem.Particle[zigs];
 			particleCount = particleSystem.GetParticles(particles);
 		}
 		
@@ -169,11 +169,11 @@ public class LightningBoltShuriken: MonoBehaviour
 		if (useParticles)
 			particleSystem.SetParticles(particles, particleCount);
 		
-		if (particles != null && particles.Length >= 2) {
+		if (particles != null && particleCount >= 2) {
 			if (startLight)
 				startLight.transform.position = particles[0].position;
 			if (endLight)
-				endLight.transform.position = particles[(int)particles.Length-1].position;
+				endLight.transform.position = particles[particleCount-1].position;
 		}
 
 		// The mesh is rebuilt only while no wait between sparks is running, so during a wait it
