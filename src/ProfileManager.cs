@@ -85,7 +85,16 @@ public class ProfileManager : MonoBehaviour
       BinaryFormatter serializer = new BinaryFormatter();
       serializer.Binder = new VersionDeserializationBinder();
 
-      data = (ProfileData) serializer.Deserialize(s);
+      try {
+        data = (ProfileData) serializer.Deserialize(s);
+      }
+      catch (System.Exception) {
+        s.Close();
+        rcLogger.LogWarning("Profile file unreadable: Creating new one", rcLogger.LogFilters.all);
+        Reset();
+        Save();
+        return true;
+      }
       s.Close();
 
       if (data.IsDataCorrupt()) {

@@ -47,4 +47,22 @@ public class SystemJobsTests
 
 		Assert.Equal(1234, settings.TotalSnowflakeCount);
 	}
+
+	[Fact]
+	public void A4_AProfileCutShortIsReplacedByAFreshOneAtTheStart()
+	{
+		Scene.Profile().TotalSnowflakeCount = 1234;
+		ProfileManager.Instance().Save();
+		string file = Path.Combine(Scene.DataFolder, "Profile1.sav");
+		byte[] cut = File.ReadAllBytes(file)[..100]; // as a save cut short leaves it
+
+		Scene.Reset();
+		File.WriteAllBytes(file, cut);
+		UnityEngine.Object.Instantiate(Resources.Load("SystemPrefabs/GameData"));
+		Host.Frame();
+
+		Assert.Equal(0, rcObjectMgr.playerSettings.TotalSnowflakeCount);
+		Assert.True(ProfileManager.Instance().Load());
+		Assert.DoesNotContain(Scene.Log, l => l.Contains("Exception"));
+	}
 }
