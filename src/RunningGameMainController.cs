@@ -267,7 +267,7 @@ public class RunningGameMainController : MonoBehaviour
 	public GameObject CurrentSection
 	{
 		// Valid only while at least one section is placed.
-		get { return placedSections[0]; }
+		get { return newPlacedSections[0].transform.parent.gameObject; }
 	}
 	
     public rcSpline raceTransSpline;
