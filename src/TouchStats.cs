@@ -15,8 +15,8 @@ public class TouchStats
    private Sample[] history = null;
    private int curSample = 0;
    /// <summary>
-   /// This is static, so InitHistory on any instance resizes the window for all of them. Instances
-   /// with older, shorter arrays can then index out of range.
+   /// This is static and holds the size last passed to InitHistory; each instance bounds its
+   /// window by the length of its own history array.
    /// </summary>
    public static int totalNumSamples = 3;
    public int sampleCount = 0;
@@ -42,7 +42,7 @@ public class TouchStats
    {
       curSample = 0;
       sampleCount = 0;
-      for (int i = 0; i < totalNumSamples; ++i)
+      for (int i = 0; i < history.Length; ++i)
       {
          history[i].pos = Vector2.zero;
          history[i].scatter = Vector2.zero;
@@ -57,7 +57,7 @@ public class TouchStats
    public void Update(Vector2 position)
    {
       sampleCount++;
-      int numSamples = sampleCount < totalNumSamples ? sampleCount : totalNumSamples;
+      int numSamples = sampleCount < history.Length ? sampleCount : history.Length;
 
       // erase scatter and sum for sample we are about to overwrite
       sum -= history[curSample].pos;
@@ -85,7 +85,7 @@ public class TouchStats
       }
 
       // update sample index
-      if (++curSample >= totalNumSamples)
+      if (++curSample >= history.Length)
          curSample = 0;
    }
    
@@ -98,10 +98,10 @@ public class TouchStats
       bool bClose = true;
       if (sampleCount > 1)
       {
-         // A zero stddev on an axis gives infinity (or NaN if pos equals mean), so a constant axis
+         // A zero stddev on an axis gives infinity for an off-mean value, so a constant axis
          // rejects any off-mean value.
-         float distX = Mathf.Abs(pos.x - mean.x) / stddev.x;
-         float distY = Mathf.Abs(pos.y - mean.y) / stddev.y;
+         float distX = pos.x == mean.x ? 0f : Mathf.Abs(pos.x - mean.x) / stddev.x;
+         float distY = pos.y == mean.y ? 0f : Mathf.Abs(pos.y - mean.y) / stddev.y;
          bClose = (distX <= numStdDevs && distY <= numStdDevs);
       }
       return bClose;
