@@ -714,6 +714,7 @@ public class TouchTracker : MonoBehaviour
         // Recalibrating on them is only attempted when none of the extra touches has more samples
         // than the oldest calibrated touch.
         if (extraTouchIndices.Count >= 2 &&
+            calibratedIndices != null &&
             footprintCalibration &&
             playerInput.calibrated)
         {
