@@ -357,13 +357,15 @@ public class rcAchievementManager :  MonoBehaviour
 							
 							// Show achievement earned
 							rcBaseChallenge achievementToPush = achievement;
-							// The notice reuses the achievement object itself, so its Title and
-							// Description stay overwritten afterwards.
+							// The notice copies the text it shows when it is made, so the achievement
+							// gets its own Title and Description back afterwards.
+							string ownTitle = achievementToPush.Title;
+							string ownDescription = achievementToPush.Description;
 							achievementToPush.Description = achievementToPush.Title;
-							// After this the achievement's Title holds the shared heading text,
-							// not its own name.
 							achievementToPush.Title = string.Format(rcStringMgr.GetString("FE_TITLE_03"));
 							rcNotificationDisplay.PushNotification(new rcChallengeNotification(achievementToPush, "ID_Event_SFX_Success_Large_3"), rcNotificationDisplay.NotificationBehaviour.None);
+							achievementToPush.Title = ownTitle;
+							achievementToPush.Description = ownDescription;
 						}
 					}
 					

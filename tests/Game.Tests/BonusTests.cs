@@ -378,6 +378,7 @@ public class BonusTests
 		Assert.Equal(new[] { "ach_arctic" }, PlayGameServices.getAllAchievementMetadata().Select(a => a.achievementId));
 		Assert.Contains(KISSmetricsAPI.Events, e => e.name == "Achievement Complete");
 		Assert.True(run.Until(() => run.Shown.Contains("Achievement unlocked!"), 10));
+		Assert.DoesNotContain(achievements.Achievements, a => a.Title == "Achievement unlocked!");
 		run.NoErrors();
 	}
 
