@@ -113,6 +113,7 @@ public class rcAction
 				else
 				{
 					PlayClip(obj, userParams.clips[0]);
+					playedOnce = true;
 				}
 				break;
 			case Type.PlayCycledSound:
