@@ -429,6 +429,8 @@ public partial class rcAnim
             rcLogger.Log("name: " + zAnim.name + ", zPos: " + _rootTransL2.transform.position.z + ", time: " + nTime, rcLogger.LogFilters.all);
         }
         
+        animationState.wrapMode = (zAnim.looping == rcAnimFlow.Looping.Yes) ? WrapMode.Loop : WrapMode.Once;
+        
         // Compute the horizontal distance over time
         
         Vector3 start = results[0];
