@@ -115,8 +115,7 @@ public class rcCameraController : MonoBehaviour
 
     public void UpdateManual(float zDT)
     {
-        // t is the seconds since the last mode change. It is compared with panTime in seconds, not
-        // scaled to 0..1.
+        // t is the time since the last mode change as a fraction of panTime, scaled to 0..1.
         float t = (Time.time - timeCameraChange) / panTime;
         SetCameraPos(t, zDT);
     }
@@ -216,7 +215,7 @@ public class rcCameraController : MonoBehaviour
             Vector3 diff;
             // Blends from the old mode's offset to the new one over panTime; after that, the new
             // offset is used as is.
-            if (t < panTime && lastCameraMode != null)
+            if (t < 1f && lastCameraMode != null)
             {
                 Vector3 lastCameraPos = snowController.transform.position + GetCameraOffset(lastCameraMode);
                 Vector3 currentCameraPost = snowController.transform.position + GetCameraOffset(currentCameraMode);
