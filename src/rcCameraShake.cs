@@ -53,7 +53,7 @@ public class rcCameraShake : MonoBehaviour {
 				}
 				
 				float relaxTime = 1;
-				if(relaxWithTime) {
+				if(relaxWithTime && !float.IsPositiveInfinity(globalShakeDuration)) {
 					// Falls from 1 to 0 across the timeout, shrinking the shake.
 					relaxTime = globalShakeTimer / globalShakeDuration;
 				}
