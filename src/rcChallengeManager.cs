@@ -291,6 +291,10 @@ public class rcChallengeManager : MonoBehaviour
         {
             int challengeTarget = 0;
             string challengeTargetString = "0";
+            if (isNew && type == ChallengeType.TRAVEL_TO_X_LOCATION)
+            {
+                startValue = rcObjectMgr.playerSettings.TotalLevelReached;
+            }
             // The displayed text can come from altTargetText, which holds one entry per length in
             // SHORT, MEDIUM, LONG order. The numeric target always comes from the matching target
             // field, so a location challenge still counts levels.
