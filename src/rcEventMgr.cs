@@ -33,12 +33,13 @@ public class rcEventMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// audioLoaded stays set, so with preloading on, later lookups return null until something
-    /// refills the table. Only sources on this object lose their clip.
+    /// audioLoaded is reset, so with preloading on, the next lookup reloads the table.
+    /// Only sources on this object lose their clip.
     /// </summary>
     public void Clear()
     {
         eventTable.Clear();
+        audioLoaded = false;
         AudioSource[] aSource = GetComponents<AudioSource>();
         foreach (AudioSource src in aSource)
         {
@@ -436,14 +437,14 @@ public class rcEventMgr : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// The name is not checked. While disabled, every Fire returns null.
+	/// While disabled, only names listed in canStartSpecificActionList may start.
 	/// </summary>
 	private bool CanPlayActionList(string actionListName)
 	{
 		if( canStartAnyNewActionList == true)
 			return true;
 
-        return false;
+        return canStartSpecificActionList != null && canStartSpecificActionList.Contains(actionListName);
 	}
 	
 	public void EnableCanStartAnyNewActionList()
