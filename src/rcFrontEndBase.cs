@@ -220,6 +220,14 @@ public class rcFrontEndBase : rcMonoBehaviourBase
             }
 
             currentScreen = previousScreens[(previousScreens.Count - 1)];
+            foreach (KeyValuePair<SCREEN, rcFrontEndScreen> entry in screens)
+            {
+                if (entry.Value == currentScreen)
+                {
+                    currentScreenType = entry.Key;
+                    break;
+                }
+            }
             currentScreen.gameObject.SetActive(true);
             currentScreen.OnActivate(false);
 
