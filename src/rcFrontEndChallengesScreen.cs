@@ -123,7 +123,7 @@ public class rcFrontEndChallengesScreen : rcFrontEndScreen
                         // instantly and change to the results screen itself.
                         isSkippingUpdate = true;
                     }
-                    if (frontEndController.resultsScreen != null)
+                    else if (frontEndController.resultsScreen != null)
                     {
                         frontEndController.ChangeScreen(rcFrontEndBase.SCREEN.RESULTS, false);
                     }

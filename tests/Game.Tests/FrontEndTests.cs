@@ -239,6 +239,27 @@ public class FrontEndTests
 		NoExceptions();
 	}
 
+	// a tap on Next while the challenges play out lets the sequence finish quickly: the done challenge is still replaced
+	[Fact]
+	public void B9_NextDuringTheChallengeSequenceStillReplacesTheDoneChallenge()
+	{
+		PlayerSettings settings = ResultsProfile();
+		settings.TotalLevelReached = 2;
+		settings.LastGameSnowflakeCount = 7;
+		rcFrontEnd fe = ResultsScene();
+		var challenges = (rcFrontEndChallengesScreen)fe.challengesScreen;
+		Host.RunFrames(45);
+		Tap(fe.mapScreen.nextButton);
+		rcChallengeManager.ChallengeType first = rcChallengeManager.GetInstance().CurrentChallenges[0].ChallengeType;
+
+		Tap(challenges.nextButton);
+		Until(() => fe.resultsScreen.gameObject.activeSelf, 400);
+
+		Assert.NotEqual(first, rcChallengeManager.GetInstance().CurrentChallenges[0].ChallengeType);
+		Assert.Equal(0, settings.LastGameSnowflakeCount);
+		NoExceptions();
+	}
+
 	// nothing in the program opens these screens (JOBS.md B10): they are driven here as their own code allows
 	[Fact]
 	public void B10_LegacyUseTicketScreenSpendsATicketOnAReachedLevel()
