@@ -804,6 +804,7 @@ public class rcFrontEndMapScreen : rcFrontEndScreen
 		// Initialise variables.
 		startingLocation = "";
 		stopCoroutines = false;
+		timeout = 4f;
 		scrollingObj.SetScrollerPos(0, 0);
 		
 		if(rcObjectMgr.playerSettings.FirstPlaythroughCompleted)
