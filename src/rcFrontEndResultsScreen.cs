@@ -200,10 +200,12 @@ public class rcFrontEndResultsScreen : rcFrontEndScreen
 			
 			levelReached = frontEndController.MainController.LevelReachedLastGame;
 			// The level index comes from the last game and must be within levelList; the location
-			// text is only set here when no localised name exists.
+			// text uses the localised name when one exists, else the level name.
 			string localisedLevelString = frontEndController.MainController.levelList[levelReached].localisedLevelName;
 			if (string.IsNullOrEmpty(localisedLevelString))
 				lastLocationReached.text = frontEndController.MainController.levelList[levelReached].levelName;
+			else
+				lastLocationReached.text = rcStringMgr.GetString(localisedLevelString);
 		}
 		else
 		{
@@ -232,6 +234,7 @@ public class rcFrontEndResultsScreen : rcFrontEndScreen
 		{
 			newHighScoreText.gameObject.SetActive(false);
 			previousBestText.gameObject.SetActive(true);
+			bestDistanceTravelledNum.gameObject.SetActive(true);
 		}
 		
 		bestDistanceTravelledNum.text = string.Format("{0:0.0} miles", rcObjectMgr.playerSettings.BestDistance);
