@@ -44,7 +44,7 @@ public class rcFrontEndShop : rcFrontEndBase {
 	protected override void UpdateVirtual()
 	{
 		// The shop title is hidden while challenges or the gift screen are showing; the gift check
-		// runs last and wins.
+		// runs last and does not re-show it over challenges.
 		if(challengesGO)
 		{
 			if(!challengeScreen.gameObject.activeSelf)
@@ -67,7 +67,7 @@ public class rcFrontEndShop : rcFrontEndBase {
 			}
 			else
 			{
-				ShopTitle.gameObject.SetActive(true);
+				ShopTitle.gameObject.SetActive(!(challengesGO && challengeScreen.gameObject.activeSelf));
 			}
 		}
 		
