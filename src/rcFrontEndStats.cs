@@ -104,11 +104,21 @@ public class rcFrontEndStats : rcFrontEndScreen {
     }
 
     /// <summary>
-    /// Unlike OnActivate, this does not destroy existing lines or reset the scroller flag, so
-    /// calling it while lines exist leaves the old objects in place.
+    /// Like OnActivate, this destroys existing lines and resets the scroller flag before
+    /// rebuilding.
     /// </summary>
     public void Reinitialise()
     {
+        if (initialised)
+        {
+            foreach (var i in statsObjects)
+            {
+                Destroy(i);
+            }
+            statsObjects.Clear();
+            initialised = false;
+        }
+
         statsObjects = new List<GameObject>();
         Transform scroller = transform.FindChild("Scroller");
 
@@ -120,6 +130,7 @@ public class rcFrontEndStats : rcFrontEndScreen {
         ExtrasSection(scroller);
         FriendsSection(scroller);
 
+        initScroller = false;
         initialised = true;
     }
 
