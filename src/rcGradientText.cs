@@ -316,6 +316,10 @@ public class rcGradientText : MonoBehaviour
 		if(originalTextSize != -1)
 		{
 			textMesh.characterSize = originalTextSize;
+			if (shadowTextMesh)
+			{
+				shadowTextMesh.characterSize = originalTextSize;
+			}
 		}
 		
 		bool containsWords = ContainsKeywords(text);
@@ -616,7 +620,9 @@ public class rcGradientText : MonoBehaviour
 			{
 				// split any \n characters out
                 // if the last character in the string is a \n then the split returns an empty string at the end we don't want
-				string[] lineFeeds = spaceWord.Split( lineFeedSeparator, StringSplitOptions.None );
+				string core = spaceWord.StartsWith("\n") ? spaceWord.Substring(1) : spaceWord;
+				if (spaceWord.Length > 1 && core.EndsWith("\n")) core = core.Substring(0, core.Length-1);
+				string[] lineFeeds = core.Split( lineFeedSeparator, StringSplitOptions.None );
                 // put it back in
                 if (spaceWord.StartsWith("\n"))
                 {
@@ -634,7 +640,7 @@ public class rcGradientText : MonoBehaviour
 					    words.Add("\n");
                     }
 				}
-                if (spaceWord.EndsWith("\n"))
+                if (spaceWord.Length > 1 && spaceWord.EndsWith("\n"))
                 {
                     words.Add("\n");
                 }
