@@ -10,6 +10,8 @@ public class rcHudManager : MonoBehaviour
 	// Variables
 
 	protected rcHudElement[] hudElements = null;
+	private int elementsScreenWidth = 0;
+	private int elementsScreenHeight = 0;
 	
 	//#########################################################
 	// members
@@ -63,6 +65,8 @@ public class rcHudManager : MonoBehaviour
 		{
 			Camera cam = orthographic ? hudOrthoCamera.camera : hudCamera.camera;
 			InitElements(this, cam);
+			elementsScreenWidth = rcHudManager.lastScreenWidth;
+			elementsScreenHeight = rcHudManager.lastScreenHeight;
 		}
 	}
 	
@@ -95,8 +99,13 @@ public class rcHudManager : MonoBehaviour
 
             // init new HUD cameras
             InitCameras(out hudCamera, out hudOrthoCamera);
+        }
+        if (elementsScreenWidth != rcHudManager.lastScreenWidth || elementsScreenHeight != rcHudManager.lastScreenHeight)
+        {
             Camera cam = orthographic ? hudOrthoCamera.camera : hudCamera.camera;
             InitElements(this,cam);
+            elementsScreenWidth = rcHudManager.lastScreenWidth;
+            elementsScreenHeight = rcHudManager.lastScreenHeight;
         }
 	}
 
