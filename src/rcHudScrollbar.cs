@@ -71,9 +71,8 @@ public class rcHudScrollbar : MonoBehaviour {
 
                 float dist = start.transform.position.y  - worldY;
 
-                // At the very top dist is 0 and no call is made, so the list is not snapped back
-                // to its base position.
-                if (dist > 0)
+                // At the very top dist is 0, which snaps the list back to its base position.
+                if (dist >= 0 && worldYRange > 0)
                 { 
                     // Fraction of the track travelled, 0 at start and 1 at end; for example a
                     // range of 4 and dist 1 gives 0.25. worldYRange comes from Initialise, which
