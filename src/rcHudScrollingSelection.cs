@@ -235,10 +235,9 @@ public class rcHudScrollingSelection : rcHudElement {
                 baseObjPos = scroller.transform.position;
             }
             maxYNegativeMovement = 0.0f;
-            // Scroll travel is the content height (sum of the absolute top and bottom y) minus the
-            // visible height, floored at 0. The absolute values give the height only while the
-            // content straddles y = 0.
-            maxYPositiveMovement = Mathf.Abs(botRight.y) + Mathf.Abs(topLeft.y) - (screenPixelSize) - maxYNegativeMovement;
+            // Scroll travel is the content height (top y minus bottom y) minus the visible height,
+            // floored at 0.
+            maxYPositiveMovement = (topLeft.y - botRight.y) - (screenPixelSize) - maxYNegativeMovement;
             if (maxYPositiveMovement < 0)
                 maxYPositiveMovement = 0;
      
@@ -252,7 +251,7 @@ public class rcHudScrollingSelection : rcHudElement {
             if (scrollBar != null)
             {
                 scrollBar.Initialise(screenTopWorldPosY, screenBottomWorldPosY);
-                scrollBar.SetProgression(Mathf.Clamp01((scroller.transform.position.y - minY) / (maxY - minY)));
+                scrollBar.SetProgression(maxY > minY ? Mathf.Clamp01((scroller.transform.position.y - minY) / (maxY - minY)) : 0f);
             }
             isInitialised = true;
         }
