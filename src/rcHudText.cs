@@ -12,10 +12,10 @@ public class rcHudText : rcHudElement
 	private TextMesh textMesh = null;
 	private float shrinkToFitScale = 1;
     /// <summary>
-    /// A pending string waiting for LateUpdate. Because empty means nothing pending,
-    /// SetText(string.Empty) is never applied.
+    /// A pending string waiting for LateUpdate. hasNewText marks whether one is pending.
     /// </summary>
     private string newText = string.Empty;
+    private bool hasNewText = false;
 	/// <summary>
 	/// The sharedMaterial the CJK font was last applied to. Update compares against it to notice
 	/// when the renderer's material has been swapped.
@@ -126,8 +126,9 @@ public class rcHudText : rcHudElement
 		base.LateUpdateVirtual();
         // Applying text here keeps all the bounds measuring in one place per frame, after the
         // other updates have run.
-        if (newText != string.Empty)
+        if (hasNewText)
         {
+            hasNewText = false;
             ActuallySetText(newText);
             newText = string.Empty;
         }
@@ -157,6 +158,7 @@ public class rcHudText : rcHudElement
     public void SetText(string text)
     {
         newText = text;
+        hasNewText = true;
 	}
 
     private void ActuallySetText(string text)
@@ -380,10 +382,8 @@ public class rcHudText : rcHudElement
 				string[] splitWords = word.Split(lineDelimiter, System.StringSplitOptions.None);
 				
 				int i = 0;
-				// A word beginning or ending with '\n' yields an extra "\n" token next to the one
-				// produced by the inner split. As a result, "\na" gives "\n", "\n", "a".
-				if(word.StartsWith("\n"))
-					tokens.Add("\n");
+				// The inner split already yields a "\n" token for each line break. As a result,
+				// "\na" gives "\n", "a".
 				foreach(string splitWord in splitWords)
 				{
 					if(splitWord.Length > 0)
@@ -392,8 +392,6 @@ public class rcHudText : rcHudElement
 					if(i++ < splitWords.Length-1)
 						tokens.Add("\n");
 				}
-				if(word.EndsWith("\n"))
-					tokens.Add("\n");
 			}
 			else
 			{
