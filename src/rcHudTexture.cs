@@ -215,8 +215,8 @@ public class rcHudTexture : rcHudElement
 		int sw = Screen.width;
 		int sh = Screen.height;
 
-		// midPos is in pixels but rightInScreen is left in viewport units, so worldWidth and
-		// worldHeight mix the two.
+		// Both points are converted to pixels, so worldWidth and worldHeight are pixels per
+		// world unit.
 		Vector3 midPos = camera.WorldToViewportPoint(pos);
 		midPos.x *= sw;
 		midPos.y *= sh;
@@ -224,6 +224,8 @@ public class rcHudTexture : rcHudElement
 		pos += camera.transform.right;
 		pos += camera.transform.up;
 		Vector3 rightInScreen = camera.WorldToViewportPoint(pos);
+		rightInScreen.x *= sw;
+		rightInScreen.y *= sh;
 		float worldWidth = rightInScreen.x - midPos.x;
 		float worldHeight = rightInScreen.y - midPos.y;
 
@@ -315,13 +317,24 @@ public class rcHudTexture : rcHudElement
 			
             // Outside play mode the mesh is rebuilt every time, because the edit-mode change
             // tracking is not used there.
-            if (meshFilter.sharedMesh == null || !scaleFactor.Equals(scaleFactorLast) || bUVDirty || !Application.isPlaying)
+            bool rebuildMesh = meshFilter.sharedMesh == null || !scaleFactor.Equals(scaleFactorLast) || bUVDirty || bOriginDirty ||
+                camChanged || preserveTexelsLast != preserveTexels || fitToScreenLast != fitToScreen ||
+                lastScreenWidth != sw || lastScreenHeight != sh || !Application.isPlaying;
+            if (rebuildMesh)
             {
+				Mesh oldMesh = meshFilter.sharedMesh;
 				meshFilter.sharedMesh = CreatePlaneMesh(localScale);
-				
+				if (createdMesh && oldMesh != null)
+				{
+					if (Application.isPlaying)
+						Destroy(oldMesh);
+					else
+						DestroyImmediate(oldMesh);
+				}
+				createdMesh = true;
 			}
 			
-			if (bUVDirty || !Application.isPlaying)
+			if (rebuildMesh)
 			{
 				SetUVs();
 				m_UV1Last = m_UV1;
@@ -330,7 +343,7 @@ public class rcHudTexture : rcHudElement
 			
 			// SetOrigin offsets the vertices that already exist, so it has to run after any mesh
 			// rebuild. Otherwise the offset would be applied twice.
-			if (bOriginDirty || !Application.isPlaying)
+			if (rebuildMesh)
 			{
 				SetOrigin(localScale);
 			}
@@ -531,13 +544,12 @@ public class rcHudTexture : rcHudElement
 				material.hideFlags = HideFlags.HideInHierarchy | HideFlags.DontSave | HideFlags.NotEditable;
 			
 			//add to shared materlibrary
-			if(shareMaterials)
+			if(shareMaterials && ShaderToUse == null)
 			{
                 SharedMaterial sm = new SharedMaterial();
                 sm.mat = material;
                 sm.refCount = 1;
-                // Overwrites any existing entry for this texture, which drops the earlier
-                // material's count from the table.
+                // Only materials using the default shader are shared.
                 sharedMaterials[texture] = sm;
             }
 		}
@@ -643,7 +655,7 @@ public class rcHudTexture : rcHudElement
 
     public void RemoveRefToSharedMaterial()
     {
-        if (shareMaterials && sharedMaterials.ContainsKey(m_Texture))
+        if (shareMaterials && ShaderToUse == null && sharedMaterials.ContainsKey(m_Texture))
         {
             SharedMaterial sm = sharedMaterials[m_Texture];
             if (sm != null)
