@@ -239,16 +239,17 @@ public class rcLeakChecker : MonoBehaviour
 		public static int ApproxMeshBytes(Mesh mesh)
 		{
 			int vertexSizeBytes = 0;
+			int bindPoseBytes = 0;
             if ( mesh.vertices    != null && mesh.vertices.Length    > 0 ) vertexSizeBytes += 3 * sizeof( float ); //vert
             if ( mesh.normals     != null && mesh.normals.Length     > 0 ) vertexSizeBytes += 3 * sizeof( float ); //normal
             if ( mesh.uv          != null && mesh.uv.Length          > 0 ) vertexSizeBytes += 2 * sizeof( float ); // uv
             if ( mesh.uv2         != null && mesh.uv2.Length         > 0 ) vertexSizeBytes += 2 * sizeof( float ); // uv2
             if ( mesh.tangents    != null && mesh.tangents.Length    > 0 ) vertexSizeBytes += 4 * sizeof( float ); // tangents
             if ( mesh.colors      != null && mesh.colors.Length      > 0 ) vertexSizeBytes += 4; // rgba
-            if ( mesh.bindposes   != null && mesh.bindposes.Length   > 0 ) vertexSizeBytes += 16*sizeof( float ); // local bind pose
+            if ( mesh.bindposes   != null && mesh.bindposes.Length   > 0 ) bindPoseBytes = mesh.bindposes.Length * 16*sizeof( float ); // local bind pose per bone
 			if ( mesh.boneWeights != null && mesh.boneWeights.Length > 0 ) vertexSizeBytes += 4 * sizeof( float ); // skin weights
 			
-			int memSize = vertexSizeBytes * mesh.vertexCount + mesh.triangles.Length * sizeof(int);
+			int memSize = vertexSizeBytes * mesh.vertexCount + mesh.triangles.Length * sizeof(int) + bindPoseBytes;
 			
 			return memSize;
 		}
