@@ -206,6 +206,7 @@ public class rcLevelControllerCheckpointHigh : rcLevelControllerBase
 				if (!snowflakesAwarded)
 				{
 					int nextNumCheckpointsCollected = 0;
+					int numTrailsOnPlayerSpline = 0;
 					foreach(rcCheckpointTrail trail in checkpointTrails)
 					{
 						// Only trails on the player's own spline count. One lost trail ends the
@@ -217,16 +218,21 @@ public class rcLevelControllerCheckpointHigh : rcLevelControllerBase
 							break;
 						}
 						
+						if(trail.spline == player.spline)
+						{
+							numTrailsOnPlayerSpline++;
+						}
+						
 						if(trail.spline == player.spline && trail.status == rcCheckpointTrail.GameStatus.won)
 						{
 							nextNumCheckpointsCollected++;
 						}
 					}
 
-					// A win needs every trail won, counting all trails including ones on other
-					// splines, and also the gold hoop collected. goldCheckpoint is set only in
+					// A win needs every trail on the player's spline won, and also the gold hoop
+					// collected. goldCheckpoint is set only in
 					// TransitionOver, so that must run before this point.
-					if(nextNumCheckpointsCollected == checkpointTrails.Length && goldCheckpoint.collected)
+					if(nextNumCheckpointsCollected == numTrailsOnPlayerSpline && goldCheckpoint.collected)
 					{
 						rcLogger.Log("Got all checkpoints. Length=" + checkpointTrails.Length, rcLogger.LogFilters.all);
 						gotAllCheckpoints = true;
