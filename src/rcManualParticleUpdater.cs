@@ -15,7 +15,7 @@ public class rcManualParticleUpdater : rcMonoBehaviourBase
         {
             // Advances each system a fixed 0.016 seconds per frame, regardless of the real frame
             // time, and emits one particle per frame.
-            ps.Simulate(0.016f);
+            ps.Simulate(0.016f, true, false);
             ps.Emit(1);
         }
     }

@@ -51,12 +51,12 @@ namespace UnityEngine
 			m_Particles.Clear();
 			for (int i = 0; i < size && i < particles.Length; i++) if (particles[i].lifetime > 0f) m_Particles.Add(particles[i]);
 		}
-		// Unity 4: with children, and restarted (cleared and rewound) first; the system is left paused.
-		public void Simulate(float t)
+		// By default with children, and restarted (cleared and rewound) first; the system is left paused.
+		public void Simulate(float t, bool withChildren = true, bool restart = true)
 		{
-			foreach (ParticleSystem p in Family(true))
+			foreach (ParticleSystem p in Family(withChildren))
 			{
-				p.m_Particles.Clear(); p.time = 0f; p.m_EmitDebt = 0f;
+				if (restart) { p.m_Particles.Clear(); p.time = 0f; p.m_EmitDebt = 0f; }
 				p.m_Playing = true;
 				p.Advance(t);
 				p.m_Paused = true; p.m_Seen = true;
