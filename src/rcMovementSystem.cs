@@ -876,6 +876,7 @@ public class rcMovementSystem {
 			
 			else if (distToLeft == distToCentre && distToCentre == distToRight){
 				//if all are equal it doesn't matter which we choose, use the centre
+				dist = distToCentre;
 				if (dist <= jumpDistance*0.5f) {
 					if (!jumping){
 						doJump = true;}
