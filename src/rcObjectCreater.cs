@@ -110,13 +110,19 @@ public class rcObjectCreater : MonoBehaviour {
 				newObj.transform.parent = this.transform;
 				newObj.transform.localPosition = Vector3.zero;
 				
-				// re-enable the renderers on the prefab
-				foreach (Renderer r in prefab.GetComponentsInChildren<Renderer>())
+				// enable the renderers on the new instance
+				foreach (Renderer r in newObj.GetComponentsInChildren<Renderer>())
 				{
 					r.enabled = true;
 				}
 				
 				newObj.SetActive(false);
+			}
+			
+			// re-enable the renderers on the prefab
+			foreach (Renderer r in prefab.GetComponentsInChildren<Renderer>())
+			{
+				r.enabled = true;
 			}
 		}
 		

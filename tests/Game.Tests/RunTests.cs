@@ -250,6 +250,25 @@ public class RunTests
 
 	// ---- rules and branches the jobs rest on ----
 
+	// the pool hides the prefab's renderers while it copies it: every copy it hands out, and the prefab, are shown
+	[Fact]
+	public void D1_EveryPooledCopyIsShown()
+	{
+		Scene.Reset();
+		GameObject rock = Host.Prefab("Rock");
+		rock.AddComponent<MeshRenderer>();
+		rcObjectCreater pool = Scene.Add<rcObjectCreater>("ObjectCreater", c =>
+		{
+			c.initialObjects = new[] { new rcObjectCreater.ObjectInfo { prefab = rock, numToInitialise = 2 } };
+			c.singleInstanceInitialObjects = new GameObject[0];
+		});
+		Host.Frame();
+
+		Assert.True(pool.GetObjectFromPrefab(rock).renderer.enabled);
+		Assert.True(pool.GetObjectFromPrefab(rock).renderer.enabled);
+		Assert.True(rock.renderer.enabled);
+	}
+
 	// after the first continue ever, a continue costs 200 per death this run; with too few snowflakes Yes is disabled
 	// and a tap on it does nothing, No still ends the run
 	[Theory]
