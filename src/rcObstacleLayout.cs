@@ -31,6 +31,7 @@ public class rcObstacleLayout : MonoBehaviour
     public List<rcSnowdogObstacle> cachedSnowdogObstacles;
     public List<rcGoldenSnowflakeObstacle> cachedGoldenSnowflakeObstacles;
     public int difficulityLevel = 1;
+    private Dictionary<rcItemPattern, float> appliedPatternScales = new Dictionary<rcItemPattern, float>();
 
     /// <summary>
     /// Resets the shared init locks so a stale lock cannot leave every later Init waiting forever.
@@ -125,10 +126,16 @@ public class rcObstacleLayout : MonoBehaviour
             obstacleType = type;
             pattern.spline = spline;
             pattern.splineStartingPercentage = splineStartingPoint;
-            // Distances scale by scaleObstacles each time Init runs, so calling Init twice on the
-            // same layout compounds them, e.g. 10 becomes 15 and then 22.5 at scale 1.5.
-            pattern.startingDistance *= scaleObstacles;
-            pattern.endingDistance *= scaleObstacles;
+            // Distances are rescaled from the scale last applied to each pattern, so calling Init
+            // again on the same layout does not compound them.
+            float appliedScale;
+            if (!appliedPatternScales.TryGetValue(pattern, out appliedScale))
+            {
+                appliedScale = 1f;
+            }
+            pattern.startingDistance *= scaleObstacles / appliedScale;
+            pattern.endingDistance *= scaleObstacles / appliedScale;
+            appliedPatternScales[pattern] = scaleObstacles;
             yield return null;
         }
         layoutScene = scene;
