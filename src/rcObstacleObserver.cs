@@ -318,7 +318,7 @@ public class rcObstacleObserver : MonoBehaviour
 			nearestObstacleDistance = centreObstacleDistance;
 			nearestObstacleZPos = nearestCentreObstacleZPos;
 		}
-		else if (leftObstacleDistance <= centreObstacleDistance)
+		else if (leftObstacleDistance <= rightObstacleDistance)
 		{
 			nearestObstacleDistance = leftObstacleDistance;
 			nearestObstacleZPos = nearestLeftObstacleZPos;
@@ -334,6 +334,13 @@ public class rcObstacleObserver : MonoBehaviour
 
 	void UpdateNearestSnowflake()
 	{
+		if (nearestSnowflakeRight != null && nearestSnowflakeRight.HasBeenCollected)
+			nearestSnowflakeRight = null;
+		if (nearestSnowflakeCentre != null && nearestSnowflakeCentre.HasBeenCollected)
+			nearestSnowflakeCentre = null;
+		if (nearestSnowflakeLeft != null && nearestSnowflakeLeft.HasBeenCollected)
+			nearestSnowflakeLeft = null;
+
 		IList<float> deleteKeys = new List<float>(snowflakePickups.Keys);
 		foreach (float currKey in deleteKeys)
 		{
@@ -359,7 +366,7 @@ public class rcObstacleObserver : MonoBehaviour
                                                     (itterator.Current.Key - transform.position.z < 40 &&
                                                     (count < 16)))
 		{
-			bool assigned = false;
+			bool assigned = itterator.Current.Value.HasBeenCollected;
 
 			if (nearestSnowflakeRight == null)
 			{
