@@ -306,6 +306,11 @@ public class rcPlayerDragger : MonoBehaviour
 	{
 		costumeSnowman = val;
 
+        if (snowmanController != null && snowmanController.transform.parent == transform)
+        {
+            Destroy(snowmanController.gameObject);
+        }
+
         GameObject snowmanObject;
         if (costumeSnowman){
             snowmanObject = ((GameObject)Instantiate(customSnowmanPrefab));
@@ -518,6 +523,11 @@ public class rcPlayerDragger : MonoBehaviour
 
             ReachingMotorbikeEnd(maxMotorbikeTime, prevMotorbikeTime, motorbikeTime);
 
+            if (raceController == null)
+            {
+                raceController = rcObjectMgr.FindObjectOfType<rcLevelControllerRace>();
+            }
+
 			if(speedboostTime > 0)
 			{
                 // Speed boost is sampled before its timer is decremented, unlike the slow-down
@@ -545,11 +555,6 @@ public class rcPlayerDragger : MonoBehaviour
             {
                 mainController.SetSlowSpeed(0f);
             }
-
-            if (raceController == null)
-            {
-                raceController = rcObjectMgr.FindObjectOfType<rcLevelControllerRace>();
-            }
 			
 			float rightD = obstacleObserver.rightObstacleDistance;
 			float centreD = obstacleObserver.centreObstacleDistance;
@@ -570,9 +575,9 @@ public class rcPlayerDragger : MonoBehaviour
 
             // Near the end of a bike-only ride the timer is held at 0.5 s while jumping or within
             // 50 units of an obstacle, so the bike never drops the player into a crash.
-            if (motorbiked && !sped && motorbikeTime <= 0.5f)
+            if (motorbiked && motorbikeTime <= 0.5f)
             {
-                if (getControlSystem().jumping || currentLaneD < 50f)
+                if (!sped && (getControlSystem().jumping || currentLaneD < 50f))
                 {
                     motorbikeTime = 0.5f;
                 }

@@ -217,6 +217,20 @@ public class RunTests
 		Assert.Equal(main.GameSnowdogFlakeCount, s.TotalSnowflakesEverCollectedWithSnowdog);
 	}
 
+	// a race speed-up taken on the bike outlasts the ride: the ride still ends when its time runs out
+	[Fact]
+	public void D4_ABikeRideEndsDuringASpeedUp()
+	{
+		Veteran();
+		Run run = Run.Build("Midlands", new[] { "golden+bike+flakes@1" }, r => r.Main.levelList.ForEach(l => l.durationSecs = 60));
+		Until(() => run.Dragger.getControlSystem().motorbiking, 900);
+		run.Race.speedBoostDuration = 30f;
+		run.Dragger.HitSpeedBoost(null, false);
+
+		Until(() => !run.Dragger.getControlSystem().motorbiking, 300);
+		run.NoErrors();
+	}
+
 	[Fact]
 	public void D5_TapTheSnowmanDuringTheTakeOffForItsReactions()
 	{
