@@ -59,7 +59,11 @@ public class rcProgressBar : MonoBehaviour {
 		
 		// this loop runs until the snowman arrives at the desired position
 		while (Snowman.transform.position.x < desiredPosition) {
+			float previousX = Snowman.transform.position.x;
 			Snowman.transform.position = Vector3.Lerp(Snowman.transform.position, new Vector3(desiredPosition, Snowman.transform.position.y, Snowman.transform.position.z), ProgressionSpeed * Time.deltaTime);
+			if (Time.deltaTime > 0 && Snowman.transform.position.x <= previousX) {
+				Snowman.transform.position = new Vector3(desiredPosition, Snowman.transform.position.y, Snowman.transform.position.z);
+			}
 			
 			// The bar is pinned every frame to the screen position captured in Awake.
 			ProgressBar.screenExtent.x = screenPos.x;
