@@ -36,13 +36,14 @@ public class rcSectionInfoMultispline : rcSectionInfo
 				string splineName = potentialSplines[i].name;
 				// Only the last character of the name is parsed, so a name not ending in a digit
 				// throws; difficulties above 9 can never match.
-				int difficulty = int.Parse(splineName.ToCharArray()[splineName.Length - 1] + string.Empty);
+				int difficulty = foundSpline ? 0 : int.Parse(splineName.ToCharArray()[splineName.Length - 1] + string.Empty);
 				
-				if (difficulty == difficultyLevel)
+				if (!foundSpline && difficulty == difficultyLevel)
 				{
 					gameplaySpline = potentialSplines[i];
+					gameplaySpline.gameObject.SetActive(true);
 					foundSpline = true;
-					break;
+					continue;
 				}
 				
 				if (potentialSplines[i].splineLength > longestLength)
@@ -51,8 +52,8 @@ public class rcSectionInfoMultispline : rcSectionInfo
 					longestLength = potentialSplines[i].splineLength;
 				}
 				
-				// Splines checked before the match are deactivated; the matched one and those
-				// after it are left as they are.
+				// Every spline except the matched one is deactivated; the matched one is activated,
+				// as a pooled section may have deactivated it at another difficulty.
 				potentialSplines[i].gameObject.SetActive(false);
 				yield return null;
 			}
