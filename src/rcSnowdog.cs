@@ -36,8 +36,8 @@ public class rcSnowdog : rcPickup
 		{
 			rcObjectMgr.eventMgr.Fire("ID_Event_SFX_Dog_Bark", rcAction.AudioType.SFX, gameObject, true);
 			
-			// The next bark comes 0.5 to 2 seconds of Time.time later.
-			nextBarkTime = Time.time + Random.Range(0.5f, 2.0f);
+			// The next bark comes 0.5 to 2 seconds of timeReference later.
+			nextBarkTime = timeReference + Random.Range(0.5f, 2.0f);
 			
 		}
 	}
