@@ -363,6 +363,7 @@ public class rcSnowdogNew : MonoBehaviour
 		lifeTime = duration;
 		isActive = true;
 		
+		CancelInvoke("TurnOffRenderers");
 		dogRenderer.enabled = true;
 		
 		flakeCollider.enabled = true;
@@ -386,7 +387,7 @@ public class rcSnowdogNew : MonoBehaviour
 		wasActive = true;
 		
 		// Renderer stays visible 1 s after deactivation; calling SetActive within that second
-		// leaves a pending call that hides it again.
+		// cancels the pending call that would hide it.
 		Invoke("TurnOffRenderers", 1.0f);
 		
 		flakeCollider.enabled = false;

@@ -431,6 +431,10 @@ namespace UnityEngine
 		{
 			invokes.Add(Tuple.Create(mb, name, Time.t + t));
 		}
+		internal static void CancelInvoke(MonoBehaviour mb, string name)
+		{
+			invokes.RemoveAll(i => i.Item1 == (object)mb && i.Item2 == name);
+		}
 
 		// ---- the frame ----
 		internal static void Frame()

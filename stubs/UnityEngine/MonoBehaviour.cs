@@ -18,5 +18,6 @@ namespace UnityEngine
 		}
 		public void StopAllCoroutines() { Engine.Stop(this); }
 		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
+		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
 	}
 }
