@@ -122,10 +122,11 @@ public class rcSnowflakeDisplay : rcHudElement
     {
         if (!movingIn)
         {
-            movingIn = true;
-
             if(this.gameObject.activeSelf)
+            {
+                movingIn = true;
                 StartCoroutine(MoveOn(altMoveTime));
+            }
         }
         
         if (!shown)
