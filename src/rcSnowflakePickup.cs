@@ -90,6 +90,7 @@ public class rcSnowflakePickup : rcSplineObstacle
             {
                 temp = 0;
             }
+            hidden = false;
             EnableRenderersAndColliders(true, temp);
         }
     }
@@ -146,8 +147,8 @@ public class rcSnowflakePickup : rcSplineObstacle
     }
 
     /// <summary>
-    /// Scales from zero to one over about a third of a second; hidden is updated only at the end,
-    /// so Update may start extra coroutines meanwhile.
+    /// Scales from zero to one over about a third of a second; hidden is updated at the end,
+    /// and Update clears it before starting the reveal.
     /// </summary>
     private IEnumerator EnableRenderersAndCollidersWithPause(bool enabled, float pause)
     {
