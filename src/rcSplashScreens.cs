@@ -102,6 +102,7 @@ public class rcSplashScreens : MonoBehaviour {
       if (introScreenIndex == SplashScreens.Length)
 			{
 				this.enabled = false;
+				Application.LoadLevel(LevelToLoad);
 			}
       else
       {

@@ -281,7 +281,7 @@ public class SystemToolsTests
 	}
 
 	[Fact]
-	public void A9_SplashScreensChangeOnTimeOrOnATouchThenStop()
+	public void A9_SplashScreensChangeOnTimeOrOnATouchThenLoadTheLevel()
 	{
 		Scene.Profile();
 		Texture2D[] splashes = { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) };
@@ -289,6 +289,7 @@ public class SystemToolsTests
 		{
 			s.SplashScreens = splashes;
 			s.SplashScreenTimes = new[] { 1f, 0f, 1f }; // the second waits for a touch
+			s.LevelToLoad = "MainMenu_Baked";
 			s.GetComponent<rcHudTexture>().m_Texture = splashes[0];
 			s.AdvanceButton = Hud<rcHudTexture>(s.gameObject, "TapToContinue");
 			s.SplashScreenText = new[] { Scene.Child(s.gameObject, "Text0"), Scene.Child(s.gameObject, "Text1"), Scene.Child(s.gameObject, "Text2") };
@@ -315,7 +316,7 @@ public class SystemToolsTests
 		Assert.False(splash.SplashScreenText[1].activeSelf);
 		Host.RunFrames(40);
 		Assert.False(splash.enabled);
-		Assert.Same(splashes[2], screen.m_Texture);
+		Assert.Equal("MainMenu_Baked", Application.loadedLevelName);
 		NoErrors();
 	}
 
