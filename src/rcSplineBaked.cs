@@ -100,7 +100,7 @@ public class rcSplineBaked : MonoBehaviour
 	    public void TransformBy(Matrix4x4 zMat, Quaternion zRot)
 	    {
 	        Pos = zMat*new Vector4(Pos.x, Pos.y, Pos.z, 1f);
-	        Tangent = zMat * new Vector4(Tangent.x, Tangent.y, Tangent.z, 1f);
+	        Tangent = zMat * new Vector4(Tangent.x, Tangent.y, Tangent.z, 0f);
 	        Rotation = zRot*Rotation;
 	    }
 	};
