@@ -34,6 +34,9 @@ public class rcTapSnowflake : MonoBehaviour {
 		if(this.burstEffect != null){
 			this.burstEffect.gameObject.SetActive(false);
 		}
+		if (this.attactEffect != null) {
+			this.attactEffect.enableEmission = true;
+		}
 	}
 
 	public void CollectedSnowflake(bool playParticles = true, bool collectedByTap = true) {
