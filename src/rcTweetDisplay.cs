@@ -33,6 +33,12 @@ public class rcTweetDisplay : MonoBehaviour
         TwitterManager.requestDidFinishEvent += requestDidComplete;
     }
 
+    private void OnDestroy()
+    {
+        TwitterManager.requestDidFailEvent -= requestDidFail;
+        TwitterManager.requestDidFinishEvent -= requestDidComplete;
+    }
+
     private TweetCallback tweetCallback;
 
     public void StartProcess(rcTwitterManager twitterManager, TweetCallback callback)

@@ -35,9 +35,7 @@ public class ServicesTests
 	public void E2_TwitterLoginThenTheChristmasCardIsTweetedAndAwarded()
 	{
 		PlayerSettings ps = Fresh();
-		string card = Application.streamingAssetsPath + "/TwitterCard/postcard1.jpg";
-		Directory.CreateDirectory(Path.GetDirectoryName(card));
-		if (!File.Exists(card)) File.WriteAllBytes(card, new byte[0]);
+		Postcard();
 		Friends f = TwitterLoggedIn();
 		Assert.True(f.frontEnd.TwitterManager.IsLoggedIn);
 
@@ -163,6 +161,22 @@ public class ServicesTests
 		Assert.False(gs.ReportScore(100f, "snowman.distance", "LEADERBOARD_ID_PLACEHOLDER", "snowman-distance"));
 		Host.RunFrames(2);
 		Assert.Empty(scores);
+	}
+
+	// the friends screen left and opened again: the card tweeted there counts once
+	[Fact]
+	public void E2_ACardTweetedFromTheFriendsScreenOpenedAgainCountsOnce()
+	{
+		PlayerSettings ps = Fresh();
+		Postcard();
+		TwitterLoggedIn();
+		Application.LoadLevel("Level0");
+		Host.Frame();
+		Friends f = TwitterLoggedIn();
+
+		Tap(f.tweet.sendButton);
+		Host.RunFrames(3);
+		Assert.Equal(1, ps.TotalTwitterCardSent);
 	}
 
 	[Fact]
@@ -306,6 +320,14 @@ public class ServicesTests
 	{
 		rcObjectMgr.playerSettings.FinishedLoading = true;
 		return Scene.HomeScreen(HudManager());
+	}
+
+	// the card image the tweet display posts, from StreamingAssets
+	static void Postcard()
+	{
+		string card = Application.streamingAssetsPath + "/TwitterCard/postcard1.jpg";
+		Directory.CreateDirectory(Path.GetDirectoryName(card));
+		if (!File.Exists(card)) File.WriteAllBytes(card, new byte[0]);
 	}
 
 	// snowfan signed in on the device taps Twitter on the friends screen: the card to tweet comes up
