@@ -13,8 +13,7 @@ public class rcTwitterManager : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		// Handlers are added on each Start and never removed, so a second instance adds a second
-		// set.
+		// Handlers are added on each Start and removed in OnDestroy.
 		TwitterManager.loginSucceededEvent += new System.Action<string>(loginSucceeded);
 		TwitterManager.loginFailedEvent += new System.Action<string>(loginFailed);
 		TwitterManager.requestDidFinishEvent += new System.Action<object>(requestDidFinishEvent);
@@ -28,6 +27,15 @@ public class rcTwitterManager : MonoBehaviour {
 	void Update ()
 	{
 		
+	}
+	
+	void OnDestroy ()
+	{
+		TwitterManager.loginSucceededEvent -= new System.Action<string>(loginSucceeded);
+		TwitterManager.loginFailedEvent -= new System.Action<string>(loginFailed);
+		TwitterManager.requestDidFinishEvent -= new System.Action<object>(requestDidFinishEvent);
+		TwitterManager.requestDidFailEvent -= new System.Action<string>(requestDidFailEvent);
+		TwitterManager.tweetSheetCompletedEvent -= new System.Action<bool>(tweetSheetCompletedEvent);
 	}
 	
 	public void CheckedLoggedIn()
