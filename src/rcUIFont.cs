@@ -257,12 +257,13 @@ public class rcUIFont : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Width reflects only the last line, because a newline resets x, while height grows by one
+	/// Width is that of the widest line, while height grows by one
 	/// line per newline. Unmapped characters, including spaces, advance a third of a unit.
 	/// </summary>
 	public Vector2 CalculateSize(string zText, bool zEnableKerning)
 	{
 		Vector2 v = new Vector2(0.0f,m_LineHeight);
+		float maxX = 0.0f;
 		for (int i = 0; i < zText.Length; ++i)
 		{
 			int ch = GetCharIndex(zText[i]);
@@ -273,6 +274,7 @@ public class rcUIFont : MonoBehaviour
 				{
 					case '\n':
 					case '\r':
+						maxX = Mathf.Max(maxX, v.x);
 						v.x = 0.0f;
 						v.y += m_LineHeight;
 						break;
@@ -293,6 +295,7 @@ public class rcUIFont : MonoBehaviour
 			}
 		}
 		
+		v.x = Mathf.Max(maxX, v.x);
 		return v;
 	}
 
