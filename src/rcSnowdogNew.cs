@@ -133,12 +133,11 @@ public class rcSnowdogNew : MonoBehaviour
 				SetInactive();
 			}
 
-			// timeReference is compared against a Time.time value; they drift apart after any
-			// crash pause.
+			// The next bark comes 0.5 to 2 seconds of timeReference later.
 			if(timeReference >= nextBarkTime)
 			{
 				rcObjectMgr.eventMgr.Fire("ID_Event_SFX_Dog_Bark", rcAction.AudioType.SFX, this.gameObject, true);
-				nextBarkTime = Time.time + Random.Range(0.5f, 2.0f);
+				nextBarkTime = timeReference + Random.Range(0.5f, 2.0f);
 			}
 		}
 	}
