@@ -142,10 +142,11 @@ public class rcSnowflakeDisplay : rcHudElement
     {
         if (!movingOut)
         {
-            movingOut = true;
-
             if(this.gameObject.activeSelf)
+            {
+                movingOut = true;
                 StartCoroutine(MoveOff(altMoveTime));
+            }
         }
     }
 
