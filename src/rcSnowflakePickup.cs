@@ -139,6 +139,10 @@ public class rcSnowflakePickup : rcSplineObstacle
         {
             burstEffect.gameObject.SetActive(false);
         }
+        if (attactEffect != null)
+        {
+            attactEffect.enableEmission = true;
+        }
     }
 
     private void EnableRenderersAndColliders(bool enabled, float pause = 0)
