@@ -19,6 +19,12 @@ public class rcChartBoostManager : MonoBehaviour
         Chartboost.CBManager.didCloseInterstitialEvent += didCloseInterstitialEvent;
     }
 
+    void OnDestroy()
+    {
+        Chartboost.CBManager.didFailToLoadInterstitialEvent -= didFailToLoadInterstitialEvent;
+        Chartboost.CBManager.didCloseInterstitialEvent -= didCloseInterstitialEvent;
+    }
+
     public bool DisplayingInterstitial
     {
         get
