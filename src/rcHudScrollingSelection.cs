@@ -130,10 +130,8 @@ public class rcHudScrollingSelection : rcHudElement {
         scroller.transform.position = position;
         if (scrollBar != null)
         {
-            // Progress is the scroller's share of minY..maxY; when maxY equals minY the division
-            // is by zero, and Clamp01 then gives 0 or 1, or passes NaN through if the scroller is
-            // exactly at minY.
-            scrollBar.SetProgression(Mathf.Clamp01((scroller.transform.position.y - minY) / (maxY - minY)));
+            // Progress is the scroller's share of minY..maxY; with nothing to scroll it is 0.
+            scrollBar.SetProgression(maxY > minY ? Mathf.Clamp01((scroller.transform.position.y - minY) / (maxY - minY)) : 0f);
         }
     }
 
@@ -394,7 +392,7 @@ public class rcHudScrollingSelection : rcHudElement {
 
                 if (scrollBar != null)
                 {
-                    scrollBar.SetProgression(Mathf.Clamp01((newPos.y - minY) / (maxY - minY)));
+                    scrollBar.SetProgression(maxY > minY ? Mathf.Clamp01((newPos.y - minY) / (maxY - minY)) : 0f);
                 }
 
 				if(scroller.transform.position.x < minX)
@@ -462,7 +460,7 @@ public class rcHudScrollingSelection : rcHudElement {
 			scroller.transform.position = newWorldSpaceMov;
             if (scrollBar != null)
             {
-                scrollBar.SetProgression(Mathf.Clamp01((newWorldSpaceMov.y - minY) / (maxY - minY)));
+                scrollBar.SetProgression(maxY > minY ? Mathf.Clamp01((newWorldSpaceMov.y - minY) / (maxY - minY)) : 0f);
             }
 	
 			Vector3 testPos = scroller.transform.position;
