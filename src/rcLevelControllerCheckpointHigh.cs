@@ -331,9 +331,9 @@ public class rcLevelControllerCheckpointHigh : rcLevelControllerBase
 	#endregion
 
 	/// <summary>
-	/// Finds the hoop with the greatest distance across all trails and puts a gold hoop in its
-	/// place, taking the same position, scale and parent. The gold hoop then takes the old hoop's
-	/// place in the list used when hoops fly away.
+	/// Finds the hoop with the greatest distance across the trails on the player's spline and puts
+	/// a gold hoop in its place, taking the same position, scale and parent. The gold hoop then
+	/// takes the old hoop's place in the list used when hoops fly away.
 	/// </summary>
 	public override void TransitionOver ()
 	{
@@ -344,6 +344,7 @@ public class rcLevelControllerCheckpointHigh : rcLevelControllerBase
 		float distance = 0;
 
 		foreach (rcCheckpointTrail checkpoints in checkpointTrails) {
+			if (playerFollower != null && checkpoints.spline != playerFollower.spline) continue;
 			foreach (rcCheckpointHigh check in checkpoints.Pickups) {
 				// The search starts at 0, so trail and target stay null if no hoop has a positive
 				// distance.
