@@ -607,10 +607,10 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 
 	private void SetSubShop()
     {
-		snowflakesButton.State = (int)rcHudMultiStateButton.ButtonState.kNormal;
-		boostsButton.State = (int)rcHudMultiStateButton.ButtonState.kNormal;
-		upgradesButton.State = (int)rcHudMultiStateButton.ButtonState.kNormal;
-		costumesButton.State = (int)rcHudMultiStateButton.ButtonState.kNormal;
+		snowflakesButton.State = rcHudMultiStateButton.ButtonState.kNormal;
+		boostsButton.State = rcHudMultiStateButton.ButtonState.kNormal;
+		upgradesButton.State = rcHudMultiStateButton.ButtonState.kNormal;
+		costumesButton.State = rcHudMultiStateButton.ButtonState.kNormal;
 
 		Debug.Log("%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%%");
 		Debug.Log("initialSubShop = " + initialSubShop);
@@ -618,19 +618,19 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 		switch (initialSubShop)
 		{
 			case SubShops.SNOWFLAKES:
-				snowflakesButton.State = (int)rcHudMultiStateButton.ButtonState.kSelected;
+				snowflakesButton.State = rcHudMultiStateButton.ButtonState.kSelected;
 				snowflakesButton.AcceptInput(false);
 				break;
 			case SubShops.BOOSTS:
-				boostsButton.State = (int)rcHudMultiStateButton.ButtonState.kSelected;
+				boostsButton.State = rcHudMultiStateButton.ButtonState.kSelected;
 				boostsButton.AcceptInput(false);
 				break;
 			case SubShops.UPGRADES:
-				upgradesButton.State = (int)rcHudMultiStateButton.ButtonState.kSelected;
+				upgradesButton.State = rcHudMultiStateButton.ButtonState.kSelected;
 				upgradesButton.AcceptInput(false);
 				break;
 			case SubShops.COSTUME:
-				costumesButton.State = (int)rcHudMultiStateButton.ButtonState.kSelected;
+				costumesButton.State = rcHudMultiStateButton.ButtonState.kSelected;
 				costumesButton.AcceptInput(false);
 				break;
 		}
@@ -659,7 +659,7 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 			Time.timeScale = 0.0f;
 		}
 
-		toggleCostumeSnowman.State = rcObjectMgr.playerSettings.UsingCustomSnowman ? (int)rcHudMultiStateButton.ButtonState.kSelected : (int)rcHudMultiStateButton.ButtonState.kNormal;
+		toggleCostumeSnowman.State = rcObjectMgr.playerSettings.UsingCustomSnowman ? rcHudMultiStateButton.ButtonState.kSelected : rcHudMultiStateButton.ButtonState.kNormal;
 
 		// Should reset all the costumes that aren't purchased
 		// They will be set to False at this point if the player scrolled through them but didn't buy
@@ -893,108 +893,108 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 			// Each branch fires when a tab's on/off state disagrees with its panel's visibility,
 			// meaning the tab was just toggled. Only the first mismatching tab is handled per
 			// frame.
-			if (snowflakesScrollingSelection.gameObject.activeInHierarchy != (snowflakesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected))
+			if (snowflakesScrollingSelection.gameObject.activeInHierarchy != (snowflakesButton.State == rcHudMultiStateButton.ButtonState.kSelected))
 			{
 				// Leaving the costume panel while wearing unbought items opens the buy prompt
 				// instead of switching. The prompt records where to go afterwards.
-				if (!AreAllCostumeItemsBought() && snowflakesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected && costumesScrollingSelection.gameObject.activeSelf)
+				if (!AreAllCostumeItemsBought() && snowflakesButton.State == rcHudMultiStateButton.ButtonState.kSelected && costumesScrollingSelection.gameObject.activeSelf)
 				{
 					ShowBuyCostumePrompt(DestinationFromBuyPrompt.SNOWFLAKES);
 				}
 				else
 				{
-					costumesScrollingSelection.gameObject.SetActive(snowflakesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					costumesScrollingSelection.gameObject.SetActive(snowflakesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					// ~State & 1 flips the low bit, so when the states are 0 and 1 the other tabs
 					// get the opposite of the active tab's state.
 					costumesButton.State = ~snowflakesButton.State & 1;
-					costumesButton.AcceptInput(snowflakesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					costumesButton.AcceptInput(snowflakesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-					upgradesScrollingSelection.gameObject.SetActive(snowflakesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					upgradesScrollingSelection.gameObject.SetActive(snowflakesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					upgradesButton.State = ~snowflakesButton.State & 1;
-					upgradesButton.AcceptInput(snowflakesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					upgradesButton.AcceptInput(snowflakesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-					boostsScrollingSelection.gameObject.SetActive(snowflakesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					boostsScrollingSelection.gameObject.SetActive(snowflakesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					boostsButton.State = ~snowflakesButton.State & 1;
-					boostsButton.AcceptInput(snowflakesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					boostsButton.AcceptInput(snowflakesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-					snowflakesScrollingSelection.gameObject.SetActive(snowflakesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
-					snowflakesButton.AcceptInput(snowflakesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					snowflakesScrollingSelection.gameObject.SetActive(snowflakesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
+					snowflakesButton.AcceptInput(snowflakesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 
 					snowflakeDisplay.ShowTicketCount (false);
 					ignoreTicks = 1;
 				}
 			}
-			else if (boostsScrollingSelection.gameObject.activeInHierarchy != (boostsButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected))
+			else if (boostsScrollingSelection.gameObject.activeInHierarchy != (boostsButton.State == rcHudMultiStateButton.ButtonState.kSelected))
 			{
-				if (!AreAllCostumeItemsBought() && boostsButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected && costumesScrollingSelection.gameObject.activeSelf)
+				if (!AreAllCostumeItemsBought() && boostsButton.State == rcHudMultiStateButton.ButtonState.kSelected && costumesScrollingSelection.gameObject.activeSelf)
 				{
 					ShowBuyCostumePrompt(DestinationFromBuyPrompt.BOOSTS);
 				}
 				else
 				{
-					costumesScrollingSelection.gameObject.SetActive(boostsButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					costumesScrollingSelection.gameObject.SetActive(boostsButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					costumesButton.State = ~boostsButton.State & 1;
-					costumesButton.AcceptInput(boostsButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					costumesButton.AcceptInput(boostsButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-					upgradesScrollingSelection.gameObject.SetActive(boostsButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					upgradesScrollingSelection.gameObject.SetActive(boostsButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					upgradesButton.State = ~boostsButton.State & 1;
-					upgradesButton.AcceptInput(boostsButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					upgradesButton.AcceptInput(boostsButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-					boostsScrollingSelection.gameObject.SetActive(boostsButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
-					boostsButton.AcceptInput(boostsButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					boostsScrollingSelection.gameObject.SetActive(boostsButton.State == rcHudMultiStateButton.ButtonState.kSelected);
+					boostsButton.AcceptInput(boostsButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 
-					snowflakesScrollingSelection.gameObject.SetActive(boostsButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					snowflakesScrollingSelection.gameObject.SetActive(boostsButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					snowflakesButton.State = ~boostsButton.State & 1;
-					snowflakesButton.AcceptInput(boostsButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					snowflakesButton.AcceptInput(boostsButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
 					// The ticket count is shown only on the boosts tab.
-					snowflakeDisplay.ShowTicketCount(boostsButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					snowflakeDisplay.ShowTicketCount(boostsButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 					ignoreTicks = 1;
 				}
 			}
-			else if (upgradesScrollingSelection.gameObject.activeInHierarchy != (upgradesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected))
+			else if (upgradesScrollingSelection.gameObject.activeInHierarchy != (upgradesButton.State == rcHudMultiStateButton.ButtonState.kSelected))
 			{
-				if (!AreAllCostumeItemsBought() && upgradesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected && costumesScrollingSelection.gameObject.activeSelf)
+				if (!AreAllCostumeItemsBought() && upgradesButton.State == rcHudMultiStateButton.ButtonState.kSelected && costumesScrollingSelection.gameObject.activeSelf)
 				{
 					ShowBuyCostumePrompt(DestinationFromBuyPrompt.UPGRADES);
 				}
 				else
 				{
-					costumesScrollingSelection.gameObject.SetActive(upgradesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					costumesScrollingSelection.gameObject.SetActive(upgradesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					costumesButton.State = ~upgradesButton.State & 1;
-					costumesButton.AcceptInput(upgradesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					costumesButton.AcceptInput(upgradesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-					upgradesScrollingSelection.gameObject.SetActive(upgradesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
-					upgradesButton.AcceptInput(upgradesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					upgradesScrollingSelection.gameObject.SetActive(upgradesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
+					upgradesButton.AcceptInput(upgradesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 
-					boostsScrollingSelection.gameObject.SetActive(upgradesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					boostsScrollingSelection.gameObject.SetActive(upgradesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					boostsButton.State = ~upgradesButton.State & 1;
-					boostsButton.AcceptInput(upgradesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					boostsButton.AcceptInput(upgradesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-					snowflakesScrollingSelection.gameObject.SetActive(upgradesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+					snowflakesScrollingSelection.gameObject.SetActive(upgradesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 					snowflakesButton.State = ~upgradesButton.State & 1;
-					snowflakesButton.AcceptInput(upgradesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+					snowflakesButton.AcceptInput(upgradesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
 					snowflakeDisplay.ShowTicketCount (false);
 					ignoreTicks = 1;
 				}
 			}
-			else if (costumesScrollingSelection.gameObject.activeInHierarchy != (costumesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected))
+			else if (costumesScrollingSelection.gameObject.activeInHierarchy != (costumesButton.State == rcHudMultiStateButton.ButtonState.kSelected))
 			{
-				costumesScrollingSelection.gameObject.SetActive(costumesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
-				costumesButton.AcceptInput(costumesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+				costumesScrollingSelection.gameObject.SetActive(costumesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
+				costumesButton.AcceptInput(costumesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 
-				upgradesScrollingSelection.gameObject.SetActive(costumesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+				upgradesScrollingSelection.gameObject.SetActive(costumesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 				upgradesButton.State = ~costumesButton.State & 1;
-				upgradesButton.AcceptInput(costumesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+				upgradesButton.AcceptInput(costumesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-				boostsScrollingSelection.gameObject.SetActive(costumesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+				boostsScrollingSelection.gameObject.SetActive(costumesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 				boostsButton.State = ~costumesButton.State & 1;
-				boostsButton.AcceptInput(costumesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+				boostsButton.AcceptInput(costumesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
-				snowflakesScrollingSelection.gameObject.SetActive(costumesButton.State != (int)rcHudMultiStateButton.ButtonState.kSelected);
+				snowflakesScrollingSelection.gameObject.SetActive(costumesButton.State != rcHudMultiStateButton.ButtonState.kSelected);
 				snowflakesButton.State = ~costumesButton.State & 1;
-				snowflakesButton.AcceptInput(costumesButton.State == (int)rcHudMultiStateButton.ButtonState.kSelected);
+				snowflakesButton.AcceptInput(costumesButton.State == rcHudMultiStateButton.ButtonState.kSelected);
 
 				snowflakeDisplay.ShowTicketCount(false);
 				ignoreTicks = 1;
@@ -1282,7 +1282,7 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 	{
 		buyCostumePrompt.SetActive(true);
 		// Both answer buttons start in the Off state each time the prompt opens.
-		buyCostumeNo.State = buyCostumeYes.State = (int)rcHudMultiStateButton.ButtonState.kNormal;
+		buyCostumeNo.State = buyCostumeYes.State = rcHudMultiStateButton.ButtonState.kNormal;
 		costumeCost.text = GetCostOfUnboughtItems().ToString();
 
 		// Tabs, the costume scroller and the costume buttons are locked while the prompt is up, so
@@ -1309,7 +1309,7 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 		costumesButton.AcceptInput(true);
 		costumeButtonInitialiser.ActivateButtons();
 		costumesScrollingSelection.AcceptInput(true);
-		costumesButton.State = (int)rcHudMultiStateButton.ButtonState.kNormal;
+		costumesButton.State = rcHudMultiStateButton.ButtonState.kNormal;
 
 		// The destination was stored when the prompt opened. BACK leaves the shop, and the other
 		// cases show the chosen tab and hide the costume panel.
@@ -1326,17 +1326,17 @@ public class rcFrontEndShopScreen : rcFrontEndScreen
 				boostsScrollingSelection.gameObject.SetActive(true);
 				costumesScrollingSelection.gameObject.SetActive(false);
 				snowflakeDisplay.ShowTicketCount (true);
-				boostsButton.State = (int)rcHudMultiStateButton.ButtonState.kSelected;
+				boostsButton.State = rcHudMultiStateButton.ButtonState.kSelected;
 				break;
 			case DestinationFromBuyPrompt.SNOWFLAKES:
 				snowflakesScrollingSelection.gameObject.SetActive(true);
 				costumesScrollingSelection.gameObject.SetActive(false);
-				snowflakesButton.State = (int)rcHudMultiStateButton.ButtonState.kSelected;
+				snowflakesButton.State = rcHudMultiStateButton.ButtonState.kSelected;
 				break;
 			case DestinationFromBuyPrompt.UPGRADES:
 				upgradesScrollingSelection.gameObject.SetActive(true);
 				costumesScrollingSelection.gameObject.SetActive(false);
-				upgradesButton.State = (int)rcHudMultiStateButton.ButtonState.kSelected;
+				upgradesButton.State = rcHudMultiStateButton.ButtonState.kSelected;
 				break;
 		}
 	}
