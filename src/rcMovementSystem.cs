@@ -268,7 +268,7 @@ public class rcMovementSystem {
 		Vector3 centreOffsetWorld = baseObject.TransformDirection(centreOffsetLocal);
 
 		// Dragging is only allowed in flying mode.
-		if ((int)snowmanController.MovementMode != (int)rcSnowmanController.SnowmanMovementMode.flying) {
+		if (snowmanController.MovementMode != rcSnowmanController.SnowmanMovementMode.flying) {
 			canDrag = false;
 		}
 
