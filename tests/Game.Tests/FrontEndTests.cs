@@ -260,7 +260,7 @@ public class FrontEndTests
 		NoExceptions();
 	}
 
-	// nothing in the program opens these screens (JOBS.md B10): they are driven here as their own code allows
+	// nothing in the program opens these screens: they are driven here as their own code allows
 	[Fact]
 	public void B10_LegacyUseTicketScreenSpendsATicketOnAReachedLevel()
 	{

@@ -302,7 +302,7 @@ public static class Scene
 		return s;
 	}
 
-	// a tap as the touch tracker gives it (JOBS.md 0 "Taps"): rcHudButton.Press, or for a multi-state button the hit test
+	// a tap as the touch tracker gives it: rcHudButton.Press, or for a multi-state button the hit test
 	// the tracker calls; the screen's Update sees the release in the third frame (a multi-state button's in the fourth).
 	// A button just shown is drawn first. frames: how frames are run (default Host.RunFrames)
 	public static void Tap(rcHudTexture button, Action<int> frames = null)

@@ -1,4 +1,4 @@
-// The shop and the economy (JOBS.md section C): each test builds the part of FrontEndShop_Baked that its path reads.
+// The shop and the economy: each test builds the part of FrontEndShop_Baked that its path reads.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
