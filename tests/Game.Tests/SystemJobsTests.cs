@@ -63,6 +63,6 @@ public class SystemJobsTests
 
 		Assert.Equal(0, rcObjectMgr.playerSettings.TotalSnowflakeCount);
 		Assert.True(ProfileManager.Instance().Load());
-		Assert.DoesNotContain(Scene.Log, l => l.Contains("Exception"));
+		Scene.NoExceptions();
 	}
 }
