@@ -71,6 +71,16 @@ public class rcFrontEndStats : rcFrontEndScreen {
 
     public override void OnActivate(bool firstScreen)
     {
+        Reinitialise();
+        ingoreTicks = 1;
+    }
+
+    /// <summary>
+    /// Destroys existing lines, rebuilds them and resets the scroller flag; OnActivate also ignores
+    /// the next tick's input.
+    /// </summary>
+    public void Reinitialise()
+    {
         // Lines from the previous visit are destroyed first, otherwise each activation would stack
         // a second copy of every line under the scroller.
         if (initialised)
@@ -92,38 +102,6 @@ public class rcFrontEndStats : rcFrontEndScreen {
 
         // Section order here is the on-screen order, because each section continues from the
         // currentY the previous one left.
-        ProgressSection(scroller);
-        RecordsSection(scroller);
-        SnowflakesSection(scroller);
-        ExtrasSection(scroller);
-        FriendsSection(scroller);
-
-        ingoreTicks = 1;
-        initScroller = false;
-        initialised = true;
-    }
-
-    /// <summary>
-    /// Like OnActivate, this destroys existing lines and resets the scroller flag before
-    /// rebuilding.
-    /// </summary>
-    public void Reinitialise()
-    {
-        if (initialised)
-        {
-            foreach (var i in statsObjects)
-            {
-                Destroy(i);
-            }
-            statsObjects.Clear();
-            initialised = false;
-        }
-
-        statsObjects = new List<GameObject>();
-        Transform scroller = transform.FindChild("Scroller");
-
-        currentY = startY;
-
         ProgressSection(scroller);
         RecordsSection(scroller);
         SnowflakesSection(scroller);
