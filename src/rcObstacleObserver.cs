@@ -114,9 +114,9 @@ public class rcObstacleObserver : MonoBehaviour
 
 	void CheckNearest()
 	{
-		// Only applies while the overall nearest z still holds the 999.9 sentinel; once behind the
-		// object by 5 or more it resets to 0 to force a fresh search.
-		if (nearestObstacleZPos == 999.9f)
+		// Skipped while the overall nearest z holds the 999.9 sentinel; once behind the object by 5
+		// or more it resets to 0 to force a fresh search.
+		if (nearestObstacleZPos != 999.9f)
 		{
 			nearestObstacleDistance = nearestObstacleZPos - transform.position.z;
 			if (nearestObstacleDistance <= -5)

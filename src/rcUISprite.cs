@@ -47,8 +47,8 @@ public class rcUISprite : rcUIObject2D
 			m_ChannelShader = Shader.Find("rcUI/SpriteSingleChannel");
 		}
 		
-		// Both shader fields start as saturation, so Update only swaps the shader once
-		// m_ShaderType is changed after Awake.
+		// The material starts with the saturation shader, so the first Update swaps in the one
+		// m_ShaderType names.
 		Initialise( eType.TYPE_SPRITE );
 		
 		if( Mesh == null )
@@ -59,7 +59,6 @@ public class rcUISprite : rcUIObject2D
 		MeshIsValid = false;
 
 		Material = new Material( m_SaturationShader );
-		m_ShaderType = eShaderType.SHADER_SATURATION;
 		m_CurrentShaderType = eShaderType.SHADER_SATURATION;
 	}
 	

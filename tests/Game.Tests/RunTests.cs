@@ -69,6 +69,8 @@ public class RunTests
 
 		// the centre lane's obstacle in the first section: a crash, the snowman is pulled back out of it
 		Until(() => run.Dragger.InCrash, 300);
+		rcObstacleObserver seen = run.Dragger.obstacleObserver;
+		Assert.Equal(seen.centreObstacleDistance, seen.nearestObstacleDistance);
 		rcSnowmanController snowman = rcSnowmanController.GetInstance();
 		Assert.Equal(rcSnowmanController.SnowmanMovementMode.crashed, snowman.MovementMode);
 		Assert.Equal(1, main.DeathsThisRun);
